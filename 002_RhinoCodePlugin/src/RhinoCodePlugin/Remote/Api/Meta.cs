@@ -1,0 +1,13 @@
+using System.Text.Json.Serialization;
+
+namespace RhinoCodePlugin.Remote.Api
+{
+    /// <summary>
+    /// Protocol version sent with every message; both Deserialize methods accept only "1.0".
+    /// </summary>
+    internal class Meta
+    {
+        [JsonPropertyName("version")]
+        public string Version { get; } = "1.0";
+    }
+}
