@@ -8,6 +8,6 @@ namespace RhinoCodePlugin.Remote.Api
     internal class Meta
     {
         [JsonPropertyName("version")]
-        public string Version { get; } = "1.0";
+        public string Version { get; set; } = "1.0";
     }
 }

@@ -66,7 +66,7 @@ namespace RhinoCodePlugin.Remote.Api
             public string ResponseType { get; set; }
 
             [JsonPropertyName("$meta")]
-            public Meta Meta { get; } = new Meta();
+            public Meta Meta { get; set; } = new Meta();
         }
     }
 }

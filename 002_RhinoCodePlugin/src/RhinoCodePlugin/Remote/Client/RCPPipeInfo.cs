@@ -23,7 +23,7 @@ namespace RhinoCodePlugin.Remote.Client
         {
             // The wildcard match is broad on purpose; the regex check below drops names that carry
             // no numeric id.
-            string pattern = s_namePrefix + "*";
+            string pattern = GetPipesFilePrefix() + s_namePrefix + "*";
             List<RCPPipeInfo> infos = new List<RCPPipeInfo>();
             // On Windows this lists the pipes that exist now, so a pipe that closes right after
             // listing can still show up here.
@@ -77,12 +77,22 @@ namespace RhinoCodePlugin.Remote.Client
 
         static string GetPipePath(string pipeName)
         {
-            return Path.Combine(GetPipesDirectory(), pipeName);
+            return Path.Combine(GetPipesDirectory(), GetPipesFilePrefix() + pipeName);
         }
+
+        static bool IsWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
 
         static string GetPipesDirectory()
         {
+            // elsewhere a named pipe is a socket file in the temp folder
+            if (!IsWindows)
+                return Path.GetTempPath();
             return @"\\.\pipe\";
+        }
+
+        static string GetPipesFilePrefix()
+        {
+            return IsWindows ? string.Empty : "CoreFxPipe_";
         }
 
     }

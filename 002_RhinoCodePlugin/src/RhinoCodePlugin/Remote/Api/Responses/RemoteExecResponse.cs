@@ -4,7 +4,7 @@ using System.Text.Json.Serialization;
 namespace RhinoCodePlugin.Remote.Api.Responses
 {
     /// <summary>
-    /// JobId is a new lowercase GUID made at construction and has no setter.
+    /// JobId is a new lowercase GUID made at construction; reading a response sets the one that was sent.
     /// </summary>
     class RemoteExecResponse : RemoteResponse
     {
@@ -14,6 +14,6 @@ namespace RhinoCodePlugin.Remote.Api.Responses
         }
 
         [JsonPropertyName("jobId")]
-        public string JobId { get; } = Guid.NewGuid().ToString().ToLower();
+        public string JobId { get; set; } = Guid.NewGuid().ToString().ToLower();
     }
 }
