@@ -176,6 +176,7 @@ namespace RhinoRoslyn
           scriptClassName: "Script",
           parseOptions: null,
           reportSuppressedDiagnostics: false,
+          publicSign: false,
           platform: Platform.AnyCpu)
         .WithOverflowChecks(true)
         .WithPlatform(Platform.AnyCpu)

@@ -14,7 +14,7 @@ namespace RhinoRoslyn
     {
         // parse code to identify references to other assemblies or nuget packages
         // Local Assemblies e.g. // r "Library.dll" or ... // r "path/to/Library.dll"
-        static readonly Regex s_localRefParser = new("^(//|#)\\s*r \"(?<ref>.+)\"$");
+        static readonly Regex s_localRefParser = new("^(//|#)\\s*r \"(?!nuget:)(?<ref>.+)\"$");
         // NuGet references e.g. // r nuget "RestSharp==106.12.0"
         static readonly Regex s_nugetRefParser = new("^(//|#)\\s*r nuget \"(?<ref>.+)\"$");
         // NuGet references (script format) e.g. #r "nuget: RestSharp, 106.11.7"
@@ -116,8 +116,9 @@ namespace RhinoRoslyn
         }
 
         /// <summary>
-        /// Case is lowered and ".dll" is stripped, so "Library.DLL" and "library" both give
-        /// "library".
+        /// ".dll" is stripped whatever its case, so "Library.DLL" and "Library" both give "Library";
+        /// the case is kept, as file names are case-sensitive on some systems. The spec parse errors
+        /// become the code's diagnostics.
         /// </summary>
         List<Reference> ExtractReferences(TCode code)
         {
@@ -138,7 +139,7 @@ namespace RhinoRoslyn
                 var match = s_localRefParser.Match(line);
                 if (match.Success)
                 {
-                    var assembly = match.Groups["ref"].Value.ToLower().Replace(".dll", "");
+                    var assembly = Regex.Replace(match.Groups["ref"].Value, "\\.dll$", "", RegexOptions.IgnoreCase);
                     references.Add(new AssemblyReference(assembly) { LineNumber = lineNo });
                 }
 
@@ -166,13 +167,12 @@ namespace RhinoRoslyn
                     }
                     catch (Exception exception)
                     {
-                        // Spec parse errors are collected here but not returned; only the
-                        // references list leaves this method.
                         diagnostics.Add(new PackageReferenceError(exception, path, lineNo));
                     }
                 }
             }
 
+            code.Diagnostics = diagnostics;
             return references;
         }
     }

@@ -19,17 +19,18 @@ namespace RhinoRoslyn
 
         /// <summary>
         /// Loads every resolved reference into the process before building, so the compiled script
-        /// can bind to them at run time. On a failed build the diagnostics go onto the code and the
-        /// cache is left null.
+        /// can bind to them at run time; the build resolves them again and reports those it cannot
+        /// resolve. On a failed build the diagnostics go onto the code and the cache is left null.
         /// </summary>
         bool CreateCache(ExecConfigs configs, TCode code, out RoslyCompileCache cache)
         {
             var debug = configs.Get("DEBUG", "FALSE") == "TRUE";
             var diagnostics = new List<Diagnostic>();
+            var resolveDiagnostics = new List<Diagnostic>();
 
             var path = code.Storage?.Uri;
 
-            foreach (var refPath in RoslynCodeBuilder<TCode, TLangVersion>.ResolveReferences(code, ref diagnostics))
+            foreach (var refPath in RoslynCodeBuilder<TCode, TLangVersion>.ResolveReferences(code, ref resolveDiagnostics))
             {
                 string errorMessage;
                 // A reference that fails to load is recorded as a diagnostic but does not stop the
@@ -58,15 +59,15 @@ namespace RhinoRoslyn
         }
 
         /// <summary>
-        /// Reuses the compiled assembly while the text signature is unchanged, so an unedited
-        /// script is not rebuilt on every run.
+        /// Reuses the compiled assembly while the text signature is unchanged and caching is
+        /// allowed, so an unedited script is not rebuilt on every run.
         /// </summary>
         public override bool Execute(ExecConfigs configs, TCode code)
         {
             RoslyCompileCache cache;
 
             // Get the cached program or update cache
-            if (code.CompileCache != null && code.CompileCache.Signature == code.Text.Signature)
+            if (configs.AllowCaching && code.CompileCache != null && code.CompileCache.Signature == code.Text.Signature)
                 cache = code.CompileCache;
             else if (CreateCache(configs, code, out var nCache))
             {
@@ -127,7 +128,7 @@ namespace RhinoRoslyn
                 // Reflection wraps the script's own exception in the inner exception, so that one
                 // is reported when present.
                 var error = e.InnerException ?? e;
-                var perr = new StreamWriter(configs.StandardError);
+                var perr = configs.StandardError != null ? new StreamWriter(configs.StandardError) : Console.Error;
                 perr.WriteLine(error.Message + "\n" + error.StackTrace);
                 perr.Flush();
                 success = false;

@@ -214,7 +214,7 @@ namespace RhinoCodePlugin.Editor
 
       // Storage events are hooked only when a storage is assigned; Unsubscribe uses the same test
       // so pairs stay balanced.
-      if (code.StoredStatus > CodeStoredStatus.NotAssigned)
+      if (code.StoredStatus > Code.StorageStatus.None)
         SubscribeCodeStorage(code.Storage);
     }
     void SubscribeCodeStorage(IStorage storage)
@@ -248,7 +248,7 @@ namespace RhinoCodePlugin.Editor
       code.DiagnosticsSet -= OnCodeDiagsSet;
       code.Text.TextChanged -= OnCodeEdited;
 
-      if (code.StoredStatus > CodeStoredStatus.NotAssigned)
+      if (code.StoredStatus > Code.StorageStatus.None)
         UnsubscribeCodeStorage(code.Storage);
     }
     void UnsubscribeCodeStorage(IStorage storage)
@@ -294,7 +294,7 @@ namespace RhinoCodePlugin.Editor
     void OnCodeStorageSet(object sender, Code.CodeStorageSetEventArgs e)
     {
       var c = (Code)sender;
-      if (c.StoredStatus > CodeStoredStatus.NotAssigned)
+      if (c.StoredStatus > Code.StorageStatus.None)
       {
         var prev = e.Previous;
         if (prev is object)
@@ -309,7 +309,7 @@ namespace RhinoCodePlugin.Editor
     {
       var s = (IStorage)sender;
       // Events are ignored unless the storage belongs to a code currently held.
-      var code = _codes.Find(c => c.StoredStatus > CodeStoredStatus.NotAssigned && c.Storage == s);
+      var code = _codes.Find(c => c.StoredStatus > Code.StorageStatus.None && c.Storage == s);
       if (code is object)
       {
         if (e is StorageLoadedEventArgs or StorageStoredEventArgs)

@@ -59,8 +59,8 @@ sealed class RCEStyle : RCE.RCEStatefulProperty
   #region Privates
   private readonly Color _fieldDarkColor = SystemColors.Control;
   private readonly Color _fieldLightColor = SystemColors.Control;
-  private readonly Color _accentDarkColor = SystemColors.Window;
-  private readonly Color _accentLightColor = SystemColors.Window;
+  private readonly Color _accentDarkColor = SystemColors.WindowBackground;
+  private readonly Color _accentLightColor = SystemColors.WindowBackground;
   private readonly Color _borderDarkColor = Color.FromGrayscale(0.3f, 1f);
   private readonly Color _borderLightColor = Color.FromGrayscale(0.8f, 1f);
   private readonly Color _statusTrayDarkColor = Color.FromGrayscale(0.2f, 1f);

@@ -5,17 +5,15 @@ using Microsoft.Win32;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Runtime.Code;
-using Rhino.Runtime.Code.Collections;
 using Rhino.Runtime.Code.Diagnostics;
 using Rhino.Runtime.Code.Editing;
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Serialization.Json;
 using Rhino.Runtime.Code.Storage;
-using Rhino.Runtime.Code.Tasks;
 using Rhino.UI;
 using RhinoCodePlugin.Editor.Properties;
-using RhinoCodePlugin.Editor.Windows.Dialogs;
+using RhinoCodePlugin.Editor.Dialogs;
 using RhinoCodePlugin.Forms;
 using System;
 using System.Collections.Generic;
@@ -253,7 +251,7 @@ namespace RhinoCodePlugin.Editor
                 {
                     code = ActiveState.Codes.Find(c => c.Id == e.CodeId);
                 }
-                if (code is null && ActiveState.ActiveCode is object activeCode)
+                if (code is null && ActiveState.ActiveCode is Code activeCode)
                 {
                     code = activeCode;
                 }
@@ -1089,6 +1087,11 @@ namespace RhinoCodePlugin.Editor
         internal void NotifyError(string message) => Consoles.ShowTitleBarMessage(message, Panels.ConsoleMessageType.Error, notify: true);
         internal void NotifyWIP(string prefix = null) => NotifyInfo($"{prefix} Work in progress");
         #endregion notifications
+
+        /// <summary>
+        /// Asks a modal yes/no question over this window; true only when the answer is Yes.
+        /// </summary>
+        internal bool PromptQuestion(string message) => MessageBox.Show(this, message, MessageBoxButtons.YesNo, MessageBoxType.Question) == DialogResult.Yes;
         #endregion editor UI helpers
 
         internal static System.Reflection.Assembly ExecutingAssembly => System.Reflection.Assembly.GetExecutingAssembly();

@@ -40,7 +40,7 @@ namespace RhinoCodePlugin.Editor.Commands
 
   #region Test commands left for internal testing
 
-  [CommandInfo("rhinocode.editor.testOkMessage", "Test Ok Message")]
+  [CommandInfo("rhinocode.editor.testOkMessage", "Test Ok Message", "Shows a test ok message on the status bar")]
   class TestOkMessageCommand : BaseTestCommand
   {
     public override void ExecuteWith(RCE rce)
@@ -49,7 +49,7 @@ namespace RhinoCodePlugin.Editor.Commands
     }
   }
 
-  [CommandInfo("rhinocode.editor.testErrorMessage", "Test Error Message")]
+  [CommandInfo("rhinocode.editor.testErrorMessage", "Test Error Message", "Shows a test error message on the status bar")]
   class TestErrorMessageCommand : BaseTestCommand
   {
     public override void ExecuteWith(RCE rce)
@@ -58,7 +58,7 @@ namespace RhinoCodePlugin.Editor.Commands
     }
   }
 
-  [CommandInfo("rhinocode.editor.testWarningMessage", "Test Warning Message")]
+  [CommandInfo("rhinocode.editor.testWarningMessage", "Test Warning Message", "Shows a test warning message on the status bar")]
   class TestWarningMessageCommand : BaseTestCommand
   {
     public override void ExecuteWith(RCE rce)
@@ -67,7 +67,7 @@ namespace RhinoCodePlugin.Editor.Commands
     }
   }
 
-  [CommandInfo("rhinocode.editor.testInfoMessage", "Test Info Message")]
+  [CommandInfo("rhinocode.editor.testInfoMessage", "Test Info Message", "Shows a test info message on the status bar")]
   class TestInfoMessageCommand : BaseTestCommand
   {
     public override void ExecuteWith(RCE rce)

@@ -10,8 +10,8 @@ namespace RhinoCodePlugin.Editor.Dialogs
 {
   partial class BasePrompt : Form
   {
-    readonly TextBox _prompt;
-    readonly BaseListBox<BasePromptItem> _cmdList;
+    readonly TextBox _prompt = new TextBox();
+    readonly BaseListBox<BasePromptItem> _cmdList = new BaseListBox<BasePromptItem>();
 
     static readonly Keys s_modifier = Keys.Control;
 

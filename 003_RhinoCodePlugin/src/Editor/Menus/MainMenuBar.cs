@@ -20,9 +20,9 @@ namespace RhinoCodePlugin.Editor.Menus
 
     public MainMenuBar(RCECommands cmds) : base(cmds)
     {
-      // Only Quit and Close system items are requested; About and Quit are then bound to commands
-      // at the end of InitMenu.
-      IncludeSystemItems = MenuBarSystemItems.Quit | MenuBarSystemItems.Close;
+      // Only Quit and the common system items (window close among them) are requested; About and
+      // Quit are then bound to commands at the end of InitMenu.
+      IncludeSystemItems = MenuBarSystemItems.Quit | MenuBarSystemItems.Common;
     }
 
     #region ICommandsControl interface

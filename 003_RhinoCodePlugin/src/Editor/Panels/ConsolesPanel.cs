@@ -468,7 +468,7 @@ namespace RhinoCodePlugin.Editor.Panels
     /// <summary>
     /// Show a message in the Title bar.
     /// </summary>
-    public void ShowTitleBarMessage(string message, ConsoleMessageType type, bool dismissable = false)
+    public void ShowTitleBarMessage(string message, ConsoleMessageType type, bool notify = false)
     {
       // An unlisted message type keeps whatever bar colour is current.
       switch (type)
@@ -484,7 +484,7 @@ namespace RhinoCodePlugin.Editor.Panels
       _titleBarLanguageId.Visible = false;
       _titleBarMessageContainer.Visible = true;
       // The dismiss button appears only when the caller allows the message to be dismissed.
-      _titlebarMessageResolve.Visible = dismissable;
+      _titlebarMessageResolve.Visible = notify;
       ResumeLayout();
     }
     #endregion

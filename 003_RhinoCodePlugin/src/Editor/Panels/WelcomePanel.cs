@@ -13,7 +13,7 @@ using Rhino.Runtime.Code.Languages;
 using RhinoCodePlugin.Editor.Attributes;
 using RhinoCodePlugin.Editor.Commands;
 using RhinoCodePlugin.Editor.Controls;
-using RhinoCodePlugin.Editor.Extensions;
+using RhinoCodePlugin.Extensions;
 using RhinoCodePlugin.Editor.Properties;
 
 namespace RhinoCodePlugin.Editor.Panels;

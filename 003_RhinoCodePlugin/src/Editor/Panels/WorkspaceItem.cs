@@ -35,6 +35,31 @@ namespace RhinoCodePlugin.Editor.Panels
     public event EventHandler Renamed;
     public event EventHandler Deleted;
 
+    /// <summary>
+    /// Named by the workspace's title, or by its last-active time when it has none. The rename and
+    /// delete buttons stay hidden until the pointer is over the item.
+    /// </summary>
+    public WorkspaceItem(Workspace workspace)
+    {
+      Workspace = workspace;
+      Name = string.IsNullOrEmpty(workspace.Title) ? GetWorkspaceTitle(workspace) : workspace.Title;
+
+      _title = new Label();
+      _title.Bind(t => t.Text, this, i => i.Name);
+
+      _renameBox = new TextBox();
+      _renameBox.KeyDown += OnRenameBoxKeyDown;
+
+      _renameStartButton = new IconButton("EditWorkspace.png") { Small = true, ToolTip = "Rename Workspace", Visible = false };
+      _renameStartButton.Click += OnRenameStartClicked;
+      _renameFinishButton = new IconButton("ResolveButton.png") { Small = true, ToolTip = "Finish Renaming" };
+      _renameFinishButton.Click += OnRenameFinishClicked;
+      _deleteButton = new IconButton("DeleteWorkspace.png") { Small = true, ToolTip = "Delete Workspace", Visible = false };
+      _deleteButton.Click += OnDeleteClicked;
+
+      ShowWorkspaceControls();
+    }
+
     protected override void OnMouseDown(object sender, MouseEventArgs e)
     {
       var screenPt = PointToScreen(e.Location);

@@ -12,7 +12,7 @@ namespace RhinoCodePlugin.Remote.Api
     internal class Meta
     {
         [JsonPropertyName("version")]
-        public string Version { get; } = "1.0";
+        public string Version { get; set; } = "1.0";
     }
 
     internal abstract class RemoteRequest
@@ -57,7 +57,7 @@ namespace RhinoCodePlugin.Remote.Api
         private class RequestTypeData
         {
             [JsonPropertyName("$meta")]
-            public Meta Meta { get; } = new Meta();
+            public Meta Meta { get; set; } = new Meta();
 
             [JsonPropertyName("$type")]
             public string RequestType { get; set; }

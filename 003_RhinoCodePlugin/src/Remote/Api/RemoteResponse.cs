@@ -47,7 +47,7 @@ namespace RhinoCodePlugin.Remote.Api
         private class ResponseTypeData
         {
             [JsonPropertyName("$meta")]
-            public Meta Meta { get; } = new Meta();
+            public Meta Meta { get; set; } = new Meta();
 
             [JsonPropertyName("$type")]
             public string ResponseType { get; set; }

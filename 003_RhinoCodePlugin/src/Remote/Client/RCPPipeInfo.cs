@@ -54,7 +54,7 @@ namespace RhinoCodePlugin.Remote.Client
 
         public static IEnumerable<RCPPipeInfo> GetPipes()
         {
-            var searchPattern = s_namePrefix + "*";
+            var searchPattern = GetPipesFilePrefix() + s_namePrefix + "*";
             var pipes = new List<RCPPipeInfo>();
             // Lists existing named pipes through the Windows pipe namespace, filtered by name
             // prefix.
@@ -70,12 +70,22 @@ namespace RhinoCodePlugin.Remote.Client
 
         static string GetPipePath(string pipeName)
         {
-            return Path.Combine(GetPipesDirectory(), pipeName);
+            return Path.Combine(GetPipesDirectory(), GetPipesFilePrefix() + pipeName);
         }
+
+        static bool IsWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
 
         static string GetPipesDirectory()
         {
+            // elsewhere a named pipe is a socket file in the temp folder
+            if (!IsWindows)
+                return Path.GetTempPath();
             return @"\\.\pipe\";
+        }
+
+        static string GetPipesFilePrefix()
+        {
+            return IsWindows ? string.Empty : "CoreFxPipe_";
         }
     }
 }

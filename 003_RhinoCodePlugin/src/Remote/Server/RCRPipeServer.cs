@@ -112,7 +112,9 @@ namespace RhinoCodePlugin.Remote.Server
                 {
                     // Max one instance: a second client waits until the current connection has
                     // been served.
-                    using var server = new NamedPipeServerStream(PipeInfo.Name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, CreatePipeSecurity());
+                    // PipeSecurity is Windows only; elsewhere the socket file is the user's own.
+                    var security = Environment.OSVersion.Platform == PlatformID.Win32NT ? CreatePipeSecurity() : null;
+                    using var server = new NamedPipeServerStream(PipeInfo.Name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, security);
                     server.WaitForConnection();
 
                     RhinoCode.Logger.Info("RhinoCode server client connected");

@@ -15,6 +15,6 @@ namespace RhinoCodePlugin.Remote.Api.Responses
         /// later.
         /// </summary>
         [JsonPropertyName("jobId")]
-        public string JobId { get; } = Guid.NewGuid().ToString().ToLower();
+        public string JobId { get; set; } = Guid.NewGuid().ToString().ToLower();
     }
 }

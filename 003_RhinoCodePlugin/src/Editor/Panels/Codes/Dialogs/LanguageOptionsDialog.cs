@@ -1,5 +1,6 @@
 using RhinoCodePlugin.Editor.Dialogs;
 using System;
+using Eto.Drawing;
 using Eto.Forms;
 using Rhino.Runtime.Code.Editing;
 using Rhino.Runtime.Code.Languages;
@@ -16,18 +17,15 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Dialogs
     /// </summary>
     public EditorOptions EditorOptions { get; private set; }
 
-    readonly CheckBox _whitespaces;
-    readonly CheckBox _minimap;
-    readonly CheckBox _diags;
-    readonly CheckBox _completion;
+    // Created as field initializers: InitDialog lays them out from the base constructor, before
+    // this constructor's body runs.
+    readonly CheckBox _whitespaces = new CheckBox { Text = "Show White Spaces", Height = 25 };
+    readonly CheckBox _minimap = new CheckBox { Text = "Show Minimap", Height = 25 };
+    readonly CheckBox _diags = new CheckBox { Text = "Diagnostics (Linting)", Height = 25 };
+    readonly CheckBox _completion = new CheckBox { Text = "Completion", Height = 25 };
 
     public LanguageOptionsDialog(Form owner, LanguageIdentity langId, EditorOptions options) : base(owner)
     {
-      _whitespaces = new CheckBox { Text = "Show White Spaces", Height = 25 };
-      _minimap = new CheckBox { Text = "Show Minimap", Height = 25 };
-      _diags = new CheckBox { Text = "Diagnostics (Linting)", Height = 25 };
-      _completion = new CheckBox { Text = "Completion", Height = 25 };
-
       base.Title = $"{langId.Name} Options";
       Size = RCEStyle.LanguageOptionsSize;
 
@@ -38,6 +36,27 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Dialogs
 
       base.KeyDown += KeyPressed;
     }
+
+    protected override void InitDialog()
+    {
+      var update_btn = new Button { Text = "Update" };
+      update_btn.Click += UpdateOptions;
+
+      Content = new TableLayout
+      {
+        Padding = new Padding(20),
+        Rows =
+        {
+          _whitespaces,
+          _minimap,
+          _diags,
+          _completion,
+          null,
+          update_btn
+        }
+      };
+    }
+
     void KeyPressed(object sender, KeyEventArgs e)
     {
       if (e.Key == Keys.Escape)

@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace RhinoRoslyn
+{
+  static partial class RoslynCodeBuilder<TCode, TLangVersion>
+  {
+    /// <summary>
+    /// Compiles the code's text with the C# or Visual Basic compiler, chosen by the type of the
+    /// language version; each compile gets an assembly name of its own so reloading never
+    /// collides. Returns null when nothing was emitted; diagStrs holds the compiler's messages.
+    /// </summary>
+    static Assembly Compile(TCode code, bool debugBuild, List<string> refs, out List<string> diagStrs, TLangVersion languageVersion)
+    {
+      var sourcePath = code.Storage?.Uri ?? string.Empty;
+      var assemblyName = $"RhinoRoslyn_{Guid.NewGuid():N}";
+
+      switch (languageVersion)
+      {
+        case Microsoft.CodeAnalysis.CSharp.LanguageVersion csVersion:
+          return RoslynCodeCompiler.CompileCSharpToAssembly(code.Text, sourcePath, assemblyName, refs, Enumerable.Empty<string>(), csVersion, debugBuild, out diagStrs);
+
+        case Microsoft.CodeAnalysis.VisualBasic.LanguageVersion vbVersion:
+          return RoslynCodeCompiler.CompileVisualBasicToAssembly(code.Text, sourcePath, assemblyName, refs, Enumerable.Empty<KeyValuePair<string, object>>(), vbVersion, debugBuild, out diagStrs);
+
+        default:
+          throw new NotSupportedException($"No compiler for language version {languageVersion}");
+      }
+    }
+  }
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Linq;
+
+using Rhino.Runtime.Code;
+using Rhino.Runtime.Code.Diagnostics;
+using Rhino.Runtime.Code.Editing;
+
+namespace RhinoRoslyn
+{
+    /// <summary>
+    /// Editor support shared by the C# and Visual Basic languages: completion from the completion
+    /// provider, diagnostics from the compiler as a run reads them. Formatting and hover are not
+    /// offered.
+    /// </summary>
+    abstract class RoslynServer<TCode, TLangVersion> : IEditorSupport<TCode> where TCode : RoslynCode<TLangVersion>
+    {
+        /// <summary>
+        /// Created on first completion; it references the host SDK besides the runtime
+        /// assemblies.
+        /// </summary>
+        CompletionProvider<TCode, TLangVersion> _completionProvider;
+
+        public EditorSupportCapabilities Capabilities { get; } = new EditorSupportCapabilities
+        {
+            Completion = true,
+            Diagnostics = true,
+            Formatting = false,
+            Hover = false,
+        };
+
+        public IEnumerable<string> Complete(Code code, int position)
+        {
+            _completionProvider ??= new CompletionProvider<TCode, TLangVersion>(new[] { typeof(Rhino.RhinoDoc).Assembly }, null);
+            return _completionProvider.GetCompletion((TCode)code, position);
+        }
+
+        /// <summary>
+        /// Builds the code: the reference specs that do not parse (left on the code by the
+        /// reference query), the references it cannot resolve and, when the build fails, the
+        /// compiler's messages.
+        /// </summary>
+        public IEnumerable<Diagnostic> Diagnose(Code code, EditorDiagnoseOptions options)
+        {
+            var diagnostics = new List<Diagnostic>();
+            RoslynCodeBuilder<TCode, TLangVersion>.Build((TCode)code, ref diagnostics);
+            return code.Diagnostics.Concat(diagnostics).ToList();
+        }
+
+        public string Format(Code code, EditorFormatOptions options) => code.Text;
+
+        public string Hover(Code code, int position) => string.Empty;
+    }
+
+    class RoslynServerCS : RoslynServer<RoslynCodeCS, Microsoft.CodeAnalysis.CSharp.LanguageVersion> { }
+
+    class RoslynServerVB : RoslynServer<RoslynCodeVB, Microsoft.CodeAnalysis.VisualBasic.LanguageVersion> { }
+}
