@@ -71,7 +71,7 @@ namespace RhinoRoslyn
         /// <summary>
         /// Downloads the highest version that the spec matches (stable versions first) from the
         /// first enabled source of this machine's NuGet configuration that has one, into the
-        /// environment's folder. False when no source has a matching version.
+        /// environment's folder. Throws when no source has a matching version.
         /// </summary>
         public async Task<bool> InstallAsync(RoslynEnviron<TCode, TLangVersion> environ)
         {
@@ -114,7 +114,7 @@ namespace RhinoRoslyn
                     return true;
                 }
             }
-            return false;
+            throw new InvalidOperationException($"No package source has a version of {Id} that matches \"{_spec}\"");
         }
 
         /// <summary>

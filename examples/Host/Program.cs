@@ -16,7 +16,7 @@ namespace Host
     /// </summary>
     static class Program
     {
-        static int Main(string[] args)
+        static void Main(string[] args)
         {
             RhinoDoc.OpenDocument(args.Length > 0 ? args[0] : null);
             // Typed lines are echoed when they do not come from a terminal, so the output reads
@@ -48,7 +48,9 @@ namespace Host
             }
 
             PlugIn.ShutdownPlugIns();
-            return 0;
+            // Ends the process like an application does, without aborting the plug-ins' background
+            // threads (which Mono does when Main returns, and which they would log as errors).
+            Environment.Exit(0);
         }
 
         /// <summary>

@@ -107,15 +107,19 @@ namespace RhinoCodePlugin.Remote.Server
             try
             {
                 // Serves one client per connection, one request line and one response line each,
-                // then disposes the pipe and creates it again.
+                // then disposes the pipe; the next instance is made before that, so the pipe
+                // never vanishes between two clients (where pipes are socket files, a client
+                // that connects in that gap is reset).
+                // PipeSecurity is Windows only; elsewhere the socket file is the user's own.
+                var security = Environment.OSVersion.Platform == PlatformID.Win32NT ? CreatePipeSecurity() : null;
+                NamedPipeServerStream next = null;
                 while (true)
                 {
-                    // Max one instance: a second client waits until the current connection has
-                    // been served.
-                    // PipeSecurity is Windows only; elsewhere the socket file is the user's own.
-                    var security = Environment.OSVersion.Platform == PlatformID.Win32NT ? CreatePipeSecurity() : null;
-                    using var server = new NamedPipeServerStream(PipeInfo.Name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, security);
+                    // Two instances at most: a second client waits on the next one until the
+                    // current connection has been served.
+                    using var server = next ?? new NamedPipeServerStream(PipeInfo.Name, PipeDirection.InOut, 2, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, security);
                     server.WaitForConnection();
+                    next = new NamedPipeServerStream(PipeInfo.Name, PipeDirection.InOut, 2, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, security);
 
                     RhinoCode.Logger.Info("RhinoCode server client connected");
 
