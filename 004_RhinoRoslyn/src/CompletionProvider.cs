@@ -59,6 +59,7 @@ namespace RhinoRoslyn
       );
       var project = workspace.AddProject(projectInfo)
         .WithMetadataReferences(_references);
+      workspace.TryApplyChanges(project.Solution);
 
       var source = SourceText.From(code.Text);
       var document = workspace.AddDocument(DocumentInfo.Create(

@@ -17,7 +17,7 @@ namespace Rhino.Runtime.Code.Environments
     /// </summary>
     public class PackageSpec
     {
-        static readonly Regex s_parser = new Regex(@"^\s*(?<id>[^\s=<>]+)\s*((?<op>==|>=|>)\s*(?<ver>\S+))?\s*$");
+        static readonly Regex s_parser = new Regex(@"^\s*(?<id>[^=<>]+?)\s*((?<op>==|>=|>)\s*(?<ver>\S+))?\s*$");
 
         public string Id { get; }
         public string Operator { get; }
