@@ -115,15 +115,9 @@ namespace Rhino.Runtime.Code.Languages
 
     public sealed class LanguageStatus
     {
-        public LanguageState CurrentState { get; private set; } = new LanguageReadyState();
+        public LanguageState CurrentState { get; } = new LanguageReadyState();
 
         public event EventHandler<LanguageStatusChangedEventArgs> StatusChanged;
-
-        public void Set(LanguageState state)
-        {
-            CurrentState = state;
-            StatusChanged?.Invoke(this, new LanguageStatusChangedEventArgs(state));
-        }
     }
 
     public sealed class LanguageStatusChangedEventArgs : EventArgs
