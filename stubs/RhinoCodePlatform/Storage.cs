@@ -55,15 +55,11 @@ namespace Rhino.Runtime.Code.Storage
         public string Uri => FilePath;
         public string Title => Path.GetFileName(FilePath);
         public bool Exists => File.Exists(FilePath);
-        public StorageData Data
-        {
-            get
-            {
-                var data = new StorageData(File.ReadAllBytes(FilePath));
-                StorageLoaded?.Invoke(this, new StorageLoadedEventArgs());
-                return data;
-            }
-        }
+        /// <summary>
+        /// Read on every call without raising StorageLoaded: a code's stored status compares its
+        /// text with this, and the editor reads that status from its StorageLoaded handler.
+        /// </summary>
+        public StorageData Data => new StorageData(File.ReadAllBytes(FilePath));
 
         public bool Store(StorageData data)
         {
