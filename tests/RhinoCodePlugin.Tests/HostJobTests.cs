@@ -86,6 +86,7 @@ namespace RhinoCodePlugin.Tests
 
                 host.WaitFor($"RhinoCode server running script at {script}");
                 host.WaitFor($"No registered language can run \"{script}\"");
+                host.Close();
             }
         }
 
