@@ -159,9 +159,9 @@ namespace Rhino.Runtime.Code
 
         public void Store(IStorage storage)
         {
-            storage.Store(new StorageData(Text.Bytes));
             Title = storage.Title;
             Storage = storage;
+            storage.Store(new StorageData(Text.Bytes));
         }
 
         /// <summary>
@@ -175,6 +175,12 @@ namespace Rhino.Runtime.Code
             editor.CreateContext<TControl>(this, Language.EditorSupport, options);
 
         public void Dispose() { }
+
+        /// <summary>
+        /// Two codes are the same when they are one object or are stored at the same place.
+        /// </summary>
+        public static bool operator ==(Code l, Code r) => ReferenceEquals(l, r) || (l?.Storage is object && l.Storage.Uri == r?.Storage?.Uri);
+        public static bool operator !=(Code l, Code r) => !(l == r);
 
         public override string ToString() => Title;
     }

@@ -8,6 +8,7 @@ namespace Rhino.Runtime.Code.Diagnostics
         public int LineNumber { get; }
         public int ColumnNumber { get; }
         public DiagnosticLocation(int lineNumber, int columnNumber) { LineNumber = lineNumber; ColumnNumber = columnNumber; }
+        public override string ToString() => $"({LineNumber},{ColumnNumber})";
     }
 
     public readonly struct DiagnosticTarget

@@ -150,7 +150,7 @@ namespace Rhino.Runtime.Code.Editing
         {
             Code = code;
             Support = support;
-            _options = options;
+            Options = options;
         }
 
         public Code Code { get; }
@@ -183,10 +183,14 @@ namespace Rhino.Runtime.Code.Editing
 
         public Task<string> FormatAsync() => FormatAsync(new EditorFormatOptions());
 
-        public virtual Task<string> FormatAsync(EditorFormatOptions options) => Task.Run(async () =>
+        /// <summary>
+        /// The formatted text goes to the code, whose change the control follows. A service that
+        /// the options switch off gives nothing.
+        /// </summary>
+        public virtual Task<string> FormatAsync(EditorFormatOptions options) => Task.Run(() =>
         {
-            var text = Support.Format(Code, options);
-            await SetTextAsync(text);
+            var text = Options.Formatting == false ? (string)Code.Text : Support.Format(Code, options);
+            Code.Text.Update(text);
             return text;
         });
 
@@ -194,14 +198,14 @@ namespace Rhino.Runtime.Code.Editing
 
         public virtual Task<IEnumerable<Diagnostic>> DiagnoseAsync(EditorDiagnoseOptions options) => Task.Run(() =>
         {
-            var diagnostics = Support.Diagnose(Code, options).ToList();
+            var diagnostics = Options.Diagnostics == false ? new List<Diagnostic>() : Support.Diagnose(Code, options).ToList();
             Code.Diagnostics = diagnostics;
             return (IEnumerable<Diagnostic>)diagnostics;
         });
 
-        public virtual Task<string> HoverAsync(int position) => Task.Run(() => Support.Hover(Code, position));
+        public virtual Task<string> HoverAsync(int position) => Task.Run(() => Options.Hover == false ? null : Support.Hover(Code, position));
 
-        public virtual Task<IEnumerable<string>> CompleteAsync(int position) => Task.Run(() => Support.Complete(Code, position));
+        public virtual Task<IEnumerable<string>> CompleteAsync(int position) => Task.Run(() => Options.Completion == false ? Enumerable.Empty<string>() : Support.Complete(Code, position));
 
         /// <summary>
         /// An edit made in the control.

@@ -174,6 +174,9 @@ namespace Rhino.Runtime.Code.Languages
             Taxon = new LanguageTaxon(id, id.Split('.').Last());
         }
 
+        [System.Text.Json.Serialization.JsonConstructor]
+        LanguageIdentity(string name, Version version, LanguageTaxon taxon) { Name = name; Version = version; Taxon = taxon; }
+
         public bool Equals(LanguageIdentity other) => other is object && Name == other.Name && Taxon.Id == other.Taxon.Id && Version == other.Version;
         public override bool Equals(object obj) => Equals(obj as LanguageIdentity);
         public override int GetHashCode() => (Name, Taxon.Id, Version).GetHashCode();

@@ -35,7 +35,7 @@ namespace Rhino.Runtime.Code.Logging
             lock (_log)
                 _log.AppendLine(formatted);
             Console.WriteLine(formatted);
-            MessageLogged?.Invoke(this, new LoggerWriteEventArgs(timeStamp, level, message, formatted));
+            MessageLogged?.Invoke(this, new LoggerWriteEventArgs(timeStamp, level, message, formatted + Environment.NewLine));
         }
     }
 }

@@ -45,6 +45,7 @@ namespace Rhino.Runtime.Code.Storage
     {
         FileSystemWatcher _watcher;
         EventHandler<StorageEventArgs> _stateChanged;
+        byte[] _stored;
 
         public FileStorage(string filePath)
         {
@@ -63,6 +64,7 @@ namespace Rhino.Runtime.Code.Storage
 
         public bool Store(StorageData data)
         {
+            _stored = data.Bytes;
             File.WriteAllBytes(FilePath, data.Bytes);
             StorageStored?.Invoke(this, new StorageStoredEventArgs());
             return true;
@@ -75,7 +77,8 @@ namespace Rhino.Runtime.Code.Storage
                 if (_watcher is null)
                 {
                     _watcher = new FileSystemWatcher(Path.GetDirectoryName(FilePath), Path.GetFileName(FilePath));
-                    _watcher.Changed += (s, e) => _stateChanged?.Invoke(this, new StorageStateChangedEventArgs());
+                    // a change is from outside when the file no longer holds what was stored here
+                    _watcher.Changed += (s, e) => { if (_stored is null || !File.ReadAllBytes(FilePath).SequenceEqual(_stored)) _stateChanged?.Invoke(this, new StorageStateChangedEventArgs()); };
                     _watcher.Deleted += (s, e) => StorageDeleted?.Invoke(this, new StorageDeletedEventArgs());
                     _watcher.Renamed += (s, e) => StorageRenamed?.Invoke(this, new StorageRenamedEventArgs());
                     _watcher.EnableRaisingEvents = true;

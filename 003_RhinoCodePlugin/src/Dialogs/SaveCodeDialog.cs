@@ -9,8 +9,10 @@ namespace RhinoCodePlugin.Dialogs
   {
     public SaveCodeDialog(string codeTitle)
     {
-      // The title is overwritten with the language name when the dialog is shown with a language.
+      // The title is overwritten with the language name when the dialog is shown with a language;
+      // the code's title is offered as the file name.
       Title = "Save Code";
+      FileName = codeTitle;
     }
 
     public DialogResult ShowDialog(Window parent, ILanguage lang)

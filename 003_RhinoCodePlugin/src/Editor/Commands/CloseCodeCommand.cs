@@ -69,9 +69,9 @@ namespace RhinoCodePlugin.Editor.Commands
 
     static void CloseCode(RCE rce, Code code)
     {
-      // Code that was never stored asks for confirmation first, and stays open if the user
-      // declines.
-      if (code.StoredStatus == Code.StorageStatus.None)
+      // Code whose text is not stored (new, file missing or edited) asks for confirmation first,
+      // and stays open if the user declines.
+      if (code.StoredStatus != Code.StorageStatus.Stored)
       {
         if(rce.PromptQuestion($"The code is not saved. Are you sure you want to close?"))
           rce.ActiveState.RemoveCode(code);

@@ -13,12 +13,12 @@ namespace RhinoCodePlugin.Editor.Commands
     public SaveCommand(string iconResource) : base(iconResource) { }
 
     /// <summary>
-    /// Unstored code asks for a file path; unsaved code writes to its existing storage; stored code
-    /// only gets a notice.
+    /// Code without a stored file (or any code when askPath is set) asks for a file path; unsaved
+    /// code writes to its existing storage; stored code only gets a notice.
     /// </summary>
-    protected static void SaveCode(RCE rce, Code code)
+    protected static void SaveCode(RCE rce, Code code, bool askPath = false)
     {
-      if (code.StoredStatus == Code.StorageStatus.Unstored)
+      if (askPath || code.StoredStatus <= Code.StorageStatus.Unstored)
       {
         var dlg = new SaveCodeDialog(code.Title);
         var result = dlg.ShowDialog(rce, code.Language);
@@ -93,14 +93,13 @@ namespace RhinoCodePlugin.Editor.Commands
     public SaveCodeAsCommand() : base("SaveButton.png") { }
 
     /// <summary>
-    /// Uses the same SaveCode path as Save, so stored code shows "already saved" instead of a
-    /// dialog.
+    /// Always asks for a file path, whatever the stored status of the code.
     /// </summary>
     public override void ExecuteWith(RCE rce)
     {
       var code = rce.ActiveState.ActiveCode;
       if (code is not null)
-        SaveCode(rce, code);
+        SaveCode(rce, code, true);
     }
 
     public override void UpdateState(RCE rce)

@@ -16,8 +16,7 @@ namespace RhinoCodePlugin.Editor.Dialogs
     static readonly Keys s_modifier = Keys.Control;
 
     /// <summary>
-    /// Starts false, so any close, including Escape or focus loss, runs the selected item; nothing
-    /// here sets it to true.
+    /// Starts false, so a close runs the selected item; Escape sets it to cancel the prompt.
     /// </summary>
     bool _cancel;
 
@@ -78,6 +77,7 @@ namespace RhinoCodePlugin.Editor.Dialogs
           break;
 
         case Keys.Escape:
+          _cancel = true;
           e.Handled = true;
           Close();
           break;

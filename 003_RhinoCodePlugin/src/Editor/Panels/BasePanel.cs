@@ -9,8 +9,8 @@ namespace RhinoCodePlugin.Editor.Panels
     public BasePanel(RCECommands cmds)
     {
       // The Style attribute, when present, sets the style id before InitPanel runs. InitPanel runs
-      // from this base constructor, before any field initialisers in the subclass constructor
-      // body.
+      // from this base constructor: after the subclass field initialisers, but before the subclass
+      // constructor body.
       if (GetType().GetCustomAttributes(typeof(StyleAttribute), false).FirstOrDefault() is StyleAttribute style)
         Style = style.StyleId;
 

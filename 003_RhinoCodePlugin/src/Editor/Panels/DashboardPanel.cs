@@ -155,8 +155,11 @@ namespace RhinoCodePlugin.Editor.Panels
 
       _runMainPanel = new TableLayout
       {
-        Rows = { new TableRow { Cells = { _runButton } } }
+        Rows = { new TableRow { Cells = { _runButton, _runForeverButton, _runDbgButton } } }
       };
+      // Extra run buttons hide only on leaving the whole run panel, so the pointer can reach them.
+      _runButton.MouseEnter += OnRunButtonMouseEnter;
+      _runMainPanel.MouseLeave += OnRunButtonMouseLeave;
 
       _saveCodeButton = cmds.Find<SaveCodeCommand>().CreateIconButton();
       _saveAllCodesButton = cmds.Find<SaveAllCodesCommand>().CreateIconButton();
@@ -174,6 +177,7 @@ namespace RhinoCodePlugin.Editor.Panels
               null,
               _publishCodeButton,
               _saveCodeButton,
+              _saveAllCodesButton,
             }
           }
         }

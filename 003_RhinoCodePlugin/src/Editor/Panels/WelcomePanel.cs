@@ -142,19 +142,37 @@ class WelcomePanel : BasePanel, IStatedControl
   /// </summary>
   private readonly List<ILanguageWaitState> _queries;
 
-  readonly Panel _rhinocodeIconBox;
+  // Controls that InitPanel lays out are created here, since it runs from the base constructor.
+  readonly Panel _rhinocodeIconBox = new Panel { };
 
   Icon _languageStatusIcon;
   Icon _workspaceIcon;
 
   StackLayout _welcomeMessagePanel;
-  readonly LinkButton _forumLink;
-  readonly StackLayout _releaseNotes;
+  readonly LinkButton _forumLink = new LinkButton { Text = "Serengeti Forum", };
+  readonly StackLayout _releaseNotes = new StackLayout
+  {
+    Orientation = Orientation.Horizontal,
+    HorizontalContentAlignment = HorizontalAlignment.Center,
+    VerticalContentAlignment = VerticalAlignment.Center,
+    Visible = false,
+    Items = {
+      new Label { Text = "See recent changes on " },
+      new LinkButton { Text = "Release Notes" }
+    }
+  };
   string _releaseNotesUrl;
-  readonly Panel _utilityPanel;
+  // The lower area hosts either the language status list or the recent workspaces list, never
+  // both at once.
+  readonly Panel _utilityPanel = new Panel { Height = RCEStyle.MinWelcomeLowerPanelHeight };
   readonly StackLayout _languageStatusPanel;
   StackLayout _workspacePanel;
-  readonly BaseListBox<WorkspaceItem> _workspaceSelector;
+  // Kept 30 shorter than the lower panel, which leaves room for the "Recent Workspaces" heading
+  // above the list.
+  readonly BaseListBox<WorkspaceItem> _workspaceSelector = new BaseListBox<WorkspaceItem>
+  {
+    Height = RCEStyle.MinWelcomeLowerPanelHeight - 30
+  };
 
   #endregion
 
@@ -168,39 +186,12 @@ class WelcomePanel : BasePanel, IStatedControl
     _openLogs = new LinkButton { Text = "View Logs", };
     _queries = [];
 
-    _rhinocodeIconBox = new Panel { };
-
-    _forumLink = new LinkButton { Text = "Serengeti Forum", };
-
-    _releaseNotes = new StackLayout
-    {
-      Orientation = Orientation.Horizontal,
-      HorizontalContentAlignment = HorizontalAlignment.Center,
-      VerticalContentAlignment = VerticalAlignment.Center,
-      Visible = false,
-      Items = {
-        new Label { Text = "See recent changes on " },
-        new LinkButton { Text = "Release Notes" }
-      }
-    };
-
-    // The lower area hosts either the language status list or the recent workspaces list, never
-    // both at once.
-    _utilityPanel = new Panel { Height = RCEStyle.MinWelcomeLowerPanelHeight };
-
     _languageStatusPanel = new StackLayout
     {
       AlignLabels = true,
       HorizontalContentAlignment = HorizontalAlignment.Center,
       VerticalContentAlignment = VerticalAlignment.Center,
       Height = RCEStyle.MinWelcomeLowerPanelHeight,
-    };
-
-    // Kept 30 shorter than the lower panel, which leaves room for the "Recent Workspaces" heading
-    // above the list.
-    _workspaceSelector = new BaseListBox<WorkspaceItem>
-    {
-      Height = RCEStyle.MinWelcomeLowerPanelHeight - 30
     };
 
     // init commands

@@ -84,6 +84,8 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
     }
     public void Refresh()
     {
+      if (Content is not null)
+        Content.Size = this.Size;
     }
   }
 }

@@ -13,7 +13,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Dialogs
   class LanguageOptionsDialog : BaseDialog
   {
     /// <summary>
-    /// Stays null until UpdateOptions runs, so closing with Escape leaves it unset.
+    /// Starts as the passed options, so closing with Escape keeps them; UpdateOptions replaces it.
     /// </summary>
     public EditorOptions EditorOptions { get; private set; }
 
@@ -28,6 +28,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Dialogs
     {
       base.Title = $"{langId.Name} Options";
       Size = RCEStyle.LanguageOptionsSize;
+      EditorOptions = options;
 
       _whitespaces.Checked = options.WhiteSpaces;
       _minimap.Checked = options.MiniMap;
@@ -69,8 +70,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Dialogs
 
     void UpdateOptions(object sender, EventArgs e)
     {
-      // An indeterminate checkbox falls back to the previous value, which throws if EditorOptions
-      // is still null.
+      // An indeterminate checkbox falls back to the value of the passed options.
       EditorOptions = new EditorOptions
       {
         WhiteSpaces = _whitespaces.Checked ?? EditorOptions.WhiteSpaces,

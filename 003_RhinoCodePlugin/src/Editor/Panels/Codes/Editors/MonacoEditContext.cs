@@ -239,14 +239,12 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Editors
 
     void OnControlContextMenu(object sender, ContextMenuEventArgs e)
     {
-      // Arguments are passed in line, character order here, unlike the character, line order used
-      // for text patches.
       ContextMenu?.Invoke(this, new EditorContextMenuEventArgs(
         new CodeRange(
-          e.StartLine,
           e.StartCharacter,
-          e.EndLine,
-          e.EndCharacter),
+          e.StartLine,
+          e.EndCharacter,
+          e.EndLine),
         e.X,
         e.Y));
     }

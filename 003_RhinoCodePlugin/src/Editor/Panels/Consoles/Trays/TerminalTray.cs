@@ -10,22 +10,20 @@ namespace RhinoCodePlugin.Editor.Panels.Consoles.Trays
   internal class TerminalTray : BaseConsoleTray
   {
     bool _hasContent;
-    readonly Drawable _background;
-    readonly TextArea _stdOut;
-    readonly Scrollable _container;
+    // Created here, since InitPanel lays them out from the base constructor.
+    readonly Drawable _background = new Drawable
+    {
+      Padding = new Padding(0, 5)
+    };
+
+    // The text area is read-only. Output is only appended through Write.
+    readonly TextArea _stdOut = new TextArea { ReadOnly = true, Font = new Font("Courier New", 9) };
+    readonly Scrollable _container = new Scrollable();
 
     EditorTheme _theme;
 
     public TerminalTray(RCECommands cmds) : base(cmds)
     {
-      _background = new Drawable
-      {
-        Padding = new Padding(0, 5)
-      };
-
-      // The text area is read-only. Output is only appended through Write.
-      _stdOut = new TextArea { ReadOnly = true, Font = new Font("Courier New", 9) };
-      _container = new Scrollable();
     }
 
     protected override void InitPanel(RCECommands cmds)
