@@ -102,6 +102,9 @@ namespace RhinoRoslyn
       return CSharpCompilation.Create(assemblyName, src, metaRefs, compOpts);
     }
 
+    // VB's own message form has no column; this one gives path(line,column) as C# does
+    static readonly DiagnosticFormatter s_lineColumnFormatter = new DiagnosticFormatter();
+
     /// <summary>
     /// Mirrors the C# path; preprocessor symbols are name/value pairs because VB constants carry
     /// values.
@@ -119,7 +122,7 @@ namespace RhinoRoslyn
           var diagnostics = compilation.Emit(assemblyStream, symbolsStream, options: opts).Diagnostics;
           foreach (var message in diagnostics)
           {
-            messages.Add(message.ToString());
+            messages.Add(s_lineColumnFormatter.Format(message));
           }
 
           assemblyStream.Seek(0, SeekOrigin.Begin);
@@ -136,7 +139,7 @@ namespace RhinoRoslyn
           var diagnostics = compilation.Emit(assemblyStream, options: opts).Diagnostics;
           foreach (var message in diagnostics)
           {
-            messages.Add(message.ToString());
+            messages.Add(s_lineColumnFormatter.Format(message));
           }
           assemblyStream.Seek(0, SeekOrigin.Begin);
           if (assemblyStream.Length > 0)
@@ -161,7 +164,8 @@ namespace RhinoRoslyn
         VisualBasicSyntaxTree.ParseText(sourceText, opts, sourcePath, Encoding.UTF8),
       };
 
-      var metaRefs = BuildMetaRefs(references);
+      // ordinary VB code calls its runtime library (conversions, late binding, modules)
+      var metaRefs = BuildMetaRefs(references.Append(typeof(Microsoft.VisualBasic.CompilerServices.Conversions).Assembly.Location));
 
       messages = new List<string>();
 

@@ -31,10 +31,14 @@ namespace RhinoRoslyn.Tests
         }
 
         [Fact]
-        public void VisualBasicMyScriptMain_PrintsItsOutput()
+        public void VisualBasicMyScriptMain_PrintsItsOutput_BrokenScriptLogsLinedDiagnostic()
         {
-            var output = Scripts.RunFile("Imports System\r\n\r\nPublic Class MyScript\r\n    Public Function Main()\r\n        Console.WriteLine(\"Testing VB\")\r\n    End Function\r\nEnd Class\r\n", "vb");
-            Assert.Equal("Testing VB", output.Trim());
+            var output = Scripts.RunFile("Imports System\r\n\r\nPublic Class MyScript\r\n    Public Function Main()\r\n        Dim total As Integer = 0\r\n        For i As Integer = 1 To 4\r\n            total += i\r\n        Next\r\n        Console.WriteLine(\"vb total=\" & total)\r\n    End Function\r\nEnd Class\r\n", "vb");
+            Assert.Equal("vb total=10", output.Trim());
+
+            Scripts.RunFile("Public Class MyScript\r\n    Public Sub Main()\r\n        System.Console.WriteLine(undefinedThing)\r\n    End Sub\r\nEnd Class\r\n", "vb", out var result, out var path);
+            Assert.Equal(ExecResult.Error, result);
+            Assert.Contains($"{path}(3,34): Error BC30451: 'undefinedThing' is not declared.", RhinoCode.Logger.Read());
         }
 
         [Fact]
