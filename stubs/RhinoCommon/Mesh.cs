@@ -78,6 +78,8 @@ namespace Rhino.Geometry
             return true;
         }
 
+        public Mesh DuplicateMesh() => Duplicate();
+
         internal Mesh Duplicate()
         {
             var copy = new Mesh();
@@ -103,6 +105,10 @@ namespace Rhino.Geometry
             Items.Add(new XyzValue(x, y, z));
             return Items.Count - 1;
         }
+
+        public Point3d[] ToPoint3dArray() => Items.Select(v => new Point3d(v.X, v.Y, v.Z)).ToArray();
+
+        public void SetVertex(int index, Point3d vertex) => Items[index] = new XyzValue(vertex.X, vertex.Y, vertex.Z);
     }
 
     public class MeshFaceList
