@@ -25,7 +25,7 @@ using MouseEventArgs = Eto.Forms.MouseEventArgs;
 using Panel = Eto.Forms.Panel;
 using Size = System.Drawing.Size;
 using TableCell = Eto.Forms.TableCell;
-using Utils = ConstraintsUI.ConstraintsSDK.Utils;
+using Utils = ConstraintsUI.Utils;
 
 namespace ConstraintsUI
 {

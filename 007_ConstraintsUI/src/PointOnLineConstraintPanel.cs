@@ -1,6 +1,7 @@
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino.UI.Controls;
+using Slider = Rhino.UI.Controls.Slider;
 using ConstraintsUI.ConstraintsSDK;
 using System.ComponentModel;
 

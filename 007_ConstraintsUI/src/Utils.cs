@@ -83,7 +83,7 @@ static class Utils
   /// Every byte is XORed with the same value, so applying this twice with the same hash gives back
   /// the original id.
   /// </summary>
-  public static Guid GuidXor(Guid id, byte hash)
+  public static Guid GuidXor(this Guid id, byte hash)
   {
     byte[] bytes = id.ToByteArray();
     for (int i = 0; i < bytes.Length; i++)
@@ -99,7 +99,7 @@ static class Utils
     return doc == null ? null : GetObjectIcon(doc.Objects.Find(objectId), size);
   }
 
-  public static Image GetObjectIcon(RhinoObject rhinoObject, int size)
+  public static Image GetObjectIcon(this RhinoObject rhinoObject, int size)
   {
     if (rhinoObject == null)
       return null;

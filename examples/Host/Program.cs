@@ -22,6 +22,9 @@ namespace Host
             // Typed lines are echoed when they do not come from a terminal, so the output reads
             // like a command history.
             RhinoApp.SetCommandLineInput(Console.In, Console.IsInputRedirected);
+            // The host's native constraints library gets its managed functions before any plug-in
+            // calls it.
+            ConstraintsStandIn.Library.Install();
 
             var folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
             foreach (var file in Directory.GetFiles(folder, "*.dll").OrderBy(f => f, StringComparer.Ordinal))

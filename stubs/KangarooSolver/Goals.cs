@@ -191,7 +191,7 @@ namespace KangarooSolver.Goals
         {
         }
 
-        public Locator(Mesh mesh) : this(mesh.Vertices.ToPoint3dArray(), p => MovedMesh(mesh, p))
+        public Locator(Mesh mesh) : this(mesh.Vertices.ToPoint3dArray(), p => new Grasshopper.Kernel.Types.GH_Mesh(MovedMesh(mesh, p)))
         {
         }
 

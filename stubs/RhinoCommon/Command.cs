@@ -12,7 +12,8 @@ namespace Rhino.Commands
     {
         Success,
         Cancel,
-        Nothing
+        Nothing,
+        Failure
     }
 
     public enum RunMode
@@ -21,8 +22,32 @@ namespace Rhino.Commands
         Scripted
     }
 
+    /// <summary>
+    /// How the host runs a command; a script runner may run other commands with RhinoApp.RunScript.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, Inherited = true)]
+    public sealed class CommandStyleAttribute : Attribute
+    {
+        public CommandStyleAttribute(Command.Style styles)
+        {
+            Styles = styles;
+        }
+
+        public Command.Style Styles { get; }
+    }
+
     public abstract class Command
     {
+        /// <summary>
+        /// Kept inside Command, where a command's attributes find it, so that it does not clash
+        /// with other types named Style where Rhino.Commands is imported.
+        /// </summary>
+        public enum Style
+        {
+            None,
+            ScriptRunner
+        }
+
         static readonly List<Command> s_commands = new List<Command>();
 
         PlugIn _plugIn;
@@ -42,8 +67,13 @@ namespace Rhino.Commands
         /// with '-'. Loads its plug-in first if needed; an exception the command throws is
         /// printed. False for an unknown command.
         /// </summary>
-        public static bool Run(string word)
+        public static bool Run(string word) => Run(word, out _);
+
+        internal static IEnumerable<Command> Of(PlugIn plugIn) => s_commands.Where(c => c._plugIn == plugIn);
+
+        internal static bool Run(string word, out Result result)
         {
+            result = Result.Cancel;
             var scripted = word.StartsWith("-");
             var name = scripted ? word.Substring(1) : word;
             var command = s_commands.FirstOrDefault(c => string.Equals(c.EnglishName, name, StringComparison.OrdinalIgnoreCase));
@@ -57,7 +87,7 @@ namespace Rhino.Commands
             {
                 try
                 {
-                    command.RunCommand(RhinoDoc.ActiveDoc, scripted ? RunMode.Scripted : RunMode.Interactive);
+                    result = command.RunCommand(RhinoDoc.ActiveDoc, scripted ? RunMode.Scripted : RunMode.Interactive);
                 }
                 catch (Exception xcp)
                 {

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Rhino.Geometry
 {
-    public class Mesh
+    public class Mesh : GeometryBase
     {
         public Mesh()
         {
@@ -78,9 +78,20 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public Mesh DuplicateMesh() => Duplicate();
+        public Mesh DuplicateMesh() => (Mesh)Duplicate();
 
-        internal Mesh Duplicate()
+        public override bool Transform(Transform xform)
+        {
+            for (var i = 0; i < Vertices.Count; i++)
+            {
+                var v = Vertices.Items[i];
+                var p = xform * new Point3d(v.X, v.Y, v.Z);
+                Vertices.Items[i] = new XyzValue(p.X, p.Y, p.Z);
+            }
+            return true;
+        }
+
+        public override GeometryBase Duplicate()
         {
             var copy = new Mesh();
             copy.Vertices.Items.AddRange(Vertices.Items);

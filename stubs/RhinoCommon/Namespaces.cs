@@ -7,7 +7,7 @@ namespace Rhino.FileIO
     }
 }
 
-namespace Rhino.UI.Controls
+namespace Rhino.Runtime.InProcess
 {
     internal static class NamespaceMarker
     {

@@ -98,6 +98,8 @@ namespace Rhino.PlugIns
             return created;
         }
 
+        public Command[] GetCommands() => Command.Of(this).ToArray();
+
         /// <summary>
         /// Host entry point: shuts every loaded plug-in down.
         /// </summary>

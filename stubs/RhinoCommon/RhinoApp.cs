@@ -5,6 +5,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace Rhino
@@ -99,6 +100,23 @@ namespace Rhino
                 s_out.WriteLine(taken);
             }
             return taken;
+        }
+
+        /// <summary>
+        /// Runs the script's first word as a command, scripted (a leading "-" or "_" is ignored);
+        /// its other words are taken as typed before anything else. True when the command succeeded.
+        /// </summary>
+        public static bool RunScript(string script, bool echo)
+        {
+            var words = script.Split(new[] { ' ', '\t', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return false;
+            }
+            var rest = words.Skip(1).Concat(s_words).ToList();
+            s_words.Clear();
+            rest.ForEach(s_words.Enqueue);
+            return Commands.Command.Run("-" + words[0].TrimStart('-', '_'), out var result) && result == Commands.Result.Success;
         }
 
         static string ReadLine()

@@ -1,10 +1,13 @@
-// Stand-in for the host application's SDK: the document, its object table and its views. The
-// host opens one document at start; it keeps the objects added to it in memory.
+// Stand-in for the host application's SDK: the document, its object table, named construction
+// planes and views. The host opens one document at start; it keeps the objects added to it in
+// memory.
 using System;
 using System.Collections.Generic;
 
 using Rhino.Display;
+using Rhino.DocObjects;
 using Rhino.DocObjects.Tables;
+using Rhino.Geometry;
 
 namespace Rhino
 {
@@ -23,19 +26,46 @@ namespace Rhino
             return ActiveDoc;
         }
 
+        static uint s_serialNumbers;
+        static readonly List<RhinoDoc> s_docs = new List<RhinoDoc>();
+
         RhinoDoc(string path)
         {
             Path = path;
             Name = System.IO.Path.GetFileNameWithoutExtension(path);
+            RuntimeSerialNumber = ++s_serialNumbers;
+            Objects = new ObjectTable(this);
+            Views = new ViewTable(this);
+            s_docs.Add(this);
         }
+
+        public uint RuntimeSerialNumber { get; }
+
+        public static RhinoDoc FromRuntimeSerialNumber(uint serialNumber) => s_docs.Find(d => d.RuntimeSerialNumber == serialNumber);
+
+        public double ModelAbsoluteTolerance => 0.001;
+
+        public double ModelAngleToleranceRadians => RhinoMath.ToRadians(1.0);
+
+        public NamedConstructionPlaneTable NamedConstructionPlanes { get; } = new NamedConstructionPlaneTable();
+
+        /// <summary>
+        /// Undo records are numbered; what is done between Begin and End is one undo step. The
+        /// host keeps no undo history here.
+        /// </summary>
+        public uint BeginUndoRecord(string description) => ++_undoRecords;
+
+        public bool EndUndoRecord(uint undoRecordSerialNumber) => undoRecordSerialNumber == _undoRecords;
+
+        uint _undoRecords;
 
         public string Name { get; }
 
         public string Path { get; }
 
-        public ObjectTable Objects { get; } = new ObjectTable();
+        public ObjectTable Objects { get; }
 
-        public ViewTable Views { get; } = new ViewTable();
+        public ViewTable Views { get; }
     }
 }
 
@@ -43,10 +73,12 @@ namespace Rhino.DocObjects.Tables
 {
     public class ObjectTable
     {
-        readonly Dictionary<Guid, Geometry.Mesh> _meshes = new Dictionary<Guid, Geometry.Mesh>();
+        readonly RhinoDoc _doc;
+        readonly Dictionary<Guid, RhinoObject> _objects = new Dictionary<Guid, RhinoObject>();
 
-        internal ObjectTable()
+        internal ObjectTable(RhinoDoc doc)
         {
+            _doc = doc;
         }
 
         /// <summary>
@@ -58,26 +90,101 @@ namespace Rhino.DocObjects.Tables
             {
                 return Guid.Empty;
             }
-
-            var id = Guid.NewGuid();
-            _meshes.Add(id, mesh.Duplicate());
-            return id;
+            return Add(new MeshObject((Mesh)mesh.Duplicate()));
         }
+
+        public Guid AddLine(Line line) => line.IsValid ? Add(new CurveObject(new LineCurve(line))) : Guid.Empty;
+
+        public Guid AddLine(Point3d from, Point3d to) => AddLine(new Line(from, to));
+
+        public Guid AddArc(Arc arc) => arc.IsValid ? Add(new CurveObject(new ArcCurve(arc))) : Guid.Empty;
+
+        public Guid AddCurve(Curve curve) => curve == null ? Guid.Empty : Add(new CurveObject((Curve)curve.Duplicate()));
+
+        Guid Add(RhinoObject obj)
+        {
+            obj.Id = Guid.NewGuid();
+            obj.Document = _doc;
+            _objects.Add(obj.Id, obj);
+            return obj.Id;
+        }
+
+        public RhinoObject Find(Guid id) => _objects.TryGetValue(id, out var obj) ? obj : null;
+
+        public RhinoObject FindId(Guid id) => Find(id);
+
+        /// <summary>
+        /// Puts a copy of curve in place of the curve object with that id; false when there is none.
+        /// </summary>
+        public bool Replace(Guid id, Curve curve)
+        {
+            if (curve == null || !(Find(id) is CurveObject obj))
+            {
+                return false;
+            }
+            obj.Geometry = curve.Duplicate();
+            return true;
+        }
+
+        public bool Replace(Guid id, Line line) => Replace(id, new LineCurve(line));
+
+        public bool Replace(Guid id, Arc arc) => Replace(id, new ArcCurve(arc));
+
+        public bool Delete(Guid id, bool quiet) => _objects.Remove(id);
+
+        /// <summary>
+        /// Nothing is selected in this host, so there is nothing to unselect.
+        /// </summary>
+        public int UnselectAll() => 0;
+    }
+
+    public class NamedConstructionPlaneTable : IEnumerable<ConstructionPlane>
+    {
+        readonly List<ConstructionPlane> _planes = new List<ConstructionPlane>();
+
+        internal NamedConstructionPlaneTable()
+        {
+        }
+
+        public int Count => _planes.Count;
+
+        /// <summary>
+        /// Adds the plane under name, or replaces the plane of that name; returns its index.
+        /// </summary>
+        public int Add(string name, Plane plane)
+        {
+            var index = _planes.FindIndex(p => p.Name == name);
+            if (index < 0)
+            {
+                _planes.Add(new ConstructionPlane { Name = name, Plane = plane });
+                return _planes.Count - 1;
+            }
+            _planes[index].Plane = plane;
+            return index;
+        }
+
+        public IEnumerator<ConstructionPlane> GetEnumerator() => _planes.GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class ViewTable
     {
-        internal ViewTable()
+        readonly RhinoDoc _doc;
+
+        internal ViewTable(RhinoDoc doc)
         {
+            _doc = doc;
         }
 
         public RhinoView ActiveView { get; } = new RhinoView("Perspective");
 
         /// <summary>
-        /// Nothing is drawn here: there is no display.
+        /// Nothing is drawn here: there is no display, but the enabled conduits run.
         /// </summary>
         public void Redraw()
         {
+            DisplayConduit.Draw(_doc);
         }
     }
 }

@@ -11,7 +11,7 @@ using Rhino.Input;
 using Rhino.Input.Custom;
 
 using ConstraintsUI.ConstraintsSDK;
-using ConstraintsUI.ConstraintsNativeMethods;
+using ConstraintsNativeMethods;
 
 namespace ConstraintsUI.Commands
 {

@@ -5,7 +5,7 @@ using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using ConstraintsUI.ConstraintsSDK;
-using ConstraintsUI.ConstraintsNativeMethods;
+using ConstraintsNativeMethods;
 
 namespace ConstraintsUI.Commands
 {
