@@ -22,6 +22,7 @@ namespace Rhino.Runtime
             return found;
         }
 
+        public bool TryGetBool(string name, out bool value) => TryGet(name, out value);
         public bool TryGetInt(string name, out int value) => TryGet(name, out value);
         public bool TryGetUnsignedInt(string name, out uint value) => TryGet(name, out value);
         public bool TryGetDouble(string name, out double value) => TryGet(name, out value);
