@@ -38,6 +38,14 @@ namespace Ed.Eto
 
     public bool EditorIsInitialized { get; private set; }
 
+    /// <summary>
+    /// The platform handler of the editor, which the Windows UI layer registers; nothing calls a
+    /// member of it.
+    /// </summary>
+    public new interface IHandler
+    {
+    }
+
     public BuiltInTheme Theme { get; set; }
     public string FontFamily { get; set; }
     public short FontSize { get; set; }

@@ -1,7 +1,7 @@
 // Stand-in for the host application's SDK: the analytics service. This one sends nothing.
 namespace Rhino.Runtime
 {
-    public class Analytics
+    public partial class Analytics
     {
         public Analytics(string trackingId, string applicationName, string platform, string channel, string version)
         {

@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.Runtime
 {
-    public static class HostUtils
+    public static partial class HostUtils
     {
         public static bool RunningOnWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
     }

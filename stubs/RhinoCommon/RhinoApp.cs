@@ -9,7 +9,7 @@ using System.Threading;
 
 namespace Rhino
 {
-    public static class RhinoApp
+    public static partial class RhinoApp
     {
         static readonly Queue<string> s_words = new Queue<string>();
         static BlockingCollection<string> s_lines;

@@ -8,7 +8,7 @@ using Rhino.DocObjects.Tables;
 
 namespace Rhino
 {
-    public class RhinoDoc
+    public partial class RhinoDoc
     {
         public static RhinoDoc ActiveDoc { get; private set; }
 
@@ -41,7 +41,7 @@ namespace Rhino
 
 namespace Rhino.DocObjects.Tables
 {
-    public class ObjectTable
+    public partial class ObjectTable
     {
         readonly Dictionary<Guid, Geometry.Mesh> _meshes = new Dictionary<Guid, Geometry.Mesh>();
 
@@ -84,7 +84,7 @@ namespace Rhino.DocObjects.Tables
 
 namespace Rhino.Display
 {
-    public class RhinoView
+    public partial class RhinoView
     {
         internal RhinoView(string viewportName)
         {

@@ -16,7 +16,6 @@ using RhinoWindows.Interop;
 using DragDropEffects = System.Windows.Forms.DragDropEffects;
 using DropKeys = System.Windows.Forms.Keys;
 using Point = System.Drawing.Point;
-using Version = Rhino.Version;
 
 namespace RhinoWindows.Forms
 {
@@ -205,7 +204,7 @@ namespace RhinoWindows.Forms
       if ((MK_ALT & key) != 0) keys |= DropKeys.Alt;
       if ((MK_LBUTTON & key) != 0) keys |= DropKeys.LButton;
       if ((MK_MBUTTON & key) != 0) keys |= DropKeys.MButton;
-      if ((MK_RBUTTON & key) != 0) keys |= DropKeys.MButton;	// Middle button
+      if ((MK_RBUTTON & key) != 0) keys |= DropKeys.RButton;
       return keys;
     }
 
@@ -218,7 +217,7 @@ namespace RhinoWindows.Forms
       if ((DropKeys.Alt & key) != 0) rc |= MK_ALT;
       if ((DropKeys.LButton & key) != 0) rc |= MK_LBUTTON;
       if ((DropKeys.MButton & key) != 0) rc |= MK_MBUTTON;
-      if ((DropKeys.MButton & key) != 0) rc |= MK_RBUTTON;
+      if ((DropKeys.RButton & key) != 0) rc |= MK_RBUTTON;
       return rc;
     }
 

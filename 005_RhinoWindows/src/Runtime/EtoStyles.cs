@@ -18,6 +18,7 @@ using Rhino.UI.Controls;
 using Rhino.UI.Forms;
 using RhinoWindows.Controls;
 using RhinoWindows.Forms.Controls;
+using RhinoWindows.Interop;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

@@ -1,5 +1,6 @@
 using Rhino.PlugIns;
 using Rhino.UI;
+using RhinoWindows.Interop;
 using System;
 using System.Linq;
 using System.Net;

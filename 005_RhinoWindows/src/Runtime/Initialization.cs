@@ -71,6 +71,7 @@ namespace RhinoWindows.Runtime
           }
           catch (Exception) { done = 0; }
           Rhino.Runtime.HostUtils.OnSendLogMessageToCloud += RaygunMessageReporter;
+          Rhino.Runtime.HostUtils.OnExceptionReport += ExceptionReporter;
         }
         Rhino.Runtime.HostUtils.InitializeRhinoCommon();
         Rhino.UI.Runtime.Initialization.Initialize();

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Rhino.Runtime;
+using RhinoWindows.Interop;
 
 namespace RhinoWindows.Controls.Render
 {

@@ -1,0 +1,260 @@
+// Stand-in for the host application's SDK: what the Windows UI layer (005) calls at start and when
+// it reports errors: named callbacks that native code runs, error and debug reports (written to
+// standard error and the debug listeners), the analytics settings, the data folder, the document
+// lookups by runtime serial number, and the native string holder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+namespace Rhino
+{
+    public static partial class RhinoApp
+    {
+        /// <summary>
+        /// The example host runs with its command line and its windows, not headless.
+        /// </summary>
+        public static bool IsRunningHeadless => false;
+
+        /// <summary>
+        /// The folder where the application keeps its data: the user's local application data
+        /// (localUser) or the machine's shared one, under "Rhino".
+        /// </summary>
+        public static string GetDataDirectory(bool localUser, bool forceDirectoryCreation)
+        {
+            var root = Environment.GetFolderPath(localUser ? Environment.SpecialFolder.LocalApplicationData : Environment.SpecialFolder.CommonApplicationData);
+            var path = Path.Combine(root, "Rhino");
+            if (forceDirectoryCreation)
+            {
+                Directory.CreateDirectory(path);
+            }
+            return path;
+        }
+    }
+
+    public partial class RhinoDoc
+    {
+        static uint s_lastSerialNumber;
+
+        public uint RuntimeSerialNumber { get; } = ++s_lastSerialNumber;
+
+        public DocObjects.Tables.LayerTable Layers { get; } = new DocObjects.Tables.LayerTable();
+
+        public static RhinoDoc[] OpenDocuments() => ActiveDoc == null ? new RhinoDoc[0] : new[] { ActiveDoc };
+
+        public static RhinoDoc FromRuntimeSerialNumber(uint serialNumber) => OpenDocuments().FirstOrDefault(doc => doc.RuntimeSerialNumber == serialNumber);
+    }
+}
+
+namespace Rhino.Display
+{
+    public partial class RhinoView
+    {
+        static uint s_lastSerialNumber;
+        static readonly List<RhinoView> s_views = new List<RhinoView>();
+
+        public uint RuntimeSerialNumber { get; private set; }
+
+        /// <summary>
+        /// The view with that serial number, or null; a view gets its number when it is first
+        /// looked up by a serial number or asked for it.
+        /// </summary>
+        public static RhinoView FromRuntimeSerialNumber(uint serialNumber)
+        {
+            lock (s_views)
+            {
+                if (s_views.Count == 0 && RhinoDoc.ActiveDoc != null)
+                {
+                    var view = RhinoDoc.ActiveDoc.Views.ActiveView;
+                    view.RuntimeSerialNumber = ++s_lastSerialNumber;
+                    s_views.Add(view);
+                }
+                return s_views.FirstOrDefault(view => view.RuntimeSerialNumber == serialNumber);
+            }
+        }
+    }
+}
+
+namespace Rhino.Runtime
+{
+    public static partial class HostUtils
+    {
+        public enum LogMessageType
+        {
+            Unknown,
+            Information,
+            Warning,
+            Error,
+        }
+
+        public delegate void SendLogMessageToCloudDelegate(LogMessageType msgType, string classname, string desc, string message);
+
+        /// <summary>
+        /// Raised for each message that the host sends to its error-reporting service.
+        /// </summary>
+        public static event SendLogMessageToCloudDelegate OnSendLogMessageToCloud;
+
+        public delegate void ExceptionReportDelegate(string source, Exception ex);
+
+        /// <summary>
+        /// Raised for each exception that the host reports.
+        /// </summary>
+        public static event ExceptionReportDelegate OnExceptionReport;
+
+        static readonly Dictionary<string, EventHandler<NamedParametersEventArgs>> s_namedCallbacks = new Dictionary<string, EventHandler<NamedParametersEventArgs>>();
+
+        /// <summary>
+        /// Host start: the SDK's own start-up. Nothing to set up in the stand-in.
+        /// </summary>
+        public static void InitializeRhinoCommon()
+        {
+        }
+
+        /// <summary>
+        /// What the host does to send a message to its error-reporting service.
+        /// </summary>
+        public static void SendLogMessageToCloud(LogMessageType msgType, string classname, string desc, string message)
+        {
+            OnSendLogMessageToCloud?.Invoke(msgType, classname, desc, message);
+        }
+
+        /// <summary>
+        /// Registers the callback that native code runs by name; a later registration under the
+        /// same name replaces it.
+        /// </summary>
+        public static void RegisterNamedCallback(string name, EventHandler<NamedParametersEventArgs> callback)
+        {
+            lock (s_namedCallbacks)
+            {
+                s_namedCallbacks[name] = callback;
+            }
+        }
+
+        /// <summary>
+        /// What native code does to run a named callback: false when none is registered.
+        /// </summary>
+        public static bool ExecuteNamedCallback(string name, NamedParametersEventArgs args)
+        {
+            EventHandler<NamedParametersEventArgs> callback;
+            lock (s_namedCallbacks)
+            {
+                s_namedCallbacks.TryGetValue(name, out callback);
+            }
+            callback?.Invoke(null, args);
+            return callback != null;
+        }
+
+        public static void DebugString(string msg)
+        {
+            System.Diagnostics.Debug.WriteLine(msg);
+        }
+
+        public static void ExceptionReport(Exception ex)
+        {
+            ExceptionReport(null, ex);
+        }
+
+        public static void ExceptionReport(string source, Exception ex)
+        {
+            Console.Error.WriteLine(source == null ? ex.ToString() : source + ": " + ex);
+            OnExceptionReport?.Invoke(source, ex);
+        }
+
+        public static void UnhandledThreadException(object sender, ThreadExceptionEventArgs e)
+        {
+            ExceptionReport("UnhandledThreadException", e.Exception);
+        }
+
+        public static void RhinoCommonExceptionHandler(string source, object sender, Exception ex)
+        {
+            ExceptionReport(source, ex);
+        }
+    }
+
+    public class NamedParametersEventArgs : EventArgs
+    {
+        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+
+        public void Set(string name, bool value)
+        {
+            _values[name] = value;
+        }
+
+        public bool TryGetBool(string name, out bool value)
+        {
+            var found = _values.TryGetValue(name, out var stored) && stored is bool;
+            value = found && (bool)stored;
+            return found;
+        }
+    }
+
+    /// <summary>
+    /// Facts about the operating system, which the host's platform layer provides.
+    /// </summary>
+    public interface IOperatingSystemInformation
+    {
+        string InstallationType { get; }
+        string Edition { get; }
+        string ProductName { get; }
+        string Version { get; }
+        string BuildNumber { get; }
+        bool IsRunningInWindowsContainer { get; }
+    }
+
+    public partial class Analytics
+    {
+        /// <summary>
+        /// The example host sends no usage statistics.
+        /// </summary>
+        public static bool UsageStatisticsEnabled => false;
+
+        public static Guid UserId { get; } = Guid.Empty;
+    }
+}
+
+namespace Rhino.Runtime.InteropWrappers
+{
+    /// <summary>
+    /// Holds a string that native code writes into through ConstPointer; the pointer is a handle
+    /// to this holder, valid until it is disposed.
+    /// </summary>
+    public class StringWrapper : IDisposable
+    {
+        System.Runtime.InteropServices.GCHandle _handle;
+
+        public StringWrapper()
+        {
+            _handle = System.Runtime.InteropServices.GCHandle.Alloc(this);
+        }
+
+        public IntPtr ConstPointer => System.Runtime.InteropServices.GCHandle.ToIntPtr(_handle);
+
+        /// <summary>
+        /// What native code wrote; with no native host here, it stays empty.
+        /// </summary>
+        public override string ToString() => "";
+
+        public void Dispose()
+        {
+            if (_handle.IsAllocated)
+            {
+                _handle.Free();
+            }
+        }
+    }
+}
+
+namespace Rhino.PlugIns
+{
+    public static class LicenseUtils
+    {
+        public static class ZooClient
+        {
+            /// <summary>
+            /// The licence service's current time; here, the machine's clock.
+            /// </summary>
+            public static DateTime GetCurrentTime() => DateTime.Now;
+        }
+    }
+}

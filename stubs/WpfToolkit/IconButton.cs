@@ -1,0 +1,9 @@
+// Stand-in for the third-party WPF control library whose icon button the Windows UI layer (005)
+// creates at start so that the library and its styles are loaded. A compile stand-in: WPF does not
+// run here.
+namespace Xceed.Wpf.Toolkit
+{
+  public class IconButton : System.Windows.Controls.Button
+  {
+  }
+}
