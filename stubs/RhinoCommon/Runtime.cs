@@ -52,26 +52,16 @@ namespace Rhino.Display
     public partial class RhinoView
     {
         static uint s_lastSerialNumber;
-        static readonly List<RhinoView> s_views = new List<RhinoView>();
 
-        public uint RuntimeSerialNumber { get; private set; }
+        public uint RuntimeSerialNumber { get; } = ++s_lastSerialNumber;
 
         /// <summary>
-        /// The view with that serial number, or null; a view gets its number when it is first
-        /// looked up by a serial number or asked for it.
+        /// The open document's view with that serial number, or null.
         /// </summary>
         public static RhinoView FromRuntimeSerialNumber(uint serialNumber)
         {
-            lock (s_views)
-            {
-                if (s_views.Count == 0 && RhinoDoc.ActiveDoc != null)
-                {
-                    var view = RhinoDoc.ActiveDoc.Views.ActiveView;
-                    view.RuntimeSerialNumber = ++s_lastSerialNumber;
-                    s_views.Add(view);
-                }
-                return s_views.FirstOrDefault(view => view.RuntimeSerialNumber == serialNumber);
-            }
+            var view = RhinoDoc.ActiveDoc?.Views.ActiveView;
+            return view?.RuntimeSerialNumber == serialNumber ? view : null;
         }
     }
 }
@@ -121,7 +111,7 @@ namespace Rhino.Runtime
 
         /// <summary>
         /// Registers the callback that native code runs by name; a later registration under the
-        /// same name replaces it.
+        /// same name replaces it. No native code runs them here.
         /// </summary>
         public static void RegisterNamedCallback(string name, EventHandler<NamedParametersEventArgs> callback)
         {
@@ -129,20 +119,6 @@ namespace Rhino.Runtime
             {
                 s_namedCallbacks[name] = callback;
             }
-        }
-
-        /// <summary>
-        /// What native code does to run a named callback: false when none is registered.
-        /// </summary>
-        public static bool ExecuteNamedCallback(string name, NamedParametersEventArgs args)
-        {
-            EventHandler<NamedParametersEventArgs> callback;
-            lock (s_namedCallbacks)
-            {
-                s_namedCallbacks.TryGetValue(name, out callback);
-            }
-            callback?.Invoke(null, args);
-            return callback != null;
         }
 
         public static void DebugString(string msg)
