@@ -1,14 +1,96 @@
-// Stand-in for the host application's SDK: its Eto controls, the string dialog and the Eto
-// conversions. These compile; no Eto platform is served here, so none of them can be created.
+// Stand-in for the host application's SDK: its Eto controls, section interfaces, the string and
+// colour dialogs and the Eto conversions, as 007 uses them and as 005 styles, hosts or registers
+// platform handlers for them. These compile; no Eto platform is served here, so none of them can
+// be created. Their platform handlers' interfaces hold no member, since 005 calls none.
 using System;
 using System.ComponentModel;
 
+using Eto;
+using Eto.Drawing;
 using Eto.Forms;
 
 namespace Rhino.UI.Controls
 {
+    /// <summary>
+    /// A section of a collapsible panel, implemented in native code.
+    /// </summary>
+    public interface ICollapsibleSection
+    {
+        System.Drawing.Color BackgroundColor { get; }
+        object ViewModel { get; }
+    }
+
+    public interface ICollapsibleSectionHolder
+    {
+        System.Drawing.Color BackgroundColor { get; set; }
+    }
+
+    public interface IHasCppImplementation
+    {
+        System.IntPtr CppPointer { get; }
+    }
+
+    public class DataSource
+    {
+        public class EventArgs : System.EventArgs
+        {
+        }
+    }
+
+    public class ViewportControl : Control
+    {
+        public interface IViewportControlHandler
+        {
+        }
+    }
+
+    public class EtoCollapsibleSection : Panel
+    {
+    }
+
+    public class EtoCollapsibleSectionHolder : Panel
+    {
+        public class SectionContainer : Panel
+        {
+            public new interface IHandler
+            {
+            }
+        }
+    }
+
+    public class Divider : Drawable
+    {
+        public Color Color { get; set; }
+    }
+
+    public class LabelSeparator : Drawable
+    {
+        public Color Color { get; set; }
+    }
+
+    public class ExpanderHeader : Panel
+    {
+        public Divider Divider { get; } = new Divider();
+    }
+
+    public class DynamicLabel : Label
+    {
+    }
+
+    public class GroupBoxBorder : Panel
+    {
+    }
+
+    public class HyperLink : LinkButton
+    {
+    }
+
     public class ImageButton : Button
     {
+        public Brush HoverBrush { get; set; }
+        public Pen HoverBorderPen { get; set; }
+        public Pen HighlightBorderPen { get; set; }
+        public Brush HighlightBrush { get; set; }
     }
 
     public class AddButtonEx : Button
@@ -34,6 +116,8 @@ namespace Rhino.UI.Controls
         public NumericUpDownWithUnitParsingUpdateMode ValueUpdateMode { get; set; }
 
         public string Suffix { get; set; }
+
+        public Color NumericTextColor { get; set; }
     }
 
     /// <summary>
@@ -74,6 +158,13 @@ namespace Rhino.UI.Controls
 
 namespace Rhino.UI.Forms
 {
+    public class ColorListDialog : Dialog
+    {
+        public new interface IHandler
+        {
+        }
+    }
+
     /// <summary>
     /// A dialog that asks for one line of text.
     /// </summary>
@@ -96,10 +187,8 @@ namespace Rhino.UI.Forms
 
 namespace Rhino.UI
 {
-    public static class EtoExtensions
+    public static partial class EtoExtensions
     {
-        public static Eto.Drawing.Color ToEto(this System.Drawing.Color color) => Eto.Drawing.Color.FromArgb(color.R, color.G, color.B, color.A);
-
         public static Eto.Drawing.Bitmap ToEto(this System.Drawing.Bitmap bitmap)
         {
             if (bitmap == null)

@@ -114,7 +114,7 @@ namespace Rhino.Display
 
 namespace Rhino.ApplicationSettings
 {
-    public static class AppearanceSettings
+    public static partial class AppearanceSettings
     {
         public static Color SelectedObjectColor => Color.Yellow;
         public static Color GridXAxisLineColor => Color.FromArgb(150, 75, 75);

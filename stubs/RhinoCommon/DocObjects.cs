@@ -1,6 +1,7 @@
-// Stand-in for the host application's SDK: document objects, references to them and named
-// construction planes.
+// Stand-in for the host application's SDK: document objects, references to them, layers, named
+// construction planes and the object filters that a drop target (005) hands to native code.
 using System;
+using System.Collections.Generic;
 
 using Rhino.Geometry;
 
@@ -98,10 +99,56 @@ namespace Rhino.DocObjects
         }
     }
 
+    public class Layer
+    {
+        internal Layer(string name, int index)
+        {
+            Name = name;
+            Index = index;
+        }
+
+        public string Name { get; }
+
+        public int Index { get; }
+    }
+
     public class ConstructionPlane
     {
         public string Name { get; set; } = "";
 
         public Plane Plane { get; set; } = Plane.WorldXY;
+    }
+}
+
+namespace Rhino.DocObjects.Tables
+{
+    /// <summary>
+    /// A document's layers; a new document has one, "Default", at index 0.
+    /// </summary>
+    public class LayerTable
+    {
+        readonly List<Layer> _layers = new List<Layer> { new Layer("Default", 0) };
+
+        internal LayerTable()
+        {
+        }
+
+        public int Count => _layers.Count;
+
+        public Layer this[int index] => _layers[index];
+    }
+}
+
+namespace Rhino.Input.Custom
+{
+    public delegate bool GetObjectGeometryFilter(DocObjects.RhinoObject rhObject, Geometry.GeometryBase geometry, Geometry.ComponentIndex componentIndex);
+
+    /// <summary>
+    /// Geometry attributes as bit flags; values are handed to and from native code only.
+    /// </summary>
+    [Flags]
+    public enum GeometryAttributeFilter : uint
+    {
+        None = 0,
     }
 }

@@ -11,7 +11,7 @@ using Rhino.Geometry;
 
 namespace Rhino.Runtime.InteropWrappers
 {
-    public abstract class NativeValueWrapper<T> where T : class
+    public abstract class NativeValueWrapper<T> : IDisposable where T : class
     {
         GCHandle _handle;
 
@@ -23,7 +23,16 @@ namespace Rhino.Runtime.InteropWrappers
 
         ~NativeValueWrapper()
         {
-            _handle.Free();
+            Dispose();
+        }
+
+        public void Dispose()
+        {
+            if (_handle.IsAllocated)
+            {
+                _handle.Free();
+            }
+            GC.SuppressFinalize(this);
         }
 
         protected T Value { get; }
@@ -42,6 +51,8 @@ namespace Rhino.Runtime.InteropWrappers
         }
 
         public IntPtr NonConstPointer => Pointer;
+
+        public IntPtr ConstPointer => Pointer;
 
         public override string ToString() => Value.ToString();
     }

@@ -11,7 +11,7 @@ using Rhino.Geometry;
 
 namespace Rhino
 {
-    public class RhinoDoc
+    public partial class RhinoDoc
     {
         public static RhinoDoc ActiveDoc { get; private set; }
 
@@ -43,6 +43,8 @@ namespace Rhino
 
         public static RhinoDoc FromRuntimeSerialNumber(uint serialNumber) => s_docs.Find(d => d.RuntimeSerialNumber == serialNumber);
 
+        public static RhinoDoc[] OpenDocuments() => s_docs.ToArray();
+
         public double ModelAbsoluteTolerance => 0.001;
 
         public double ModelAngleToleranceRadians => RhinoMath.ToRadians(1.0);
@@ -71,7 +73,7 @@ namespace Rhino
 
 namespace Rhino.DocObjects.Tables
 {
-    public class ObjectTable
+    public partial class ObjectTable
     {
         readonly RhinoDoc _doc;
         readonly Dictionary<Guid, RhinoObject> _objects = new Dictionary<Guid, RhinoObject>();
@@ -191,7 +193,7 @@ namespace Rhino.DocObjects.Tables
 
 namespace Rhino.Display
 {
-    public class RhinoView
+    public partial class RhinoView
     {
         internal RhinoView(string viewportName)
         {
