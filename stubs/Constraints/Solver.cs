@@ -33,8 +33,8 @@ namespace ConstraintsStandIn
 
         /// <summary>
         /// Solves the constraints of every sketch of the document: each constrained line or arc
-        /// keeps its ends on the particles it shares with the curves it meets and stays on its
-        /// sketch's construction plane. False when the system did not settle with every constraint
+        /// keeps its ends on the particles it shares with the curves it meets and stays on the
+        /// construction plane of its constraints (those that name one). False when the system did not settle with every constraint
         /// met, or there is nothing to solve. A constraint whose curve is gone is left out.
         /// </summary>
         static bool SolverSolveConstraints(uint docSerialNumber)
@@ -52,14 +52,18 @@ namespace ConstraintsStandIn
             {
                 var ids = c.Slots.Select(s => s.Id).Where(id => id != Guid.Empty).ToList();
                 var found = ids.Select(id => doc.Objects.Find(id)?.Geometry).ToList();
-                if (ids.Count == 0 || !found.All(g => g is LineCurve || g is ArcCurve) || !TryGetNamedPlane(docSerialNumber, c.CPlaneName, out var plane))
+                if (ids.Count == 0 || !found.All(g => g is LineCurve || g is ArcCurve))
                 {
                     continue;
                 }
+                var onPlane = TryGetNamedPlane(docSerialNumber, c.CPlaneName, out var plane);
                 for (var i = 0; i < ids.Count; i++)
                 {
                     curves[ids[i]] = (Curve)found[i];
-                    planes[ids[i]] = plane;
+                    if (onPlane)
+                    {
+                        planes[ids[i]] = plane;
+                    }
                 }
                 constraints.Add((c, plane));
             }
@@ -85,8 +89,11 @@ namespace ConstraintsStandIn
                 var locator = curve.Value is ArcCurve arc ? Goal("CreateArcLocatorGoal", ("arc", arc.Arc)) : Goal("CreateLineLocatorGoal", ("line", LineOf(curve.Value)));
                 locators.Add(curve.Key, locator);
                 Add(locator);
-                var points = curve.Value is ArcCurve a ? new[] { a.Arc.StartPoint, a.Arc.MidPoint, a.Arc.EndPoint } : new[] { curve.Value.PointAtStart, curve.Value.PointAtEnd };
-                Add(Goal("CreateOnPlaneGoal", ("points", points), ("plane", planes[curve.Key])));
+                if (planes.TryGetValue(curve.Key, out var plane))
+                {
+                    var points = curve.Value is ArcCurve a ? new[] { a.Arc.StartPoint, a.Arc.MidPoint, a.Arc.EndPoint } : new[] { curve.Value.PointAtStart, curve.Value.PointAtEnd };
+                    Add(Goal("CreateOnPlaneGoal", ("points", points), ("plane", plane)));
+                }
             }
             foreach (var (c, plane) in constraints)
             {
