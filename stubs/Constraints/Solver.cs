@@ -13,7 +13,7 @@ namespace ConstraintsStandIn
 {
     public static partial class Library
     {
-        const int MaxSolves = 10;
+        const int MaxSolves = 100;
 
         /// <summary>
         /// Runs the named callback with the named values; returns what it set.
@@ -95,17 +95,23 @@ namespace ConstraintsStandIn
                     Add(Goal("CreateOnPlaneGoal", ("points", points), ("plane", plane)));
                 }
             }
+            var tangentArcs = new Dictionary<Guid, Guid>();
             foreach (var (c, plane) in constraints)
             {
-                Add(ConstraintGoal(c, plane, curves, doc.ModelAbsoluteTolerance));
+                var goal = ConstraintGoal(c, plane, curves, doc.ModelAbsoluteTolerance);
+                Add(goal);
+                if (c.TypeName == "Tangent Arc" && goal != Guid.Empty)
+                {
+                    tangentArcs[c.Slots[2].Id] = goal;
+                }
             }
 
-            var solved = false;
-            for (var i = 0; i < MaxSolves && !solved; i++)
+            // Each solve stops after a few steps; the goals' own test of being met is coarser than
+            // where the system settles, so it is solved again up to MaxSolves times.
+            for (var i = 0; i < MaxSolves && Call("SolvePhysicalSystem", ("physicalSystemId", system)).TryGetBool("success", out var ran) && ran; i++)
             {
-                Call("SolvePhysicalSystem", ("physicalSystemId", system));
-                solved = Call("PhysicalSystemIsSolved", ("physicalSystemId", system)).TryGetBool("solved", out var s) && s;
             }
+            var solved = Call("PhysicalSystemIsSolved", ("physicalSystemId", system)).TryGetBool("solved", out var s) && s;
 
             foreach (var locator in locators)
             {
@@ -117,6 +123,15 @@ namespace ConstraintsStandIn
                 else if (output.TryGetLine("lineOut", out var line))
                 {
                     doc.Objects.Replace(locator.Key, line);
+                }
+            }
+
+            // A tangent arc is the one its goal gives: tangent to its first line where they meet.
+            foreach (var tangentArc in tangentArcs)
+            {
+                if (Call("GetTangentArcGoalOutput", ("physicalSystemId", system), ("goalId", tangentArc.Value)).TryGetArc("arc", out var arc))
+                {
+                    doc.Objects.Replace(tangentArc.Key, arc);
                 }
             }
 
