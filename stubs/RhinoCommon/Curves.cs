@@ -25,8 +25,6 @@ namespace Rhino.Geometry
         }
 
         public abstract GeometryBase Duplicate();
-
-        public abstract bool Transform(Transform xform);
     }
 
     public class Point : GeometryBase
@@ -39,12 +37,6 @@ namespace Rhino.Geometry
         public Point3d Location { get; set; }
 
         public override GeometryBase Duplicate() => new Point(Location);
-
-        public override bool Transform(Transform xform)
-        {
-            Location = xform * Location;
-            return true;
-        }
     }
 
     [Flags]
@@ -97,8 +89,6 @@ namespace Rhino.Geometry
         /// </summary>
         public Curve Simplify(CurveSimplifyOptions options, double distanceTolerance, double angleToleranceRadians) => null;
 
-        public virtual double GetLength() => Sample().GetSegments().Sum(s => s.Length);
-
         /// <summary>
         /// The parameter at arc length `length` from the start.
         /// </summary>
@@ -120,17 +110,6 @@ namespace Rhino.Geometry
             t = Domain.T0;
             return false;
         }
-
-        public virtual bool ClosestPoint(Point3d testPoint, out double t)
-        {
-            var polyline = Sample(out var parameters);
-            var u = polyline.ClosestParameter(testPoint);
-            var i = Math.Min((int)Math.Floor(u), parameters.Length - 2);
-            t = parameters[i] + (u - i) * (parameters[i + 1] - parameters[i]);
-            return true;
-        }
-
-        public Polyline Sample() => Sample(out _);
 
         /// <summary>
         /// The curve's points at evenly spaced parameters of each span, and those parameters.
@@ -175,14 +154,6 @@ namespace Rhino.Geometry
         }
 
         public override GeometryBase Duplicate() => new LineCurve(Line);
-
-        public override bool Transform(Transform xform)
-        {
-            var line = Line;
-            line.Transform(xform);
-            Line = line;
-            return true;
-        }
     }
 
     public class ArcCurve : Curve
@@ -207,14 +178,6 @@ namespace Rhino.Geometry
         }
 
         public override GeometryBase Duplicate() => new ArcCurve(Arc);
-
-        public override bool Transform(Transform xform)
-        {
-            var arc = Arc;
-            arc.Transform(xform);
-            Arc = arc;
-            return true;
-        }
     }
 
     public class PolylineCurve : Curve
@@ -225,8 +188,6 @@ namespace Rhino.Geometry
         {
             _polyline = new Polyline(points);
         }
-
-        public int PointCount => _polyline.Count;
 
         public override int SpanCount => _polyline.SegmentCount;
 
@@ -247,12 +208,6 @@ namespace Rhino.Geometry
         }
 
         public override GeometryBase Duplicate() => new PolylineCurve(_polyline);
-
-        public override bool Transform(Transform xform)
-        {
-            _polyline = new Polyline(_polyline.Select(p => xform * p));
-            return true;
-        }
     }
 
     /// <summary>
@@ -338,8 +293,6 @@ namespace Rhino.Geometry
             }
             return copy;
         }
-
-        public override bool Transform(Transform xform) => _segments.All(s => s.Transform(xform));
     }
 }
 

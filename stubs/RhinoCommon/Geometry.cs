@@ -41,8 +41,6 @@ namespace Rhino.Geometry
 
         public double DistanceTo(Point3d other) => (this - other).Length;
 
-        public void Transform(Transform xform) => this = xform * this;
-
         public static Point3d operator +(Point3d a, Vector3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Point3d operator +(Point3d a, Point3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Point3d operator -(Point3d a, Vector3d b) => new Point3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
@@ -84,7 +82,6 @@ namespace Rhino.Geometry
         public static Vector3d Unset => new Vector3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
 
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
-        public bool IsZero => X == 0 && Y == 0 && Z == 0;
         public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
 
         /// <summary>
@@ -100,10 +97,6 @@ namespace Rhino.Geometry
             this = this / length;
             return true;
         }
-
-        public void Reverse() => this = -this;
-
-        public void Transform(Transform xform) => this = xform * this;
 
         public static Vector3d CrossProduct(Vector3d a, Vector3d b) => new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
 
@@ -170,8 +163,6 @@ namespace Rhino.Geometry
         public double Mid => 0.5 * (T0 + T1);
 
         public double ParameterAt(double normalizedParameter) => T0 + normalizedParameter * (T1 - T0);
-
-        public double NormalizedParameterAt(double t) => T1 == T0 ? 0 : (t - T0) / (T1 - T0);
     }
 
     public struct Line
@@ -189,16 +180,6 @@ namespace Rhino.Geometry
         public bool IsValid => From.IsValid && To.IsValid && From != To;
         public Vector3d Direction => To - From;
         public double Length => From.DistanceTo(To);
-
-        public Vector3d UnitTangent
-        {
-            get
-            {
-                var d = Direction;
-                d.Unitize();
-                return d;
-            }
-        }
 
         public Point3d PointAt(double t) => From + Direction * t;
 
@@ -290,15 +271,6 @@ namespace Rhino.Geometry
         }
 
         public Point3d PointAt(double u, double v) => _origin + _xAxis * u + _yAxis * v;
-
-        public bool Transform(Transform xform)
-        {
-            var x = _origin + _xAxis;
-            var y = _origin + _yAxis;
-            _origin = xform * _origin;
-            this = new Plane(_origin, xform * x - _origin, xform * y - _origin);
-            return true;
-        }
     }
 
     public struct Arc
@@ -388,15 +360,6 @@ namespace Rhino.Geometry
 
         public Point3d ClosestPoint(Point3d point) => PointAt(ClosestParameter(point));
 
-        public bool Transform(Transform xform)
-        {
-            var start = xform * StartPoint;
-            var mid = xform * MidPoint;
-            var end = xform * EndPoint;
-            this = new Arc(start, mid, end);
-            return true;
-        }
-
         double AngleOf(Point3d point)
         {
             var v = point - _plane.Origin;
@@ -414,10 +377,6 @@ namespace Rhino.Geometry
         double[,] _m;
 
         double this[int row, int column] => _m == null ? (row == column ? 1 : 0) : _m[row, column];
-
-        public static Transform Identity => new Transform { _m = new double[,] { { 1, 0, 0, 0 }, { 0, 1, 0, 0 }, { 0, 0, 1, 0 }, { 0, 0, 0, 1 } } };
-
-        public static Transform Translation(Vector3d motion) => new Transform { _m = new double[,] { { 1, 0, 0, motion.X }, { 0, 1, 0, motion.Y }, { 0, 0, 1, motion.Z }, { 0, 0, 0, 1 } } };
 
         /// <summary>
         /// Rotation by angle about the world z-axis through center.
@@ -447,37 +406,10 @@ namespace Rhino.Geometry
             return new Transform { _m = r };
         }
 
-        /// <summary>
-        /// Projection of every point onto plane along its normal.
-        /// </summary>
-        public static Transform PlanarProjection(Plane plane)
-        {
-            var n = plane.Normal;
-            var o = plane.Origin;
-            var d = n * (Vector3d)o;
-            var nv = new[] { n.X, n.Y, n.Z };
-            var m = new double[4, 4];
-            for (var i = 0; i < 3; i++)
-            {
-                for (var j = 0; j < 3; j++)
-                {
-                    m[i, j] = (i == j ? 1 : 0) - nv[i] * nv[j];
-                }
-                m[i, 3] = d * nv[i];
-            }
-            m[3, 3] = 1;
-            return new Transform { _m = m };
-        }
-
         public static Point3d operator *(Transform m, Point3d p) => new Point3d(
             m[0, 0] * p.X + m[0, 1] * p.Y + m[0, 2] * p.Z + m[0, 3],
             m[1, 0] * p.X + m[1, 1] * p.Y + m[1, 2] * p.Z + m[1, 3],
             m[2, 0] * p.X + m[2, 1] * p.Y + m[2, 2] * p.Z + m[2, 3]);
-
-        public static Vector3d operator *(Transform m, Vector3d v) => new Vector3d(
-            m[0, 0] * v.X + m[0, 1] * v.Y + m[0, 2] * v.Z,
-            m[1, 0] * v.X + m[1, 1] * v.Y + m[1, 2] * v.Z,
-            m[2, 0] * v.X + m[2, 1] * v.Y + m[2, 2] * v.Z);
     }
 
     public class Polyline : List<Point3d>

@@ -80,17 +80,6 @@ namespace Rhino.Geometry
 
         public Mesh DuplicateMesh() => (Mesh)Duplicate();
 
-        public override bool Transform(Transform xform)
-        {
-            for (var i = 0; i < Vertices.Count; i++)
-            {
-                var v = Vertices.Items[i];
-                var p = xform * new Point3d(v.X, v.Y, v.Z);
-                Vertices.Items[i] = new XyzValue(p.X, p.Y, p.Z);
-            }
-            return true;
-        }
-
         public override GeometryBase Duplicate()
         {
             var copy = new Mesh();

@@ -101,8 +101,6 @@ namespace Rhino.DocObjects.Tables
 
         public Guid AddArc(Arc arc) => arc.IsValid ? Add(new CurveObject(new ArcCurve(arc))) : Guid.Empty;
 
-        public Guid AddCurve(Curve curve) => curve == null ? Guid.Empty : Add(new CurveObject((Curve)curve.Duplicate()));
-
         Guid Add(RhinoObject obj)
         {
             obj.Id = Guid.NewGuid();
