@@ -90,6 +90,35 @@ namespace ConstraintsUI.Tests
         }
 
         [Fact]
+        public void CurveAnswers_ComputedFromTheirInput()
+        {
+            var doc = Sketches.Doc;
+            var poly = new PolyCurve();
+            poly.Append(new LineCurve(new Point3d(0, 0, 0), new Point3d(1, 0, 0)));
+            poly.Append(new PolylineCurve(new[] { new Point3d(1, 0, 0), new Point3d(1, 1, 0), new Point3d(2, 1, 0), new Point3d(2, 2, 0) }));
+            poly.Append(new ArcCurve(new Arc(new Point3d(2, 2, 0), Vector3d.YAxis, new Point3d(4, 2, 0))));
+            var span = (LineCurve)Utils.CurveFromPolyCurveComponentIndex(poly, new ComponentIndex(ComponentIndexType.PolycurveSegment, 2));
+            Assert.Equal(new Point3d(2, 1, 0), span.Line.To);
+            Assert.IsType<ArcCurve>(Utils.CurveFromPolyCurveComponentIndex(poly, new ComponentIndex(ComponentIndexType.PolycurveSegment, 4)));
+            Assert.Null(Utils.CurveFromPolyCurveComponentIndex(poly, new ComponentIndex(ComponentIndexType.PolycurveSegment, 5)));
+
+            var square = new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(1, 1, 0), new Point3d(0, 0.0001, 0) });
+            Assert.Equal(3, square.GetParticlePoints(0.001).Length);
+
+            Line one = new Line(new Point3d(2, 0, 0), new Point3d(0, 0, 0)), two = new Line(new Point3d(0, 0, 0), new Point3d(0, 3, 0));
+            Plane plane = Plane.WorldXY;
+            var arc = Arc.Unset;
+            Assert.True(ConstraintsNativeMethods.UnsafeNativeMethods.GetArc(ref one, ref two, ref plane, ref arc));
+            Assert.Equal((90.0, Point3d.Origin), (Math.Round(arc.AngleDegrees, 6), arc.Center));
+
+            var tangent = new Arc(new Point3d(2, 0, 0), Vector3d.XAxis, new Point3d(3, 1, 0));
+            Line into = new Line(new Point3d(2, 0, 0), new Point3d(0, 0, 0)), away = new Line(new Point3d(3, 1, 0), new Point3d(3, 4, 0));
+            Assert.False(ConstraintsNativeMethods.UnsafeNativeMethods.ValidTangentArc(ref away, ref into, ref tangent));
+            Assert.True(ConstraintsNativeMethods.UnsafeNativeMethods.ValidTangentArc(ref into, ref away, ref tangent));
+            Assert.Equal(new Point3d(2, 0, 0), into.To);
+        }
+
+        [Fact]
         public void EventHooks_ReachTheEventWatcher()
         {
             var doc = Sketches.Doc;
