@@ -32,7 +32,7 @@ namespace RhinoRoslyn
 
         public string Id { get; }
 
-        public Version Version { get; private set; }
+        public PackageVersion Version { get; private set; }
 
         /// <summary>
         /// A package yet to be installed: the one of the spec's versions that InstallAsync picks.

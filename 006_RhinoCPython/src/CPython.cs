@@ -8,7 +8,6 @@ using Rhino.Runtime.Code.Editing;
 using Rhino.Runtime.Code.Environments;
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Languages;
-using Rhino.Runtime.Code.Packages;
 using Rhino.Runtime.Code.Storage;
 using RhinoCPython.Packages;
 
@@ -34,8 +33,8 @@ namespace RhinoCPython
     [ShippedRuntimeVersion(1, 13)]
     [ShippedRuntime("python-3.9.10-embed-amd64.zip")]
     [ShippedEngineAssembly("TelteRa.Python39.Runtime")]
-    [ShippedScripts("site-rhinopython", "site-rhinopython.zip", bundleLibrary:true)]
-    [ShippedScripts("site-interop", "site-interop.zip", bundleLibrary:true)]
+    [ShippedScripts("site-rhinopython", "site-rhinopython.zip", addToSysPath:true)]
+    [ShippedScripts("site-interop", "site-interop.zip", addToSysPath:true)]
     [ShippedScripts("scripts", "scripts.zip")]
     [ModulePyPI("pylint==2.10.2", new[] {
       "pylint-2.10.2-py3-none-any.whl",
@@ -69,7 +68,7 @@ namespace RhinoCPython
       "typing_extensions-3.10.0.2-py3-none-any.whl",
       "platformdirs-2.3.0-py3-none-any.whl"
     }, CPythonPackageArch.X64)]
-    [ModulePyPI("pywin32==302", "pywin32_system32", new[] { "pywin32-302-cp39-cp39-win_amd64" })]
+    [ModulePyPI("pywin32==302", "pywin32_system32", new[] { "pywin32-302-cp39-cp39-win_amd64.whl" })]
     class CPython39 : CPython
     {
         // These are static, so the executor, environments and language server set up by one
@@ -169,7 +168,7 @@ namespace RhinoCPython
                 if (loadRuntime)
                 {
                     // The runtime is told to set itself up only when it was not pre-configured.
-                    await Runtime.InitRuntimeAsync(!preCfgd, deferTillIdle: true);
+                    await Runtime.InitRuntimeAsync(!preCfgd);
 
                     s_pythonnetCPyEnvirons = Runtime.Environs;
 
@@ -193,7 +192,7 @@ namespace RhinoCPython
             catch (Exception ex)
             {
                 RhinoCode.Logger.Error("Error Initializing Python | " + ex.Message + "\n" + ex.StackTrace);
-                Status.EndInit("Error Initializing Python", new RuntimeInitError(ex));
+                Status.EndInit("Error Initializing Python", new RuntimeInitError());
             }
         }
 

@@ -155,7 +155,10 @@ internal class CPythonEnviron : Environ<CPythonCode>
       {
         // Blocks on the asynchronous install; the cache is refreshed only if the install does not
         // throw.
-        _ = RunPIPInstallAsync(specs).GetAwaiter().GetResult();
+        var installed = RunPIPInstallAsync(specs).GetAwaiter().GetResult();
+        // pip reports a requirement that it cannot install by its exit code
+        if (installed.ExitCode != 0)
+          throw new Exception(installed.StandardError.Trim());
         UpdatePackageCache();
       }
       catch (Exception e)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Microsoft.CSharp.RuntimeBinder;
@@ -91,12 +92,16 @@ namespace RhinoCPython
       }
       catch (Exception ex)
       {
-        StreamWriter writer = new StreamWriter(configs.StandardError);
+        StreamWriter writer = new StreamWriter(configs.StandardError ?? Console.OpenStandardError());
         // The inner exception, when present, is the one reported, so the wrapper's message is not
         // shown.
         Exception innerException = ex.InnerException ?? ex;
         writer.WriteLine($"{innerException.Message}\n{innerException.StackTrace}");
         writer.Flush();
+        // The innermost frame of the script, listed first, is where its error is.
+        var frame = s_msgParser.Matches($"{innerException.Message}\n{innerException.StackTrace}").Cast<Match>().FirstOrDefault(m => m.Groups["path"].Value == path);
+        if (frame != null)
+          code.Diagnostics = new List<Rhino.Runtime.Code.Diagnostics.Diagnostic> { new RunError(frame, innerException.Message) };
         return false;
       }
       finally

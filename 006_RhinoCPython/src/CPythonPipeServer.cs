@@ -11,7 +11,6 @@ using System.Linq;
 using Rhino.Runtime.Code;
 using Rhino.Runtime.Code.Editing;
 using Rhino.Runtime.Code.Diagnostics;
-using Rhino.Runtime.Code.Threading;
 
 
 
@@ -413,14 +412,17 @@ namespace RhinoCPython
                 var document = new StringBuilder();
                 // Message mode lets IsMessageComplete mark the end of one reply. Replies larger
                 // than the 64 KiB buffer are read in several chunks.
-                clientStream.ReadMode = PipeTransmissionMode.Message;
+                // Elsewhere pipes are sockets without messages: the server ends a reply by closing.
+                var messageMode = Environment.OSVersion.Platform == PlatformID.Win32NT;
+                if (messageMode)
+                    clientStream.ReadMode = PipeTransmissionMode.Message;
                 int bytesRead;
                 while ((bytesRead = clientStream.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     // The reply is decoded as ASCII, so any non-ASCII character in server output
                     // becomes '?'.
                     document.Append(Encoding.ASCII.GetString(buffer, 0, bytesRead));
-                    if (clientStream.IsMessageComplete)
+                    if (messageMode && clientStream.IsMessageComplete)
                     {
                         break;
                     }

@@ -49,7 +49,7 @@ namespace RhinoCPython
       return null;
     }
 
-    public object Engine => _engine;
+    public dynamic Engine => _engine;
     public CPythonEnvirons Environs { get; private set; }
     public CPythonEnviron SitePackagesEnv { get; private set; }
     public CPythonEnviron SiteSupportEnv { get; private set; }
@@ -229,7 +229,7 @@ namespace RhinoCPython
         Language.Status.BeginStep("Deploying Python Runtime Packages", 2f / 6f + step);
         // Compares through int, so the package Architecture values must line up numerically with
         // System.Runtime.InteropServices.Architecture.
-        if (package.Architecture != Packages.Architecture.All && (int)package.Architecture != (int)RuntimeInformation.ProcessArchitecture)
+        if (package.Architecture != CPythonPackageArch.Any && (int)package.Architecture != (int)RuntimeInformation.ProcessArchitecture)
         {
           RhinoCode.Logger.Info(
             $"Skipped installing package \"{package}\"({package.Architecture}) for {RuntimeInformation.ProcessArchitecture} platform"

@@ -9,7 +9,6 @@ using Rhino;
 using Rhino.Runtime.Code;
 using Rhino.Runtime.Code.Logging;
 using System.Timers;
-using Rhino.Runtime.Code.Threading;
 using System.Threading.Tasks;
 
 namespace RhinoCPython

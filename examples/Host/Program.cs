@@ -33,6 +33,9 @@ namespace Host
                 }
             }
 
+            // The languages are made now, so that they initialize while the host waits for input.
+            Rhino.Runtime.Code.RhinoCode.Languages.Query();
+
             while (true)
             {
                 RhinoApp.Write("Command: ");

@@ -15,7 +15,7 @@ using Rhino.Runtime.Code.Storage;
 
 namespace Rhino.Runtime.Code
 {
-    public abstract class Code : ICodeTemplate, IDisposable
+    public abstract partial class Code : ICodeTemplate, IDisposable
     {
         public enum StorageStatus { None, Unstored, Unsaved, Stored }
 
@@ -165,9 +165,14 @@ namespace Rhino.Runtime.Code
         }
 
         /// <summary>
-        /// Makes the code ready to be opened in an editor: its packages are looked up again.
+        /// Makes the code ready to be opened in an editor: its packages are looked up again, and
+        /// its text is written to its stage file for tools that read files.
         /// </summary>
-        public void Stage() => RestoredStatus = RestoreStatus.None;
+        public void Stage()
+        {
+            RestoredStatus = RestoreStatus.None;
+            WriteStage();
+        }
 
         public IEditContext<TControl> Edit<TControl>(EditorOptions options) => null;
 

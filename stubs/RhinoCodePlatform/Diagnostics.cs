@@ -20,6 +20,11 @@ namespace Rhino.Runtime.Code.Diagnostics
             Path = path;
             Location = new DiagnosticLocation(lineNumber, columnNumber);
         }
+        public DiagnosticTarget(string path, DiagnosticLocation location)
+        {
+            Path = path;
+            Location = location;
+        }
     }
 
     public class Diagnostic
@@ -31,7 +36,7 @@ namespace Rhino.Runtime.Code.Diagnostics
         public bool HasTarget => _target.HasValue;
         public DiagnosticTarget Target { get => _target.GetValueOrDefault(); protected set => _target = value; }
 
-        public Diagnostic(string id, DiagnosticSeverity severity, string message, DiagnosticTarget? target)
+        public Diagnostic(string id, DiagnosticSeverity severity, string message, DiagnosticTarget? target = null)
         {
             Id = id;
             Severity = severity;

@@ -2,6 +2,7 @@
 // a code refers to.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace Rhino.Runtime.Code.Environments
@@ -9,7 +10,7 @@ namespace Rhino.Runtime.Code.Environments
     public interface IPackage
     {
         string Id { get; }
-        Version Version { get; }
+        PackageVersion Version { get; }
     }
 
     /// <summary>
@@ -22,6 +23,7 @@ namespace Rhino.Runtime.Code.Environments
         public string Id { get; }
         public string Operator { get; }
         public Version Version { get; }
+        public bool HasVersion => Operator != null;
 
         public PackageSpec(string spec)
         {
@@ -100,9 +102,12 @@ namespace Rhino.Runtime.Code.Environments
         public abstract event EventHandler<PackageRemovedEventArgs> PackageRemoved;
         public abstract event EventHandler<PackagesRestoredEventArgs> PackagesRestored;
         public abstract IEnumerable<IPackage> QueryPackages();
-        public abstract IPackage QueryPackage(PackageSpec pkgSpec);
+        public virtual IPackage QueryPackage(PackageSpec pkgSpec) => QueryPackages().FirstOrDefault(p => pkgSpec.Matches(p));
         public abstract bool Contains(PackageSpec pkgSpec);
-        public abstract bool AddPackage(PackageSpec pkgSpec);
+        /// <summary>
+        /// An environment that installs packages only for a code's requirements adds none alone.
+        /// </summary>
+        public virtual bool AddPackage(PackageSpec pkgSpec) => false;
         public abstract PackageSpecSet QueryPackageSpecs(TCode code);
         public abstract bool RestorePackages(TCode code, PackageSpecSet pkgSpecSet);
 

@@ -17,6 +17,10 @@ namespace Rhino.Runtime.Code.Execution
         public Stream StandardInput { get; set; }
         public Stream StandardOutput { get; set; }
         public Stream StandardError { get; set; }
+        /// <summary>
+        /// Folders a language looks in first for what a code imports.
+        /// </summary>
+        public List<string> SearchPaths { get; } = new List<string>();
 
         public string Get(string key, string defaultValue) => _values.TryGetValue(key, out var value) ? value : defaultValue;
         public void Set(string key, string value) => _values[key] = value;

@@ -1,6 +1,7 @@
 // Stand-in for the host application's scripting platform: languages, their registry and status.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
@@ -91,7 +92,10 @@ namespace Rhino.Runtime.Code.Languages
 
         public ILanguage OfIdentity(LanguageIdentity id) => Query().FirstOrDefault(l => l.Id.Equals(id));
 
-        static List<ILanguage> Discover()
+        // A language is made once: one that initializes a runtime keeps it for the process.
+        readonly ConcurrentDictionary<Type, ILanguage> _made = new ConcurrentDictionary<Type, ILanguage>();
+
+        List<ILanguage> Discover()
         {
             var languages = new List<ILanguage>();
             // Only this assembly and those that reference it can hold a language class; the types
@@ -104,7 +108,7 @@ namespace Rhino.Runtime.Code.Languages
                 catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
 
                 foreach (var type in types.Where(t => typeof(ILanguage).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && t.GetConstructor(Type.EmptyTypes) != null))
-                    languages.Add((ILanguage)Activator.CreateInstance(type));
+                    languages.Add(_made.GetOrAdd(type, t => (ILanguage)Activator.CreateInstance(t)));
             }
             return languages;
         }
@@ -113,9 +117,9 @@ namespace Rhino.Runtime.Code.Languages
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public sealed class LanguageStatus
+    public sealed partial class LanguageStatus
     {
-        public LanguageState CurrentState { get; } = new LanguageReadyState();
+        public LanguageState CurrentState { get; private set; } = new LanguageReadyState();
 
         public event EventHandler<LanguageStatusChangedEventArgs> StatusChanged;
     }
@@ -139,14 +143,35 @@ namespace Rhino.Runtime.Code.Languages
 
     public interface ILanguageWaitState { }
 
-    /// <summary>
-    /// A language waiting on a yes/no answer before it can go on.
-    /// </summary>
-    public sealed class LanguageWaitQuestionState : LanguageState, ILanguageWaitState
+    public interface ILanguageWaitState<T> : ILanguageWaitState
     {
-        public bool? Answer { get; private set; }
-        public LanguageWaitQuestionState(string message, float progress) { Message = message; Progress = progress; }
-        public void Clear(bool answer) => Answer = answer;
+        T Wait();
+    }
+
+    /// <summary>
+    /// A language waiting on a yes/no answer before it can go on: Wait blocks until Clear gives
+    /// the answer; Clear with no answer declines.
+    /// </summary>
+    public class LanguageWaitQuestionState : LanguageState, ILanguageWaitState<bool>
+    {
+        readonly System.Threading.ManualResetEventSlim _answered = new System.Threading.ManualResetEventSlim(false);
+        bool _answer;
+
+        public LanguageWaitQuestionState(float progress, string message) { Progress = progress; Message = message; }
+
+        public virtual void Clear() => Clear(false);
+
+        public virtual void Clear(bool answer)
+        {
+            _answer = answer;
+            _answered.Set();
+        }
+
+        public virtual bool Wait()
+        {
+            _answered.Wait();
+            return _answer;
+        }
     }
 
     public sealed class LanguageTaxon

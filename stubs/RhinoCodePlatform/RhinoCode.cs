@@ -47,6 +47,12 @@ namespace Rhino.Runtime.Code
                 return ExecResult.Error;
             }
 
+            if (language.Status.CurrentState is not LanguageReadyState)
+            {
+                Logger.Error($"{language.Id.PrettyName} is not ready to run \"{path}\": {language.Status.CurrentState.Message}");
+                return ExecResult.Error;
+            }
+
             var code = language.CreateCode(storage);
             code.RestorePackages();
             foreach (var diagnostic in code.Diagnostics)

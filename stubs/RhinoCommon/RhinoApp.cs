@@ -24,6 +24,11 @@ namespace Rhino
         public static Version Version { get; } = typeof(RhinoApp).Assembly.GetName().Version;
 
         /// <summary>
+        /// The host's setting that lets plug-ins reach outside addresses; off here.
+        /// </summary>
+        public static bool IsInternetAccessAllowed { get; set; }
+
+        /// <summary>
         /// The process' standard output, kept apart from Console.Out, which a running script may
         /// point at a stream that writes here.
         /// </summary>

@@ -35,7 +35,7 @@ namespace RhinoCPython.Packages
     private async Task<Result> UninstallAsync(CPythonRuntime runtime)
     {
       // Deletes the whole runtime folder recursively, including anything installed into it later.
-      return await Task.Run(() =>
+      return await Task.Run<Result>(() =>
       {
         try
         {
@@ -100,11 +100,11 @@ namespace RhinoCPython.Packages
       // must match the shipped files.
       if (runtime.HasInternet)
       {
-        process = await runtime.RunPythonAsync($"get_pip.py --no-warn-script-location pip setuptools wheel");
+        process = await runtime.RunPythonAsync($"get_pip.py --no-warn-script-location pip setuptools wheel", System.Threading.CancellationToken.None);
       }
       else
       {
-        process = await runtime.RunPythonAsync($"get_pip.py --no-warn-script-location pip-21.2.4-py3-none-any.whl setuptools-57.4.0-py3-none-any.whl wheel-0.37.0-py2.py3-none-any.whl");
+        process = await runtime.RunPythonAsync($"get_pip.py --no-warn-script-location pip-21.2.4-py3-none-any.whl setuptools-57.4.0-py3-none-any.whl wheel-0.37.0-py2.py3-none-any.whl", System.Threading.CancellationToken.None);
       }
 
       // Output and error streams are both included so pip failures can be diagnosed.

@@ -45,7 +45,7 @@ namespace RhinoCPython.Packages
     /// </summary>
     private async Task<Result> UninstallAsync(CPythonRuntime runtime)
     {
-      return await Task.Run(() =>
+      return await Task.Run<Result>(() =>
       {
         try
         {
