@@ -12,9 +12,11 @@ The server ends with a DELETE or when its host process has ended.
 """
 import json
 import os
+import signal
 import socket
 import sys
 import tempfile
+import threading
 
 
 def pipe_path(name):
@@ -113,6 +115,10 @@ def serve(name, host_pid):
     server = socket.socket(socket.AF_UNIX, socket.SOCK_STREAM)
     server.bind(path)
     server.listen(4)
+    # ended from outside, it still removes its socket file
+    for ending in ("SIGTERM", "SIGHUP"):
+        if hasattr(signal, ending) and threading.current_thread() is threading.main_thread():
+            signal.signal(getattr(signal, ending), lambda number, frame: sys.exit(0))
     # checks now and then that its host still runs, and ends with it
     server.settimeout(1)
     print("/DEBUG pyminilsp listening on " + path)

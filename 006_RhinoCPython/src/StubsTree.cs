@@ -56,21 +56,24 @@ namespace RhinoCPython
             foreach (var group in types.Where(t => !t.IsNested && !string.IsNullOrEmpty(t.Namespace)).GroupBy(t => t.Namespace))
             {
                 var parts = group.Key.Split('.');
-                // every enclosing namespace is a package too
-                for (int i = 1; i <= parts.Length; i++)
-                {
-                    var folder = Path.Combine(new[] { root }.Concat(parts.Take(i)).ToArray());
-                    Directory.CreateDirectory(folder);
-                    var init = Path.Combine(folder, "__init__.pyi");
-                    if (!File.Exists(init))
-                        File.WriteAllText(init, string.Empty);
-                }
-
                 var stub = new StringBuilder();
                 foreach (var type in group.OrderBy(t => t.Name, StringComparer.Ordinal))
                     WriteClass(stub, type);
+
+                // assemblies are stubbed side by side, and share namespaces
                 lock (s_writeLock)
+                {
+                    // every enclosing namespace is a package too
+                    for (int i = 1; i <= parts.Length; i++)
+                    {
+                        var folder = Path.Combine(new[] { root }.Concat(parts.Take(i)).ToArray());
+                        Directory.CreateDirectory(folder);
+                        var init = Path.Combine(folder, "__init__.pyi");
+                        if (!File.Exists(init))
+                            File.WriteAllText(init, string.Empty);
+                    }
                     File.AppendAllText(Path.Combine(new[] { root }.Concat(parts).Concat(new[] { "__init__.pyi" }).ToArray()), stub.ToString());
+                }
             }
         }
 

@@ -5,8 +5,6 @@ and starter text call. Messages and prompts go through the host SDK (RhinoCommon
 and its command line. The geometry is computed here, and the objects added are kept by id in this
 module: the SDK stand-in has no curve objects.
 """
-import math
-
 import clr
 
 clr.AddReference("RhinoCommon")
@@ -68,7 +66,9 @@ def LineLineIntersection(lineA, lineB, planar=True):
     u = [a1[i] - a0[i] for i in range(3)]
     v = [b1[i] - b0[i] for i in range(3)]
     w = [a0[i] - b0[i] for i in range(3)]
-    dot = lambda p, q: sum(p[i] * q[i] for i in range(3))
+    def dot(p, q):
+        return sum(p[i] * q[i] for i in range(3))
+
     a, b, c, d, e = dot(u, u), dot(u, v), dot(v, v), dot(u, w), dot(v, w)
     denominator = a * c - b * b
     if abs(denominator) < 1e-12:
