@@ -22,7 +22,7 @@ namespace Rhino.Runtime.Code.Environments
 
         public string Id { get; }
         public string Operator { get; }
-        public Version Version { get; }
+        public PackageVersion Version { get; }
         public bool HasVersion => Operator != null;
 
         public PackageSpec(string spec)
@@ -35,7 +35,7 @@ namespace Rhino.Runtime.Code.Environments
             if (match.Groups["op"].Success)
             {
                 Operator = match.Groups["op"].Value;
-                Version = Version.Parse(match.Groups["ver"].Value);
+                Version = new PackageVersion(match.Groups["ver"].Value);
             }
         }
 

@@ -20,9 +20,9 @@ namespace RhinoCPython.Tests
         [Fact]
         public void RequirementLines_ParsedIntoSpecs_BlankAndUnspacedSkipped()
         {
-            var code = (CPythonCode)Python.CreateCode("# r: numpy, keras>=2.6.0,, \n#requirements: pytoml==0.10.2\n#r:skipped\nimport numpy # r: also_skipped\n");
+            var code = (CPythonCode)Python.CreateCode("# r: numpy, keras>=2.6.0,, \n#requirements: pytoml==0.10.2, black==21.8b0\n#r:skipped\nimport numpy # r: also_skipped\n");
             var specs = Python.Language.Environs.Default.QueryPackageSpecs(code).Select(s => (s.ToString(), s.HasVersion));
-            Assert.Equal(new[] { ("numpy", false), ("keras>=2.6.0", true), ("pytoml==0.10.2", true) }, specs);
+            Assert.Equal(new[] { ("numpy", false), ("keras>=2.6.0", true), ("pytoml==0.10.2", true), ("black==21.8b0", true) }, specs);
         }
 
         [Fact]
