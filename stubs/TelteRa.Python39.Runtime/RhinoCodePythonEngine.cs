@@ -17,7 +17,7 @@ namespace Python.Runtime
         // Runs code the way the language asks: sys.path, sys.argv and the builtins set for the
         // run, and sys.stdout/sys.stderr writing to the streams that the running thread set.
         const string Helpers = @"
-import builtins, importlib, sys, threading
+import builtins, importlib, sys, threading, traceback
 from System.Text import Encoding
 
 class NetWriter:
@@ -84,6 +84,10 @@ def run(name, path, bootstrap, search_paths, extra_builtins, argv, stdout, stder
             if hasattr(builtins, key):
                 delattr(builtins, key)
         sys.path[:], sys.argv = saved_path, saved_argv
+
+def frames(tb):
+    # innermost first, without the frame of run
+    return ''.join(reversed(traceback.format_tb(tb)[1:]))
 ";
 
         readonly PyModule _helpers;
@@ -170,12 +174,34 @@ def run(name, path, bootstrap, search_paths, extra_builtins, argv, stdout, stder
         {
             using (Py.GIL())
             {
-                _helpers.InvokeMethod("run",
-                    name.ToPython(), file.ToPython(), (bootstrap ?? string.Empty).ToPython(),
-                    new PyList(searchPaths.Select(p => p.ToPython()).ToArray()), builtins.ToPython(),
-                    new PyList(args.Select(a => a.ToPython()).ToArray()),
-                    ToPython(stdout), ToPython(stderr), cache is null ? PyObject.None : cache);
+                try
+                {
+                    _helpers.InvokeMethod("run",
+                        name.ToPython(), file.ToPython(), (bootstrap ?? string.Empty).ToPython(),
+                        new PyList(searchPaths.Select(p => p.ToPython()).ToArray()), builtins.ToPython(),
+                        new PyList(args.Select(a => a.ToPython()).ToArray()),
+                        ToPython(stdout), ToPython(stderr), cache is null ? PyObject.None : cache);
+                }
+                catch (PythonException error) when (error.Traceback != null)
+                {
+                    throw new ScriptError(error.Message, _helpers.InvokeMethod("frames", error.Traceback).As<string>());
+                }
             }
+        }
+
+        /// <summary>
+        /// An error of the code run: its stack trace is the code's Python frames.
+        /// </summary>
+        public sealed class ScriptError : Exception
+        {
+            readonly string _frames;
+
+            public ScriptError(string message, string frames) : base(message)
+            {
+                _frames = frames;
+            }
+
+            public override string StackTrace => _frames;
         }
 
         static PyObject ToPython(Stream stream) => stream is null ? PyObject.None : stream.ToPython();
