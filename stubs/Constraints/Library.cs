@@ -308,11 +308,11 @@ namespace ConstraintsStandIn
 
         static bool ConstraintsRemoveAdditionalObject(IntPtr constraints, ref Guid id)
         {
-            var objectId = id;
-            var removed = Obj<SketchSet>(constraints)?.Additional.Remove(objectId) == true;
+            var set = Obj<SketchSet>(constraints);
+            var removed = set?.Additional.Remove(id) == true;
             if (removed)
             {
-                SetChanged(Obj<SketchSet>(constraints));
+                SetChanged(set);
             }
             return removed;
         }

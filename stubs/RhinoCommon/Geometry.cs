@@ -252,7 +252,6 @@ namespace Rhino.Geometry
         public Vector3d XAxis { get => _xAxis; set => _xAxis = value; }
         public Vector3d YAxis { get => _yAxis; set => _yAxis = value; }
         public Vector3d ZAxis { get => _zAxis; set => _zAxis = value; }
-        public Vector3d Normal => _zAxis;
         public bool IsValid => _origin.IsValid && _zAxis.IsValid && Math.Abs(_zAxis.Length - 1) < 1e-9;
 
         /// <summary>
@@ -261,14 +260,6 @@ namespace Rhino.Geometry
         public double DistanceTo(Point3d point) => (point - _origin) * _zAxis;
 
         public Point3d ClosestPoint(Point3d point) => point - _zAxis * DistanceTo(point);
-
-        public bool ClosestParameter(Point3d point, out double s, out double t)
-        {
-            var v = point - _origin;
-            s = v * _xAxis;
-            t = v * _yAxis;
-            return true;
-        }
 
         public Point3d PointAt(double u, double v) => _origin + _xAxis * u + _yAxis * v;
     }
@@ -299,11 +290,7 @@ namespace Rhino.Geometry
                 this = Unset;
                 return;
             }
-            _radius = chord * chord / (2 * (chord * inward));
-            var center = start + inward * _radius;
-            _plane = new Plane(center, start - center, tangentAtStart);
-            _angle = new Interval(0, 0);
-            _angle = new Interval(0, AngleOf(end));
+            this = new Arc(start + inward * (chord * chord / (2 * (chord * inward))), start, tangentAtStart, end);
         }
 
         /// <summary>
@@ -321,8 +308,16 @@ namespace Rhino.Geometry
                 return;
             }
             var center = start + (Vector3d.CrossProduct(normal, a) * (b * b) + Vector3d.CrossProduct(b, normal) * (a * a)) / (2 * n2);
+            this = new Arc(center, start, Vector3d.CrossProduct(normal, start - center), end);
+        }
+
+        /// <summary>
+        /// The arc about center from start, turning towards yDirection, to the angle of end.
+        /// </summary>
+        Arc(Point3d center, Point3d start, Vector3d yDirection, Point3d end)
+        {
             _radius = center.DistanceTo(start);
-            _plane = new Plane(center, start - center, Vector3d.CrossProduct(normal, start - center));
+            _plane = new Plane(center, start - center, yDirection);
             _angle = new Interval(0, 0);
             _angle = new Interval(0, AngleOf(end));
         }
@@ -331,7 +326,6 @@ namespace Rhino.Geometry
 
         public Plane Plane { get => _plane; set => _plane = value; }
         public Point3d Center => _plane.Origin;
-        public double Radius { get => _radius; set => _radius = value; }
         public Interval AngleDomain { get => _angle; set => _angle = value; }
         public double Angle => _angle.Length;
         public double AngleDegrees => RhinoMath.ToDegrees(Angle);
@@ -344,21 +338,6 @@ namespace Rhino.Geometry
         public Point3d PointAt(double angle) => _plane.Origin + _plane.XAxis * (_radius * Math.Cos(angle)) + _plane.YAxis * (_radius * Math.Sin(angle));
 
         public Vector3d TangentAt(double angle) => _plane.YAxis * Math.Cos(angle) - _plane.XAxis * Math.Sin(angle);
-
-        /// <summary>
-        /// The angle of the arc's point closest to point, clamped to the arc's angles.
-        /// </summary>
-        public double ClosestParameter(Point3d point)
-        {
-            var a = AngleOf(point);
-            if (a <= _angle.T1)
-            {
-                return a;
-            }
-            return PointAt(_angle.T0).DistanceTo(point) <= PointAt(_angle.T1).DistanceTo(point) ? _angle.T0 : _angle.T1;
-        }
-
-        public Point3d ClosestPoint(Point3d point) => PointAt(ClosestParameter(point));
 
         double AngleOf(Point3d point)
         {
@@ -432,34 +411,11 @@ namespace Rhino.Geometry
 
         public Line[] GetSegments() => Enumerable.Range(0, SegmentCount).Select(SegmentAt).ToArray();
 
-        /// <summary>
-        /// The parameter (segment index plus the fraction along it) of the closest point.
-        /// </summary>
-        public double ClosestParameter(Point3d point)
-        {
-            var best = 0.0;
-            var bestDistance = double.MaxValue;
-            for (var i = 0; i < SegmentCount; i++)
-            {
-                var segment = SegmentAt(i);
-                var t = Math.Max(0, Math.Min(1, segment.ClosestParameter(point)));
-                var distance = segment.PointAt(t).DistanceTo(point);
-                if (distance < bestDistance)
-                {
-                    bestDistance = distance;
-                    best = i + t;
-                }
-            }
-            return best;
-        }
-
         public Point3d PointAt(double t)
         {
             var i = Math.Max(0, Math.Min(SegmentCount - 1, (int)Math.Floor(t)));
             return SegmentCount == 0 ? this[0] : SegmentAt(i).PointAt(t - i);
         }
-
-        public Point3d ClosestPoint(Point3d point) => PointAt(ClosestParameter(point));
     }
 
     public enum ComponentIndexType

@@ -32,7 +32,7 @@ namespace Rhino.UI
     {
         static readonly Dictionary<Type, bool> s_visible = new Dictionary<Type, bool>();
 
-        public static void RegisterPanel(PlugIn plugIn, Type panelType, string caption, System.Drawing.Icon icon, string iconResourceId, PanelType panelType2)
+        public static void RegisterPanel(PlugIn plugIn, Type panelType, string caption, System.Drawing.Icon icon, string iconResourceId, PanelType type)
         {
             s_visible[panelType] = false;
         }
