@@ -76,7 +76,7 @@ namespace ConstraintsStandIn
             for (var i = 0; curve != null && index >= 0 && i < curve.SegmentCount; i++)
             {
                 var segment = curve.SegmentCurve(i);
-                if (segment is PolylineCurve polylineCurve && !(segment is NurbsCurve) && polylineCurve.TryGetPolyline(out var polyline))
+                if (segment is PolylineCurve polylineCurve && polylineCurve.TryGetPolyline(out var polyline))
                 {
                     if (index < polyline.SegmentCount)
                     {
@@ -104,6 +104,12 @@ namespace ConstraintsStandIn
             {
                 return false;
             }
+            AddParticlePoints(curve, list, tolerance);
+            return list.Count > 0;
+        }
+
+        static void AddParticlePoints(Curve curve, List<Point3d> list, double tolerance)
+        {
             var candidates = curve.TryGetPolyline(out var polyline) ? (IEnumerable<Point3d>)polyline : new[] { curve.PointAtStart, curve.PointAtEnd };
             foreach (var point in candidates)
             {
@@ -112,7 +118,6 @@ namespace ConstraintsStandIn
                     list.Add(point);
                 }
             }
-            return list.Count > 0;
         }
     }
 }

@@ -40,7 +40,6 @@ namespace ConstraintsStandIn
         {
             public uint Serial;
             public readonly List<SketchSet> Sets = new List<SketchSet>();
-            public readonly List<List<SketchSet>> UndoRecords = new List<List<SketchSet>>();
         }
 
         internal class SketchSet
@@ -51,14 +50,6 @@ namespace ConstraintsStandIn
             public readonly List<Guid> Additional = new List<Guid>();
             public readonly List<ConstraintData> Items = new List<ConstraintData>();
             public DocSets Doc;
-
-            public SketchSet Copy()
-            {
-                var copy = new SketchSet { Id = Id, Name = Name, Color = Color, Doc = Doc };
-                copy.Additional.AddRange(Additional);
-                copy.Items.AddRange(Items.Select(c => c.Copy(copy)));
-                return copy;
-            }
         }
 
         internal class ConstraintData
@@ -242,12 +233,10 @@ namespace ConstraintsStandIn
         }
 
         /// <summary>
-        /// Records the document's sets as they are now, as one undo step.
+        /// The host stand-in keeps no undo history, so there is no step to record.
         /// </summary>
         static void CreateDocConstraintsUndoEvent(IntPtr doc)
         {
-            var docSets = Obj<DocSets>(doc);
-            docSets?.UndoRecords.Add(docSets.Sets.Select(s => s.Copy()).ToList());
         }
 
         // Sets

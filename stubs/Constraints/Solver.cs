@@ -151,8 +151,7 @@ namespace ConstraintsStandIn
             Point3d P(int slot)
             {
                 var points = new List<Point3d>();
-                TryGetCurveParticlePoints(curves[c.Slots[slot].Id].ConstPointer(), Ptr(points), tolerance);
-                Release(points);
+                AddParticlePoints(curves[c.Slots[slot].Id], points, tolerance);
                 return points[Math.Max(0, Math.Min(points.Count - 1, c.Slots[slot].Index.Index))];
             }
 
