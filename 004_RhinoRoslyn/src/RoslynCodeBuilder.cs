@@ -27,10 +27,10 @@ namespace RhinoRoslyn
   {
     static readonly Regex s_scriptRefFinder = new Regex(@"#\s*r\s");
     /// <summary>
-    /// Splits a compiler message such as "file(3,5): error CS0103: text" (or VB's "file(3) : ...")
-    /// into path, line, column, kind, code and message; the location part is optional.
+    /// Splits a compiler message such as "file(3,5): error CS0103: text" into path, line, column,
+    /// kind, code and message; the location part is optional.
     /// </summary>
-    static readonly Regex s_msgParser = new Regex(@"((?<path>.+?)?\((?<line>\d+)(,(?<column>\d+))?\)\s?:\s)?(?<kind>.+?)\s(?<code>.+):\s(?<message>.+)");
+    static readonly Regex s_msgParser = new Regex(@"((?<path>.+?)?\((?<line>\d+),(?<column>\d+)\):\s)?(?<kind>.+?)\s(?<code>.+):\s(?<message>.+)");
     /// <summary>
     /// Diagnostic codes listed here are dropped when building the error list; matching is by
     /// substring of the parsed code.

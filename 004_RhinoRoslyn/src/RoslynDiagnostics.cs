@@ -110,10 +110,10 @@ namespace RhinoRoslyn
             var path = m.Groups["path"].Value ?? script;
             try
             {
-                // A line that is missing or not numeric falls back to position 0,0 instead of
-                // failing; VB's own form, "file(3) : error BC30451: text", has no column.
+                // Line or column that is missing or not numeric falls back to position 0,0 instead
+                // of failing.
                 var lineNum = int.Parse(m.Groups["line"].Value);
-                var columnNum = m.Groups["column"].Success ? int.Parse(m.Groups["column"].Value) : 0;
+                var columnNum = int.Parse(m.Groups["column"].Value);
                 Target = new DiagnosticTarget(path, lineNum, columnNum);
             }
             catch

@@ -88,10 +88,10 @@ namespace RhinoRoslyn.Tests
             var warning = new CompileError(parser.Match("script.cs(7,2): warning CS0168: The variable 'e' is declared but never used"), "script.cs");
             Assert.Equal(("CS0168", DiagnosticSeverity.Warning, 7, 2), (warning.Id, warning.Severity, warning.Target.Location.LineNumber, warning.Target.Location.ColumnNumber));
 
-            // VB's own form has a space before the colon and no column
-            var vbError = new CompileError(parser.Match("script.vb(3) : error BC30451: 'y' is not declared."), "script.vb");
+            // VB messages in the form the VB compile writes them
+            var vbError = new CompileError(parser.Match("script.vb(3,5): error BC30451: 'y' is not declared."), "script.vb");
             Assert.Equal(("script.vb", "BC30451", DiagnosticSeverity.Error, 3), (vbError.Target.Path, vbError.Id, vbError.Severity, vbError.Target.Location.LineNumber));
-            var vbWarning = new CompileError(parser.Match("script.vb(4) : warning BC42105: Function 'Main' doesn't return a value on all code paths."), "script.vb");
+            var vbWarning = new CompileError(parser.Match("script.vb(4,1): warning BC42105: Function 'Main' doesn't return a value on all code paths."), "script.vb");
             Assert.Equal(("BC42105", DiagnosticSeverity.Warning, 4), (vbWarning.Id, vbWarning.Severity, vbWarning.Target.Location.LineNumber));
         }
     }
