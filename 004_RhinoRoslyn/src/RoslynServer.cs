@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
-using Rhino.Runtime.Code;
 using Rhino.Runtime.Code.Diagnostics;
 using Rhino.Runtime.Code.Editing;
 
@@ -12,7 +12,7 @@ namespace RhinoRoslyn
     /// provider, diagnostics from the compiler as a run reads them. Formatting and hover are not
     /// offered.
     /// </summary>
-    abstract class RoslynServer<TCode, TLangVersion> : IEditorSupport<TCode> where TCode : RoslynCode<TLangVersion>
+    abstract class RoslynServer<TCode, TLangVersion> : EditorSupport<TCode> where TCode : RoslynCode<TLangVersion>
     {
         /// <summary>
         /// Created on first completion; it references the host SDK besides the runtime
@@ -20,7 +20,7 @@ namespace RhinoRoslyn
         /// </summary>
         CompletionProvider<TCode, TLangVersion> _completionProvider;
 
-        public EditorSupportCapabilities Capabilities { get; } = new EditorSupportCapabilities
+        public override EditorSupportCapabilities Capabilities { get; } = new EditorSupportCapabilities
         {
             Completion = true,
             Diagnostics = true,
@@ -28,10 +28,10 @@ namespace RhinoRoslyn
             Hover = false,
         };
 
-        public IEnumerable<string> Complete(Code code, int position)
+        public override IEnumerable<string> Complete(TCode code, int position)
         {
             _completionProvider ??= new CompletionProvider<TCode, TLangVersion>(new[] { typeof(Rhino.RhinoDoc).Assembly }, null);
-            return _completionProvider.GetCompletion((TCode)code, position);
+            return _completionProvider.GetCompletion(code, position);
         }
 
         /// <summary>
@@ -39,16 +39,12 @@ namespace RhinoRoslyn
         /// reference query), the references it cannot resolve and, when the build fails, the
         /// compiler's messages.
         /// </summary>
-        public IEnumerable<Diagnostic> Diagnose(Code code, EditorDiagnoseOptions options)
+        public override IEnumerable<Diagnostic> Diagnose(TCode code, EditorDiagnoseOptions options, CancellationToken token)
         {
             var diagnostics = new List<Diagnostic>();
-            RoslynCodeBuilder<TCode, TLangVersion>.Build((TCode)code, ref diagnostics);
+            RoslynCodeBuilder<TCode, TLangVersion>.Build(code, ref diagnostics);
             return code.Diagnostics.Concat(diagnostics).ToList();
         }
-
-        public string Format(Code code, EditorFormatOptions options) => code.Text;
-
-        public string Hover(Code code, int position) => string.Empty;
     }
 
     class RoslynServerCS : RoslynServer<RoslynCodeCS, Microsoft.CodeAnalysis.CSharp.LanguageVersion> { }
