@@ -73,7 +73,7 @@ namespace RhinoCodePlugin.Remote.Client
             return Path.Combine(GetPipesDirectory(), GetPipesFilePrefix() + pipeName);
         }
 
-        static bool IsWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
+        static bool IsWindows => Rhino.Runtime.HostUtils.RunningOnWindows;
 
         static string GetPipesDirectory()
         {

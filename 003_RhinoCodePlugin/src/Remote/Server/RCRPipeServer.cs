@@ -111,15 +111,16 @@ namespace RhinoCodePlugin.Remote.Server
                 // never vanishes between two clients (where pipes are socket files, a client
                 // that connects in that gap is reset).
                 // PipeSecurity is Windows only; elsewhere the socket file is the user's own.
-                var security = Environment.OSVersion.Platform == PlatformID.Win32NT ? CreatePipeSecurity() : null;
-                NamedPipeServerStream next = null;
+                var security = Rhino.Runtime.HostUtils.RunningOnWindows ? CreatePipeSecurity() : null;
+                // Two instances at most: a second client waits on the next one until the current
+                // connection has been served.
+                NamedPipeServerStream NewServer() => new NamedPipeServerStream(PipeInfo.Name, PipeDirection.InOut, 2, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, security);
+                var next = NewServer();
                 while (true)
                 {
-                    // Two instances at most: a second client waits on the next one until the
-                    // current connection has been served.
-                    using var server = next ?? new NamedPipeServerStream(PipeInfo.Name, PipeDirection.InOut, 2, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, security);
+                    using var server = next;
                     server.WaitForConnection();
-                    next = new NamedPipeServerStream(PipeInfo.Name, PipeDirection.InOut, 2, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, security);
+                    next = NewServer();
 
                     RhinoCode.Logger.Info("RhinoCode server client connected");
 
