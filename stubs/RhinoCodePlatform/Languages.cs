@@ -71,7 +71,7 @@ namespace Rhino.Runtime.Code.Languages
 
     /// <summary>
     /// The registered languages: every non-abstract language class in the loaded assemblies,
-    /// found when first asked and again after an assembly loads.
+    /// found when first asked and again after an assembly that may hold one loads.
     /// </summary>
     public sealed class LanguageCollection : IEnumerable<ILanguage>, INotifyCollectionChanged
     {
@@ -83,6 +83,8 @@ namespace Rhino.Runtime.Code.Languages
         {
             AppDomain.CurrentDomain.AssemblyLoad += (s, e) =>
             {
+                if (!MayHoldLanguages(e.LoadedAssembly))
+                    return;
                 _languages = null;
                 CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             };
@@ -98,10 +100,7 @@ namespace Rhino.Runtime.Code.Languages
         List<ILanguage> Discover()
         {
             var languages = new List<ILanguage>();
-            // Only this assembly and those that reference it can hold a language class; the types
-            // of others are not looked at, as some fail to load here.
-            var platform = typeof(ILanguage).Assembly;
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && (a == platform || a.GetReferencedAssemblies().Any(r => r.Name == platform.GetName().Name))))
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(MayHoldLanguages))
             {
                 Type[] types;
                 try { types = assembly.GetTypes(); }
@@ -111,6 +110,14 @@ namespace Rhino.Runtime.Code.Languages
                     languages.Add(_made.GetOrAdd(type, t => (ILanguage)Activator.CreateInstance(t)));
             }
             return languages;
+        }
+
+        // Only this assembly and those that reference it can hold a language class; the types of
+        // others are not looked at, as some fail to load here.
+        static bool MayHoldLanguages(System.Reflection.Assembly assembly)
+        {
+            var platform = typeof(ILanguage).Assembly;
+            return !assembly.IsDynamic && (assembly == platform || assembly.GetReferencedAssemblies().Any(r => r.Name == platform.GetName().Name));
         }
 
         public IEnumerator<ILanguage> GetEnumerator() => Query().GetEnumerator();
