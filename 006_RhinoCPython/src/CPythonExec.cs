@@ -96,10 +96,11 @@ namespace RhinoCPython
         // The inner exception, when present, is the one reported, so the wrapper's message is not
         // shown.
         Exception innerException = ex.InnerException ?? ex;
-        writer.WriteLine($"{innerException.Message}\n{innerException.StackTrace}");
+        var report = $"{innerException.Message}\n{innerException.StackTrace}";
+        writer.WriteLine(report);
         writer.Flush();
         // The innermost frame of the script, listed first, is where its error is.
-        var frame = s_msgParser.Matches($"{innerException.Message}\n{innerException.StackTrace}").Cast<Match>().FirstOrDefault(m => m.Groups["path"].Value == path);
+        var frame = s_msgParser.Matches(report).Cast<Match>().FirstOrDefault(m => m.Groups["path"].Value == path);
         if (frame != null)
           code.Diagnostics = new List<Rhino.Runtime.Code.Diagnostics.Diagnostic> { new RunError(frame, innerException.Message) };
         return false;

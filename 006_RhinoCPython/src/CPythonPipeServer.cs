@@ -413,7 +413,7 @@ namespace RhinoCPython
                 // Message mode lets IsMessageComplete mark the end of one reply. Replies larger
                 // than the 64 KiB buffer are read in several chunks.
                 // Elsewhere pipes are sockets without messages: the server ends a reply by closing.
-                var messageMode = Environment.OSVersion.Platform == PlatformID.Win32NT;
+                var messageMode = Rhino.Runtime.HostUtils.RunningOnWindows;
                 if (messageMode)
                     clientStream.ReadMode = PipeTransmissionMode.Message;
                 int bytesRead;

@@ -64,15 +64,16 @@ namespace RhinoCPython
                 lock (s_writeLock)
                 {
                     // every enclosing namespace is a package too
-                    for (int i = 1; i <= parts.Length; i++)
+                    var folder = root;
+                    foreach (var part in parts)
                     {
-                        var folder = Path.Combine(new[] { root }.Concat(parts.Take(i)).ToArray());
+                        folder = Path.Combine(folder, part);
                         Directory.CreateDirectory(folder);
                         var init = Path.Combine(folder, "__init__.pyi");
                         if (!File.Exists(init))
                             File.WriteAllText(init, string.Empty);
                     }
-                    File.AppendAllText(Path.Combine(new[] { root }.Concat(parts).Concat(new[] { "__init__.pyi" }).ToArray()), stub.ToString());
+                    File.AppendAllText(Path.Combine(folder, "__init__.pyi"), stub.ToString());
                 }
             }
         }

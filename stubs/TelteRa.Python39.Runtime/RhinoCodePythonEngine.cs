@@ -53,7 +53,7 @@ if not isinstance(sys.stdout, ThreadWriter):
     sys.stdout = ThreadWriter(sys.stdout)
     sys.stderr = ThreadWriter(sys.stderr)
 
-def run(name, path, bootstrap, search_paths, extra_builtins, argv, stdout, stderr, cache):
+def run(name, path, bootstrap, search_paths, extra_builtins, argv, stdout, stderr):
     saved_path, saved_argv = list(sys.path), list(sys.argv)
     # packages may have been installed since the last run
     importlib.invalidate_caches()
@@ -66,12 +66,8 @@ def run(name, path, bootstrap, search_paths, extra_builtins, argv, stdout, stder
     if stderr is not None:
         sys.stderr.set(stderr)
     try:
-        code = cache.get(path) if cache is not None else None
-        if code is None:
-            with open(path, encoding='utf-8') as f:
-                code = compile(f.read(), path, 'exec')
-            if cache is not None:
-                cache[path] = code
+        with open(path, encoding='utf-8') as f:
+            code = compile(f.read(), path, 'exec')
         scope = {'__name__': name, '__file__': path, '__builtins__': builtins}
         if bootstrap:
             exec(bootstrap, scope)
@@ -91,11 +87,9 @@ def frames(tb):
 ";
 
         readonly PyModule _helpers;
-        readonly PyDict _cache;
         readonly List<string> _searchPaths = new List<string>();
         readonly Dictionary<string, object> _builtins = new Dictionary<string, object>();
         string[] _sysArgs = new string[0];
-        Stream _stdin;
         Stream _stdout;
 
         public RhinoCodePythonEngine(string runtimeDir, Version version)
@@ -115,7 +109,6 @@ def frames(tb):
             using (Py.GIL())
             {
                 _helpers = PyModule.FromString("_rhinocode_engine", Helpers);
-                _cache = new PyDict();
             }
         }
 
@@ -133,35 +126,28 @@ def frames(tb):
         public void ClearSysArgs() => _sysArgs = new string[0];
 
         /// <summary>
-        /// A null stream keeps the process' own.
+        /// A null stream keeps the process' own. Scripts read no input here.
         /// </summary>
-        public void SetStdIO(Stream stdin, Stream stdout)
-        {
-            _stdin = stdin;
-            _stdout = stdout;
-        }
-        public void ClearStdIO()
-        {
-            _stdin = null;
-            _stdout = null;
-        }
+        public void SetStdIO(Stream stdin, Stream stdout) => _stdout = stdout;
+        public void ClearStdIO() => _stdout = null;
 
+        /// <summary>
+        /// Nothing is cached: the language runs every script with useCache false.
+        /// </summary>
         public void ClearCache()
         {
-            using (Py.GIL())
-                _cache.Clear();
         }
 
         /// <summary>
         /// Runs the file as module scopeName after the bootstrap code; a Python error is thrown as
-        /// a PythonException. With useCache the file's compiled code is kept for the next run; a
-        /// temp file is deleted after the run.
+        /// a PythonException, and its output and errors go to the stdout stream. A temp file is
+        /// deleted after the run.
         /// </summary>
         public void RunScope(string scopeName, string pythonFile, string bootstrapScript, bool tempFile, bool useCache)
         {
             try
             {
-                Run(scopeName, pythonFile, bootstrapScript, _searchPaths, _builtins, _sysArgs, _stdout, _stdout, useCache ? _cache : null);
+                Run(scopeName, pythonFile, bootstrapScript);
             }
             finally
             {
@@ -170,7 +156,7 @@ def frames(tb):
             }
         }
 
-        void Run(string name, string file, string bootstrap, IEnumerable<string> searchPaths, IDictionary<string, object> builtins, string[] args, Stream stdout, Stream stderr, PyDict cache)
+        void Run(string name, string file, string bootstrap)
         {
             using (Py.GIL())
             {
@@ -178,9 +164,9 @@ def frames(tb):
                 {
                     _helpers.InvokeMethod("run",
                         name.ToPython(), file.ToPython(), (bootstrap ?? string.Empty).ToPython(),
-                        new PyList(searchPaths.Select(p => p.ToPython()).ToArray()), builtins.ToPython(),
-                        new PyList(args.Select(a => a.ToPython()).ToArray()),
-                        ToPython(stdout), ToPython(stderr), cache is null ? PyObject.None : cache);
+                        new PyList(_searchPaths.Select(p => p.ToPython()).ToArray()), _builtins.ToPython(),
+                        new PyList(_sysArgs.Select(a => a.ToPython()).ToArray()),
+                        ToPython(_stdout), ToPython(_stdout));
                 }
                 catch (PythonException error) when (error.Traceback != null)
                 {

@@ -12,11 +12,10 @@ namespace RhinoCPython.Packages
   [AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = false)]
   internal sealed class ShippedEngineAssembly : CPythonResource
   {
-    public string AssemblyName { get; }
+    public string AssemblyName => ResourceKey;
 
     public ShippedEngineAssembly(string assemblyName) : base(assemblyName)
     {
-      AssemblyName = assemblyName;
     }
 
     public bool IsInstalled(CPythonRuntime runtime) => File.Exists(runtime.EnginePath);
