@@ -125,8 +125,6 @@ namespace Rhino.UI.Controls
     /// </summary>
     public class Slider : Drawable, INotifyPropertyChanged
     {
-        double? _value1;
-
         public Slider(Control owner, bool twoValues)
         {
         }
@@ -137,15 +135,7 @@ namespace Rhino.UI.Controls
         public int Decimals { get; set; }
         public bool DrawTextLabels { get; set; }
 
-        public double? Value1
-        {
-            get => _value1;
-            set
-            {
-                _value1 = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value1)));
-            }
-        }
+        public double? Value1 { get; set; }
 
         /// <summary>
         /// The range the slider's track shows; nothing is drawn here.
@@ -170,18 +160,11 @@ namespace Rhino.UI.Forms
     /// </summary>
     public class StringBoxDialog : Dialog<bool>
     {
-        readonly TextBox _text = new TextBox();
-
         public StringBoxDialog(string title, string message, bool allowEmpty)
         {
-            Title = title;
-            var ok = new Button { Text = "OK" };
-            ok.Click += (s, e) => Close(allowEmpty || !string.IsNullOrEmpty(_text.Text));
-            Content = new TableLayout(new Label { Text = message }, _text, ok);
-            DefaultButton = ok;
         }
 
-        public string Value => _text.Text;
+        public string Value => null;
     }
 }
 

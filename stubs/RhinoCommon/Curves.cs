@@ -66,7 +66,7 @@ namespace Rhino.Geometry
 
         public virtual int SpanCount => 1;
 
-        public virtual bool IsLinear() => TryGetPolyline(out var polyline) && polyline.All(p => new Line(polyline.First, polyline.Last).DistanceTo(p, false) <= 1e-9);
+        public bool IsLinear() => TryGetPolyline(out var polyline) && polyline.All(p => new Line(polyline.First, polyline.Last).DistanceTo(p, false) <= 1e-9);
 
         public bool IsArc() => TryGetArc(out _);
 
@@ -139,8 +139,6 @@ namespace Rhino.Geometry
 
         public override Point3d PointAt(double t) => Line.PointAt(Line.Length > 0 ? t / Line.Length : 0);
 
-        public override bool IsLinear() => true;
-
         public override bool TryGetPolyline(out Polyline polyline)
         {
             polyline = new Polyline { Line.From, Line.To };
@@ -168,8 +166,6 @@ namespace Rhino.Geometry
         public override Interval Domain => Arc.AngleDomain;
 
         public override Point3d PointAt(double t) => Arc.PointAt(t);
-
-        public override bool IsLinear() => false;
 
         public override bool TryGetArc(out Arc arc)
         {

@@ -318,18 +318,17 @@ namespace Rhino.Geometry
         {
             _radius = center.DistanceTo(start);
             _plane = new Plane(center, start - center, yDirection);
-            _angle = new Interval(0, 0);
-            _angle = new Interval(0, AngleOf(end));
+            var v = end - center;
+            var a = Math.Atan2(v * _plane.YAxis, v * _plane.XAxis);
+            _angle = new Interval(0, a < 0 ? a + 2 * Math.PI : a);
         }
 
         public static Arc Unset => new Arc(Plane.Unset, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
 
-        public Plane Plane { get => _plane; set => _plane = value; }
         public Point3d Center => _plane.Origin;
         public Interval AngleDomain { get => _angle; set => _angle = value; }
         public double Angle => _angle.Length;
         public double AngleDegrees => RhinoMath.ToDegrees(Angle);
-        public double Length => _radius * Angle;
         public bool IsValid => _plane.IsValid && RhinoMath.IsValidDouble(_radius) && _radius > 0 && Angle > 0;
         public Point3d StartPoint => PointAt(_angle.T0);
         public Point3d MidPoint => PointAt(_angle.Mid);
@@ -338,17 +337,6 @@ namespace Rhino.Geometry
         public Point3d PointAt(double angle) => _plane.Origin + _plane.XAxis * (_radius * Math.Cos(angle)) + _plane.YAxis * (_radius * Math.Sin(angle));
 
         public Vector3d TangentAt(double angle) => _plane.YAxis * Math.Cos(angle) - _plane.XAxis * Math.Sin(angle);
-
-        double AngleOf(Point3d point)
-        {
-            var v = point - _plane.Origin;
-            var a = Math.Atan2(v * _plane.YAxis, v * _plane.XAxis);
-            while (a < _angle.T0)
-            {
-                a += 2 * Math.PI;
-            }
-            return a;
-        }
     }
 
     public struct Transform
@@ -402,8 +390,6 @@ namespace Rhino.Geometry
         }
 
         public int SegmentCount => Math.Max(0, Count - 1);
-        public bool IsValid => Count >= 2;
-        public double Length => GetSegments().Sum(s => s.Length);
         public Point3d First => this[0];
         public Point3d Last => this[Count - 1];
 

@@ -26,7 +26,9 @@ namespace Rhino.Geometry
         /// </summary>
         public int PartitionCount => Vertices.Count > 0 && Faces.Count > 0 ? 1 : 0;
 
-        internal bool IsValid => Faces.Count > 0 && Faces.Items.All(f => f.Indices.All(i => i >= 0 && i < Vertices.Count));
+        internal bool IsValid => Faces.Count > 0 && FaceIndicesInRange;
+
+        bool FaceIndicesInRange => Faces.Items.All(f => f.Indices.All(i => i >= 0 && i < Vertices.Count));
 
         /// <summary>
         /// Removes the vertices that no face uses (and their normals) and renumbers the faces.
@@ -34,7 +36,7 @@ namespace Rhino.Geometry
         /// </summary>
         public bool Compact()
         {
-            if (Faces.Items.Any(f => f.Indices.Any(i => i < 0 || i >= Vertices.Count)))
+            if (!FaceIndicesInRange)
             {
                 return false;
             }
@@ -49,8 +51,8 @@ namespace Rhino.Geometry
             }
 
             var newIndex = new int[Vertices.Count];
-            var points = new List<XyzValue>();
-            var normals = new List<XyzValue>();
+            var points = new List<Point3d>();
+            var normals = new List<Vector3d>();
             var keepNormals = Normals.Items.Count == Vertices.Count;
             for (var i = 0; i < Vertices.Count; i++)
             {
@@ -92,7 +94,7 @@ namespace Rhino.Geometry
 
     public class MeshVertexList
     {
-        internal readonly List<XyzValue> Items = new List<XyzValue>();
+        internal readonly List<Point3d> Items = new List<Point3d>();
 
         internal MeshVertexList()
         {
@@ -102,13 +104,13 @@ namespace Rhino.Geometry
 
         public int Add(double x, double y, double z)
         {
-            Items.Add(new XyzValue(x, y, z));
+            Items.Add(new Point3d(x, y, z));
             return Items.Count - 1;
         }
 
-        public Point3d[] ToPoint3dArray() => Items.Select(v => new Point3d(v.X, v.Y, v.Z)).ToArray();
+        public Point3d[] ToPoint3dArray() => Items.ToArray();
 
-        public void SetVertex(int index, Point3d vertex) => Items[index] = new XyzValue(vertex.X, vertex.Y, vertex.Z);
+        public void SetVertex(int index, Point3d vertex) => Items[index] = vertex;
     }
 
     public class MeshFaceList
@@ -130,7 +132,7 @@ namespace Rhino.Geometry
 
     public class MeshVertexNormalList
     {
-        internal readonly List<XyzValue> Items = new List<XyzValue>();
+        internal readonly List<Vector3d> Items = new List<Vector3d>();
         readonly Mesh _mesh;
 
         internal MeshVertexNormalList(Mesh mesh)
@@ -153,45 +155,23 @@ namespace Rhino.Geometry
             }
 
             var vertices = _mesh.Vertices.Items;
-            var sums = new XyzValue[vertices.Count];
+            var sums = new Vector3d[vertices.Count];
             foreach (var face in _mesh.Faces.Items)
             {
-                var normal = XyzValue.Cross(vertices[face.C] - vertices[face.A], vertices[face.D] - vertices[face.B]);
+                var normal = Vector3d.CrossProduct(vertices[face.C] - vertices[face.A], vertices[face.D] - vertices[face.B]);
                 foreach (var i in face.Indices.Distinct())
                 {
                     sums[i] = sums[i] + normal;
                 }
             }
+            for (var i = 0; i < sums.Length; i++)
+            {
+                sums[i].Unitize();
+            }
 
             Items.Clear();
-            Items.AddRange(sums.Select(s => s.Unit()));
+            Items.AddRange(sums);
             return true;
-        }
-    }
-
-    internal struct XyzValue
-    {
-        public readonly double X;
-        public readonly double Y;
-        public readonly double Z;
-
-        public XyzValue(double x, double y, double z)
-        {
-            X = x;
-            Y = y;
-            Z = z;
-        }
-
-        public static XyzValue operator +(XyzValue a, XyzValue b) => new XyzValue(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-
-        public static XyzValue operator -(XyzValue a, XyzValue b) => new XyzValue(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-
-        public static XyzValue Cross(XyzValue a, XyzValue b) => new XyzValue(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
-
-        public XyzValue Unit()
-        {
-            var length = Math.Sqrt(X * X + Y * Y + Z * Z);
-            return length > 0 ? new XyzValue(X / length, Y / length, Z / length) : this;
         }
     }
 

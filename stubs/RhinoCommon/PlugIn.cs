@@ -61,39 +61,42 @@ namespace Rhino.PlugIns
                 types = xcp.Types.Where(t => t != null).ToArray();
             }
 
-            var created = new List<PlugIn>();
-            foreach (var type in types.Where(t => !t.IsAbstract && typeof(PlugIn).IsAssignableFrom(t)))
-            {
-                try
-                {
-                    created.Add((PlugIn)Activator.CreateInstance(type, true));
-                }
-                catch (Exception xcp)
-                {
-                    RhinoApp.WriteLine($"Unable to create plug-in {type.FullName}: {xcp}");
-                }
-            }
+            var created = CreateAll<PlugIn>(types, "plug-in");
             if (created.Count == 0)
             {
                 return created;
             }
 
-            foreach (var type in types.Where(t => !t.IsAbstract && typeof(Command).IsAssignableFrom(t)))
+            foreach (var command in CreateAll<Command>(types, "command"))
             {
-                try
-                {
-                    Command.Register((Command)Activator.CreateInstance(type, true), created[0]);
-                }
-                catch (Exception xcp)
-                {
-                    RhinoApp.WriteLine($"Unable to create command {type.FullName}: {xcp}");
-                }
+                Command.Register(command, created[0]);
             }
 
             s_plugIns.AddRange(created);
             foreach (var plugIn in created.Where(p => p.LoadTime == PlugInLoadTime.AtStartup))
             {
                 plugIn.EnsureLoaded();
+            }
+            return created;
+        }
+
+        /// <summary>
+        /// An instance of each concrete type of types that is a T; one that fails is reported and
+        /// left out.
+        /// </summary>
+        static List<T> CreateAll<T>(Type[] types, string kind)
+        {
+            var created = new List<T>();
+            foreach (var type in types.Where(t => !t.IsAbstract && typeof(T).IsAssignableFrom(t)))
+            {
+                try
+                {
+                    created.Add((T)Activator.CreateInstance(type, true));
+                }
+                catch (Exception xcp)
+                {
+                    RhinoApp.WriteLine($"Unable to create {kind} {type.FullName}: {xcp}");
+                }
             }
             return created;
         }

@@ -91,14 +91,6 @@ namespace Rhino.Runtime
         {
         }
 
-        /// <summary>
-        /// What the host does to send a message to its error-reporting service.
-        /// </summary>
-        public static void SendLogMessageToCloud(LogMessageType msgType, string classname, string desc, string message)
-        {
-            OnSendLogMessageToCloud?.Invoke(msgType, classname, desc, message);
-        }
-
         public static void DebugString(string msg)
         {
             System.Diagnostics.Debug.WriteLine(msg);

@@ -117,8 +117,8 @@ namespace Rhino.UI
     }
 
     /// <summary>
-    /// Lets a page opt its controls out of the panel colours: the setting is kept in the control's
-    /// properties.
+    /// Lets a page opt its controls out of the panel colours; no page here sets it, so none is
+    /// found.
     /// </summary>
     public static class RhinoLayout
     {
@@ -131,18 +131,10 @@ namespace Rhino.UI
             All = ForeColor | BackColor,
         }
 
-        static readonly object s_key = new object();
-
-        public static void SetDisablePanelColorStyling(Eto.Forms.Control control, DisablePanelColorStylingProperty value)
-        {
-            control.Properties[s_key] = value;
-        }
-
         public static bool TryGetDisablePanelColorStyling(Eto.Forms.Control control, out DisablePanelColorStylingProperty value)
         {
-            var found = control.Properties.TryGetValue(s_key, out var stored);
-            value = found ? (DisablePanelColorStylingProperty)stored : DisablePanelColorStylingProperty.None;
-            return found;
+            value = DisablePanelColorStylingProperty.None;
+            return false;
         }
     }
 }
