@@ -30,7 +30,7 @@ namespace RhinoRoslyn
     /// Splits a compiler message such as "file(3,5): error CS0103: text" into path, line, column,
     /// kind, code and message; the location part is optional.
     /// </summary>
-    static readonly Regex s_msgParser = new Regex(@"((?<path>.+?)?\((?<line>\d+),(?<column>\d+)\):\s)?(?<kind>.+?)\s(?<code>.+):\s(?<message>.+)");
+    static readonly Regex s_msgParser = new Regex(@"((?<path>.+?)?\((?<line>\d+),(?<column>\d+)\):\s)?(?<kind>.+?)\s(?<code>.+?):\s(?<message>.+)");
     /// <summary>
     /// Diagnostic codes listed here are dropped when building the error list; matching is by
     /// substring of the parsed code.
@@ -59,17 +59,18 @@ namespace RhinoRoslyn
     static readonly string s_systemPath = Path.GetDirectoryName(typeof(RhinoCode).Assembly.Location);
 
     /// <summary>
-    /// Returns the normalized location of the first loaded, non-dynamic assembly whose simple name
-    /// matches, ignoring case, or null if none does.
+    /// Returns the normalized location of the first loaded assembly with a file on disk whose simple
+    /// name matches, ignoring case, or null if none does.
     /// </summary>
     internal static string GetLoadedAssemblyPath(string name)
     {
-      if (s_assemblies == null)
-        s_assemblies = AppDomain.CurrentDomain.GetAssemblies();
-      foreach (var assembly in s_assemblies)
+      // A local copy, as a load on another thread may clear the cache during the loop.
+      var assemblies = s_assemblies ??= AppDomain.CurrentDomain.GetAssemblies();
+      foreach (var assembly in assemblies)
       {
-        // Dynamic assemblies have no file on disk to reference.
-        if (assembly.IsDynamic || assembly.Location == null)
+        // Dynamic assemblies, and those loaded from bytes (empty location), have no file on disk
+        // to reference.
+        if (assembly.IsDynamic || string.IsNullOrEmpty(assembly.Location))
           continue;
 
         var assemName = assembly.GetName().Name;

@@ -105,10 +105,11 @@ namespace RhinoRoslyn
             try
             {
                 // A compiled entry point, such as top-level statements, takes precedence over a
-                // public Main on the first exported type.
+                // public Main on the first exported type; it gets empty args only if it takes them.
                 if (cache.CompiledAssembly.EntryPoint != null)
                 {
-                    cache.CompiledAssembly.EntryPoint.Invoke(null, new object[] { new string[] { } });
+                    var entryPoint = cache.CompiledAssembly.EntryPoint;
+                    entryPoint.Invoke(null, entryPoint.GetParameters().Length == 0 ? new object[] { } : new object[] { new string[] { } });
                 }
                 else if (method != null)
                 {

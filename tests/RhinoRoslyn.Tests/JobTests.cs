@@ -50,7 +50,7 @@ namespace RhinoRoslyn.Tests
         }
 
         [Fact]
-        public void AssemblyReferences_LoadedByNameOrPathWithCapitals()
+        public void AssemblyReferences_LoadedByNameOrPathWithCapitals_NameLoadedFromBytesReportedMissing()
         {
             var dll = Path.Combine(Scripts.TempFolder(), "MyLib", "Greeter.dll");
             Directory.CreateDirectory(Path.GetDirectoryName(dll));
@@ -62,6 +62,17 @@ namespace RhinoRoslyn.Tests
 
             var output = Scripts.RunFile($"// r \"System.Text.Json\"\n// r \"{dll}\"\nusing System;\nConsole.WriteLine(System.Text.Json.JsonSerializer.Serialize(new[] {{ 1 }}) + MyLib.Greeter.Greet());\n");
             Assert.Equal("[1]Hi from MyLib", output.Trim());
+
+            // an assembly loaded from bytes has no file: its name is reported missing, the script runs
+            using (var bytes = new MemoryStream())
+            {
+                Assert.True(library.WithAssemblyName("GreeterFromBytes").Emit(bytes).Success);
+                System.Reflection.Assembly.Load(bytes.ToArray());
+            }
+            var code = Scripts.CSharpCode("// r \"GreeterFromBytes\"\nSystem.Console.WriteLine(\"runs\");\n");
+            Assert.Equal("runs", Scripts.Run(code, out _).Trim());
+            var missing = Assert.Single(code.Language.EditorSupport.Diagnose(code, new Rhino.Runtime.Code.Editing.EditorDiagnoseOptions()));
+            Assert.Equal(("RSLYN001", 1), (missing.Id, missing.Target.Location.LineNumber));
         }
 
         [Fact]

@@ -60,9 +60,10 @@ namespace RhinoRoslyn.Tests
         }
 
         [Fact]
-        public void EntryPoint_TopLevelStatements_ElseMainOfFirstExportedClass()
+        public void EntryPoint_TopLevelStatementsOrStaticMain_ElseMainOfFirstExportedClass()
         {
             Assert.Equal("top", Scripts.Run(Scripts.CSharpCode("System.Console.WriteLine(\"top\");\npublic class A { public void Main() => System.Console.WriteLine(\"A\"); }"), out _).Trim());
+            Assert.Equal("static", Scripts.Run(Scripts.CSharpCode("public class P { public static void Main() => System.Console.WriteLine(\"static\"); }"), out _).Trim());
 
             var vb = Scripts.Language("VisualBasic");
             var code = vb.CreateCode();
