@@ -24,12 +24,15 @@ namespace RhinoWindows.Tests
     {
       public List<string> Calls;
       public DragDropEffects Effect;
+      public bool Throws;
 
       protected override bool SupportDataObject(DataObject data) => true;
 
       protected override DragDropEffects OnDragEnter(IWin32Window window, DataObject dataObject, Keys keyState, Point point)
       {
         Calls.Add($"enter {keyState} {point.X},{point.Y}");
+        if (Throws)
+          throw new InvalidOperationException("handler failed");
         return Effect;
       }
 
@@ -63,7 +66,7 @@ namespace RhinoWindows.Tests
     static int DragMode(uint id, UnsafeNativeMethods.CRhCmnDropTargetOnMode mode, int value1, int value2)
     {
       var hook = (RhinoDropTarget.OnDragModeHandler)typeof(RhinoDropTarget).GetField("g_on_drag_mode_handler", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-      return hook(id, mode, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, value1, value2, 3, 4);
+      return hook(id, mode, new IntPtr(5), IntPtr.Zero, IntPtr.Zero, value1, value2, 3, 4);
     }
 
     [Fact]
@@ -90,14 +93,33 @@ namespace RhinoWindows.Tests
     }
 
     [Fact]
-    public void EffectRulesKeepSingleEffectsAndReduceCombinationsToNone()
+    public void EffectRulesKeepSingleEffectsAndCombinations()
     {
       _target.Effect = DragDropEffects.Move;
 
       int rc = DragMode(Id, UnsafeNativeMethods.CRhCmnDropTargetOnMode.DropEx, (int)DragDropEffects.Move, (int)(DragDropEffects.Copy | DragDropEffects.Move));
 
       Assert.Equal((int)DragDropEffects.Move, rc);
-      Assert.Equal(new[] { $"dropex {DragDropEffects.Move} {DragDropEffects.None}" }, _target.Calls);
+      Assert.Equal(new[] { $"dropex {DragDropEffects.Move} {DragDropEffects.Copy | DragDropEffects.Move}" }, _target.Calls);
+    }
+
+    [Fact]
+    public void AHandlerThatThrowsIsReportedAndRefusesTheDragWithoutLeavingItsPointersSet()
+    {
+      _target.Throws = true;
+      var reported = new List<string>();
+      Rhino.Runtime.HostUtils.ExceptionReportDelegate report = (source, ex) => reported.Add(ex.Message);
+      Rhino.Runtime.HostUtils.OnExceptionReport += report;
+      try
+      {
+        Assert.Equal(0, DragMode(Id, UnsafeNativeMethods.CRhCmnDropTargetOnMode.Enter, MK_LBUTTON, 0));
+      }
+      finally
+      {
+        Rhino.Runtime.HostUtils.OnExceptionReport -= report;
+      }
+      Assert.Equal(new[] { "handler failed" }, reported);
+      Assert.Equal(IntPtr.Zero, (IntPtr)typeof(RhinoDropTarget).GetField("g_on_data_pointer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
     }
 
     [Fact]

@@ -177,16 +177,13 @@ namespace RhinoWindows.Forms
     }
 
     /// <summary>
-    /// Enum.IsDefined accepts only single named members. For example, 1 (Copy) maps to Copy, while
-    /// 3 (Copy|Move) and 7 (Copy|Move|Link) are not named members and both map to None. Flag
-    /// combinations from native code are therefore reduced to None.
+    /// Keeps the effect bits that the enum defines, so flag combinations from native code such as
+    /// 3 (Copy|Move) and 7 (Copy|Move|Link) arrive whole. Any other bit is dropped.
     /// </summary>
     private static DragDropEffects ToDragDropEffects(int value)
     {
-      // Verify that value is actually in the enum definition range
-      if (Enum.IsDefined(typeof(DragDropEffects), value))
-        return (DragDropEffects) value;
-      return DragDropEffects.None;
+      // Keep only the bits of the enum definition range
+      return (DragDropEffects) value & (DragDropEffects.All | DragDropEffects.Link);
     }
 
     // The input argument should only contains keys combinations of DROPEFFECT_NONE, DROPEFFECT_COPY, DROPEFFECT_MOVE, and DROPEFFECT_LINK.
@@ -238,8 +235,16 @@ namespace RhinoWindows.Forms
         return 0;
       // The data object may be null here, so SupportDataObject overrides must handle null.
       var o = WrapDataObject(oleDataObjectPointer);
-      if (!target.SupportDataObject(o))
+      try
+      {
+        if (!target.SupportDataObject(o))
+          return 0;
+      }
+      catch (Exception exception)
+      {
+        Rhino.Runtime.HostUtils.ExceptionReport(exception);
         return 0;
+      }
       return 1;
     }
 
@@ -322,7 +327,15 @@ namespace RhinoWindows.Forms
 
       var view = Rhino.Display.RhinoView.FromRuntimeSerialNumber(rhinoViewSerialNumber);
 
-      bool result = target.OnDropOnObject(objRef, view, dataObject, ToDragDropEffects(dropEffect), new Point(x, y));
+      bool result = false;
+      try
+      {
+        result = target.OnDropOnObject(objRef, view, dataObject, ToDragDropEffects(dropEffect), new Point(x, y));
+      }
+      catch (Exception exception)
+      {
+        Rhino.Runtime.HostUtils.ExceptionReport(exception);
+      }
       g_ole_data_object_pointer = IntPtr.Zero;
       g_on_data_pointer = IntPtr.Zero;
       return result ? 1 : 0;
@@ -351,7 +364,15 @@ namespace RhinoWindows.Forms
       // OnDropOnLayer can hand it back to native code.
       g_on_data_pointer = layerListControlPointer;
 
-      bool result = target.OnDropOnLayer(doc, layer, dataObject, ToDragDropEffects(dropEffect), new Point(x, y));
+      bool result = false;
+      try
+      {
+        result = target.OnDropOnLayer(doc, layer, dataObject, ToDragDropEffects(dropEffect), new Point(x, y));
+      }
+      catch (Exception exception)
+      {
+        Rhino.Runtime.HostUtils.ExceptionReport(exception);
+      }
       g_ole_data_object_pointer = IntPtr.Zero;
       g_on_data_pointer = IntPtr.Zero;
       return result ? 1 : 0;
@@ -371,7 +392,15 @@ namespace RhinoWindows.Forms
 
       // The view may not resolve and can be null when passed to OnDropOnRhinoView.
       var view = Rhino.Display.RhinoView.FromRuntimeSerialNumber(rhinoViewSerialNumber);
-      bool result = target.OnDropOnRhinoView(view, dataObject, ToDragDropEffects(dropEffect), new Point(x, y));
+      bool result = false;
+      try
+      {
+        result = target.OnDropOnRhinoView(view, dataObject, ToDragDropEffects(dropEffect), new Point(x, y));
+      }
+      catch (Exception exception)
+      {
+        Rhino.Runtime.HostUtils.ExceptionReport(exception);
+      }
 
       g_ole_data_object_pointer = IntPtr.Zero;
       g_on_data_pointer = IntPtr.Zero;
@@ -396,22 +425,29 @@ namespace RhinoWindows.Forms
       var point = new Point(x, y);
 
       // Enter and Over return the resulting effect, and Drop returns 1 or 0. DropEx receives the
-      // default effect in intValue1 and the allowed effects in intValue2. Any other mode returns
-      // 0.
-      switch (mode)
+      // default effect in intValue1 and the allowed effects in intValue2. Any other mode, or a
+      // handler that throws, returns 0.
+      try
       {
-        case UnsafeNativeMethods.CRhCmnDropTargetOnMode.Enter:
-          rc = (int)target.OnDragEnter(proxyWindow, dataObject, ToKeys(intValue1), point);
-          break;
-        case UnsafeNativeMethods.CRhCmnDropTargetOnMode.Over:
-          rc = (int) target.OnDragOver(proxyWindow, dataObject, ToKeys(intValue1), point);
-          break;
-        case UnsafeNativeMethods.CRhCmnDropTargetOnMode.Drop:
-          rc = target.OnDrop(proxyWindow, dataObject, ToDragDropEffects(intValue1), point) ? 1 : 0;
-          break;
-        case UnsafeNativeMethods.CRhCmnDropTargetOnMode.DropEx:
-          rc = (int)target.OnDropEx(proxyWindow, dataObject, ToDragDropEffects(intValue1), ToDragDropEffects(intValue2), point);
-          break;
+        switch (mode)
+        {
+          case UnsafeNativeMethods.CRhCmnDropTargetOnMode.Enter:
+            rc = (int)target.OnDragEnter(proxyWindow, dataObject, ToKeys(intValue1), point);
+            break;
+          case UnsafeNativeMethods.CRhCmnDropTargetOnMode.Over:
+            rc = (int) target.OnDragOver(proxyWindow, dataObject, ToKeys(intValue1), point);
+            break;
+          case UnsafeNativeMethods.CRhCmnDropTargetOnMode.Drop:
+            rc = target.OnDrop(proxyWindow, dataObject, ToDragDropEffects(intValue1), point) ? 1 : 0;
+            break;
+          case UnsafeNativeMethods.CRhCmnDropTargetOnMode.DropEx:
+            rc = (int)target.OnDropEx(proxyWindow, dataObject, ToDragDropEffects(intValue1), ToDragDropEffects(intValue2), point);
+            break;
+        }
+      }
+      catch (Exception exception)
+      {
+        Rhino.Runtime.HostUtils.ExceptionReport(exception);
       }
 
       g_ole_data_object_pointer = IntPtr.Zero;
@@ -432,13 +468,20 @@ namespace RhinoWindows.Forms
 
       var proxyWindow = new ProxyWindow(windowHandle);
 
-      switch (mode)
+      try
       {
-        case UnsafeNativeMethods.CRhCmnDropTargetHwndMode.ResetDropFlags: target.ResetDropFlags();
-          break;
+        switch (mode)
+        {
+          case UnsafeNativeMethods.CRhCmnDropTargetHwndMode.ResetDropFlags: target.ResetDropFlags();
+            break;
 
-        case UnsafeNativeMethods.CRhCmnDropTargetHwndMode.OnDragLeave: target.OnDragLeave(proxyWindow);
-          break;
+          case UnsafeNativeMethods.CRhCmnDropTargetHwndMode.OnDragLeave: target.OnDragLeave(proxyWindow);
+            break;
+        }
+      }
+      catch (Exception exception)
+      {
+        Rhino.Runtime.HostUtils.ExceptionReport(exception);
       }
       g_on_data_pointer = IntPtr.Zero;
     }
@@ -687,7 +730,7 @@ namespace RhinoWindows.Forms
     /// </returns>
     public DragDropEffects DefaultEffectsValue
     {
-      // Goes through ToDragDropEffects, so a combination stored natively reads back as None.
+      // Goes through ToDragDropEffects, so a combination stored natively reads back whole.
       get { return (ToDragDropEffects (UnsafeNativeMethods.CRhCmnDropTarget_DefaultOnEventReturnCode(Id))); } 
       set { UnsafeNativeMethods.CRhCmnDropTarget_SetDefaultOnEventReturnCode(Id, (int)value); }
     }
