@@ -30,8 +30,8 @@ namespace RhinoWindows.Controls.Render
 
     /// <summary>
     /// This holds the native sub-node control. It stays zero until BuildWindowCore has pushed every
-    /// initial setting, and it always stays zero in design mode, so every native call in this class
-    /// is guarded by PointerInitialized.
+    /// initial setting, goes back to zero in DestroyWindowCore, and always stays zero in design
+    /// mode, so every native call in this class is guarded by PointerInitialized.
     /// </summary>
     private nint m_pointer = IntPtr.Zero;
     private bool PointerInitialized => IntPtr.Zero != m_pointer;
@@ -56,6 +56,8 @@ namespace RhinoWindows.Controls.Render
 
       var hwnd = UnsafeNativeMethods.CRhRdkSubNodeCtrl_GetWindowHandle(pointer);
 
+      UnsafeNativeMethods.CRhRdkSubNodeCtrl_SetParentInstanceId(pointer, ParentInstanceId);
+      UnsafeNativeMethods.CRhRdkSubNodeCtrl_SetParentInstanceIdList(pointer, ParentInstanceIdList == null ? 0 : ParentInstanceIdList.Length, ParentInstanceIdList ?? new Guid[0]);
 
       // A null slot name is sent as an empty string, so the native side always receives a string
       // here.
@@ -123,12 +125,13 @@ namespace RhinoWindows.Controls.Render
     /// <summary>
     /// Pushes the section's background colour and controller into the native control. The handler
     /// removes itself only after a controller has been handed over. When ViewModel is still null,
-    /// or a call throws, it stays subscribed and tries again on the next DataChanged.
+    /// the native control is not there, or a call throws, it stays subscribed and tries again on
+    /// the next DataChanged.
     /// </summary>
     private void HostSectionDataChanged(object sender, Rhino.UI.Controls.DataSource.EventArgs e)
     {
       WpfCollapsibleSectionHost host = Section as WpfCollapsibleSectionHost;
-      if (host != null)
+      if (host != null && PointerInitialized)
       {
         try
         {
@@ -259,12 +262,15 @@ namespace RhinoWindows.Controls.Render
 
     /// <summary>
     /// The native control is deleted only when a real window was built. In design mode the handle
-    /// is zero and no native object was ever created.
+    /// is zero and no native object was ever created. The pointer goes back to zero, so later
+    /// property changes only store their values and messages and section events skip the native
+    /// calls.
     /// </summary>
     protected override void DestroyWindowCore(System.Runtime.InteropServices.HandleRef hwnd)
     {
       if (hwnd.Handle != IntPtr.Zero)
         UnsafeNativeMethods.CRhRdkSubNodeCtrl_Delete(m_pointer);
+      m_pointer = IntPtr.Zero;
     }
 
 
@@ -316,9 +322,7 @@ namespace RhinoWindows.Controls.Render
       e.RoutedEvent = SubNodeControl.ParentInstanceIdChangedEvent;
       RaiseEvent(e);
 
-      // Before the native control exists, the new id is only stored. BuildWindowCore does not push
-      // ParentInstanceId, so an id set before creation reaches the native side only when the
-      // property changes again.
+      // Before the native control exists, the new id is only stored, and BuildWindowCore pushes it.
       if (PointerInitialized)
       {
         UnsafeNativeMethods.CRhRdkSubNodeCtrl_SetParentInstanceId(m_pointer, newValue);
