@@ -161,11 +161,15 @@ internal static class EtoStyles
   // See: https://github.com/MicrosoftEdge/WebView2Feedback/issues/2699
   // While we wait for Microsoft to address the underlying issue, we sidestep the problem by
   // returning an already awaited CoreEnvironment that was created on the main thread.
-  private static async Task<CoreWebView2Environment> GetWebView2Environment()
+  private static Task<CoreWebView2Environment> s_webView2Environment;
+
+  private static Task<CoreWebView2Environment> GetWebView2Environment()
   {
-    // All WebView2 controls share one user data folder, taken from the Rhino data directory.
-    var userDataFolder = Rhino.RhinoApp.GetDataDirectory(true, true);
-    return await CoreWebView2Environment.CreateAsync(null, userDataFolder, null);
+    // The first call makes the environment on the main thread; every call, from any thread, gets
+    // that one. All WebView2 controls share one user data folder, taken from the Rhino data
+    // directory.
+    return Eto.Forms.Application.Instance.Invoke(() =>
+      s_webView2Environment ??= CoreWebView2Environment.CreateAsync(null, Rhino.RhinoApp.GetDataDirectory(true, true), null));
   }
 
   private static void SetNoAutoScroll(Grid grid)
