@@ -485,7 +485,7 @@ namespace RhinoWindows.Runtime
 
       try
       {
-        var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Services\cexecsvc", false);
+        using var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Services\cexecsvc", false);
         if (key != null)
           return true;
       }

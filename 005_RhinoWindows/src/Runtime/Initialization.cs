@@ -30,6 +30,7 @@ namespace RhinoWindows.Runtime
     static bool g_runtime_initialized; // = false;
     static string _user_email;
     static RaygunClient g_raygun_client;
+    static RaygunClient g_raygun_log_client;
     #endregion
 
     #region Initialize RhinoCommon
@@ -176,19 +177,19 @@ namespace RhinoWindows.Runtime
       // so we don't have to construct it every time this gets called
       try
       {
-        // The client is created once and shared with ExceptionReporter, whichever of the two runs
-        // first.
-        if (g_raygun_client == null)
+        // The client is created once. ExceptionReporter keeps its own, which sends to the
+        // exceptions project.
+        if (g_raygun_log_client == null)
         {
-          g_raygun_client = new RaygunClient("YOUR_RAYGUN_LOG_API_KEY");
-          g_raygun_client.ApplicationVersion = Rhino.RhinoApp.Version.ToString();
+          g_raygun_log_client = new RaygunClient("YOUR_RAYGUN_LOG_API_KEY");
+          g_raygun_log_client.ApplicationVersion = Rhino.RhinoApp.Version.ToString();
           string email = Rhino.Runtime.Analytics.UserId.ToString();
           if (!string.IsNullOrWhiteSpace(email))
-            g_raygun_client.User = email;
+            g_raygun_log_client.User = email;
         }
       }
       catch (Exception ) { }
-      if (g_raygun_client == null)
+      if (g_raygun_log_client == null)
         return;
 
       try
@@ -227,7 +228,7 @@ namespace RhinoWindows.Runtime
         catch (Exception) { }
         m.Details.UserCustomData = userCustomData;
 
-        g_raygun_client.Send(m);
+        g_raygun_log_client.Send(m);
       }
       catch (Exception)
       {

@@ -15,10 +15,10 @@ namespace RhinoWindows.Runtime;
      {
        // Opens the 64-bit registry view, so these values are read from the native hive even in a
        // 32-bit process.
-       var hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+       using var hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
        if (hklm == null) return "Unknown";
        
-       var sos = hklm.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion");
+       using var sos = hklm.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion");
 
        if (sos == null) return "Unknown";
 
@@ -45,9 +45,10 @@ namespace RhinoWindows.Runtime;
      // When RHINO_TOKEN is set, a server stays "Server" even if interactive use is allowed.
      var hasRunnerToken = !string.IsNullOrWhiteSpace(Environment.GetEnvironmentVariable("RHINO_TOKEN"));
 
-     // If the installation type is server but we're suitably permissive, let's consider that client.
+     // If the installation type is server but we're suitably permissive, let's consider that client,
+     // unless we're in a container.
      if (string.Compare(installationType, "server", true) == 0 &&
-         !hasRunnerToken && HostUtils.IsRhinoAllowedToRunInteractivelyOnWindowsServer)
+         !hasRunnerToken && HostUtils.IsRhinoAllowedToRunInteractivelyOnWindowsServer && !HostUtils.RunningInWindowsContainer)
      {
        return "Client";
      }
