@@ -45,10 +45,9 @@ namespace RhinoWindows.Runtime;
      // When RHINO_TOKEN is set, a server stays "Server" even if interactive use is allowed.
      var hasRunnerToken = !string.IsNullOrWhiteSpace(Environment.GetEnvironmentVariable("RHINO_TOKEN"));
 
-     // If the installation type is server but we're suitably permissive, let's consider that client,
-     // unless we're in a container.
+     // If the installation type is server but we're suitably permissive, let's consider that client.
      if (string.Compare(installationType, "server", true) == 0 &&
-         !hasRunnerToken && HostUtils.IsRhinoAllowedToRunInteractivelyOnWindowsServer && !HostUtils.RunningInWindowsContainer)
+         !hasRunnerToken && HostUtils.IsRhinoAllowedToRunInteractivelyOnWindowsServer)
      {
        return "Client";
      }
