@@ -52,13 +52,13 @@ namespace ConstraintsUI
         parameterSlider.PropertyChanged -= ParameterSlider_PropertyChanged;
         parameterSlider.Value1 = pointOnLine.LineParameter;
         parameterSlider.PropertyChanged += ParameterSlider_PropertyChanged;
+        parameterSlider.Enabled = true;
       }
       else
       {
         lineLabel.Text = "";
         pointLabel.Text = "";
-        // A constraint of another type disables the slider; nothing in this class enables it
-        // again.
+        // A constraint of another type disables the slider until a point-on-line one is shown.
         parameterSlider.Enabled = false;
       }
     }

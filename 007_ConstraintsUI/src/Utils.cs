@@ -126,7 +126,7 @@ static class Utils
 
   public static Point3d[] GetParticlePoints(this Curve curve, double tolerance)
   {
-    var points = new SimpleArrayPoint3d();
+    using var points = new SimpleArrayPoint3d();
     ConstraintsNativeMethods.UnsafeNativeMethods.TryGetCurveParticlePoints(curve.ConstPointer(), points.NonConstPointer(), tolerance);
     return points.ToArray();
   }

@@ -91,13 +91,15 @@ namespace ConstraintsUI.Tests
         }
 
         [Fact]
-        public void ConstraintCommands_LineOffEveryNamedPlaneOrCancelledPick_StoreNothing()
+        public void ConstraintCommands_LineOffEveryNamedPlaneOrCancelledPickOrSameLineTwice_StoreNothing()
         {
             var sloped = Sketches.Doc.Objects.AddLine(new Point3d(1, 1, 1), new Point3d(2, 3, 4));
+            var a = Sketches.Line(0, 1, 3, 1);
             var sketch = Sketches.NewSketch("Errors");
             Sketches.Run("-LengthConstraint", "", sloped, "5");
             Sketches.Run("-LengthConstraint", "", "");
-            Sketches.Run("-ParallelConstraint", "", Sketches.Line(0, 1, 3, 1), sloped);
+            Sketches.Run("-ParallelConstraint", "", a, sloped);
+            Sketches.Run("-ParallelConstraint", "", a, a);
             Assert.Empty(Sketches.Sets.ConstraintsFromId(sketch.Id));
         }
     }

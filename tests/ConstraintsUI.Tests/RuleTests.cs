@@ -81,6 +81,8 @@ namespace ConstraintsUI.Tests
             var copy = Assert.Single(set);
             Assert.Equal((pointOnLine.Id, 0.3), (copy.Id, ((PointOnLineConstraint)copy).LineParameter));
             Assert.Equal("Deck", ((SketchConstraint)copy).NamedConstructionPlane);
+            // The owner's wrapper that a constraint hands out does not own the set.
+            copy.Constraints.Dispose();
             Assert.True(Sketches.Sets.AddSet(set));
             Assert.True(((SketchConstraint)Sketches.Sets.ConstraintFromId(copy.Id)).TryGetPlane(out deck));
             Assert.Equal(Sketches.Deck.Origin, deck.Origin);

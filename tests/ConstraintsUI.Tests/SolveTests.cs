@@ -115,6 +115,18 @@ namespace ConstraintsUI.Tests
         }
 
         [Fact]
+        public void UniqueGoal_OnAnExistingParticle_ItsOwnParticlesAreAnchoredAlike()
+        {
+            var wrapper = new KangarooWrapper.PhysicalSystemWrapper(Tolerance);
+            wrapper.PhysicalSystem.AddParticle(Point3d.Origin, 1.0);
+            wrapper.AddGoalUnique(new KangarooSolver.Goals.Spring(Point3d.Origin, new Point3d(2, 0, 0), 4, 1));
+            Assert.True(wrapper.Solve());
+            var particles = wrapper.PhysicalSystem.Particles;
+            Assert.Equal(4, particles[1].Position.DistanceTo(particles[2].Position), 3);
+            Assert.Equal(1, (particles[1].Position.X + particles[2].Position.X) / 2, 6);
+        }
+
+        [Fact]
         public void Solve_UnsatisfiableSystemIsNotSolved_DeletedCurvesConstraintIsLeftOut()
         {
             var a = Sketches.Line(0, 1, 3, 1);

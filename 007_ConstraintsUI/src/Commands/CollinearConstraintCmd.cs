@@ -33,7 +33,7 @@ namespace ConstraintsUI.Commands
       string constructionPlane;
       Plane plane;
 
-      // GetTwoLines rejects the same ObjRef picked twice and requires both lines to share one
+      // GetTwoLines rejects the same line picked twice and requires both lines to share one
       // cplane.
       if (!GetTwoLines(out objRefOne, out linearOne, out objRefTwo, out linearTwo, out constructionPlane, out plane))
         return Result.Cancel;

@@ -260,8 +260,8 @@ namespace ConstraintsUI.Commands
 
       docContext.Views.Redraw();
 
-      // This compares ObjRef instances, not object ids.
-      if (objOne == objTwo)
+      // The same object, or the same segment of it, picked twice is one item.
+      if (objOne.ObjectId == objTwo.ObjectId && objOne.GeometryComponentIndex.Equals(objTwo.GeometryComponentIndex))
       {
         Rhino.RhinoApp.WriteLine("Items must be different");
         return false;

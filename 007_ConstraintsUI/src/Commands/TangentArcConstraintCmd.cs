@@ -59,7 +59,7 @@ namespace ConstraintsUI.Commands
             AddFeedbackDraw(lineTwo);
 
             // The same object picked twice cannot serve as both tangent lines.
-            if (refLineOne == refLineTwo)
+            if (refLineOne.ObjectId == refLineTwo.ObjectId && refLineOne.GeometryComponentIndex.Equals(refLineTwo.GeometryComponentIndex))
             {
                 Rhino.RhinoApp.WriteLine("Lines must be different");
                 return Result.Failure;

@@ -46,7 +46,7 @@ namespace ConstraintsUI.ConstraintsSDK
         {
             get
             {
-                var sw = new StringWrapper();
+                using var sw = new StringWrapper();
                 // Native code writes into the wrapper's buffer, which is then read back as a
                 // managed string.
                 UnsafeNativeMethods.ConstraintName(CppPtr, sw.NonConstPointer);
@@ -54,7 +54,7 @@ namespace ConstraintsUI.ConstraintsSDK
             }
             set
             {
-                var sw = new StringWrapper(value);
+                using var sw = new StringWrapper(value);
                 UnsafeNativeMethods.ConstraintSetName(CppPtr, sw.NonConstPointer);
             }
         }
@@ -64,7 +64,7 @@ namespace ConstraintsUI.ConstraintsSDK
         /// </summary>
         public bool GetCategory(out string category)
         {
-            var sw = new StringWrapper();
+            using var sw = new StringWrapper();
             var retVal = UnsafeNativeMethods.ConstraintCategory(CppPtr, sw.NonConstPointer);
             category = sw.ToString();
             return retVal;
@@ -72,7 +72,7 @@ namespace ConstraintsUI.ConstraintsSDK
 
         public bool GetSubcategory(out string subcategory)
         {
-            var sw = new StringWrapper();
+            using var sw = new StringWrapper();
             var retVal = UnsafeNativeMethods.ConstraintSubcategory(CppPtr, sw.NonConstPointer);
             subcategory = sw.ToString();
             return retVal;
@@ -82,7 +82,7 @@ namespace ConstraintsUI.ConstraintsSDK
         {
             get
             {
-                var identifiers = new SimpleConstraintObjectIdentifierArray();
+                using var identifiers = new SimpleConstraintObjectIdentifierArray();
                 // Native code fills the array; ToArray copies it into managed values.
                 UnsafeNativeMethods.ConstraintGetAssociatedObjects(CppPtr, identifiers.CppPtr);
                 return identifiers.ToArray();
@@ -98,7 +98,7 @@ namespace ConstraintsUI.ConstraintsSDK
         {
             get
             {
-                var sw = new StringWrapper();
+                using var sw = new StringWrapper();
                 UnsafeNativeMethods.ConstraintTypeName(CppPtr, sw.NonConstPointer);
                 return sw.ToString();
             }

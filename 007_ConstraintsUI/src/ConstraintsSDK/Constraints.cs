@@ -48,13 +48,13 @@ namespace ConstraintsUI.ConstraintsSDK
       {
         // The native side writes the name into the wrapper's buffer, which is then converted to a
         // managed string.
-        StringWrapper sw = new StringWrapper();
+        using StringWrapper sw = new StringWrapper();
         ConstraintsNativeMethods.UnsafeNativeMethods.ConstraintsGetName(CppPtr, sw.NonConstPointer);
         return sw.ToString();
       }
       set
       {
-        StringWrapper sw = new StringWrapper(value);
+        using StringWrapper sw = new StringWrapper(value);
         ConstraintsNativeMethods.UnsafeNativeMethods.ConstraintsSetName(CppPtr, sw.NonConstPointer);
       }
     }
@@ -115,7 +115,7 @@ namespace ConstraintsUI.ConstraintsSDK
     {
       get
       {
-        SimpleArrayGuid rc = new SimpleArrayGuid();
+        using SimpleArrayGuid rc = new SimpleArrayGuid();
         ConstraintsNativeMethods.UnsafeNativeMethods.ConstraintsGetAdditionalObjects(CppPtr, rc.NonConstPointer());
         return rc.ToArray();
       }
@@ -172,12 +172,12 @@ namespace ConstraintsUI.ConstraintsSDK
     }
 
     /// <summary>
-    /// Frees the native set and clears the pointer. CanDelete is not checked here, so disposing a
-    /// wrapper built from a borrowed pointer also deletes that set.
+    /// Frees the native set and clears the pointer, only when this wrapper owns it; a wrapper built
+    /// from a borrowed pointer leaves that set alone.
     /// </summary>
     public void Dispose()
     {
-      if (!Disposed)
+      if (CanDelete && !Disposed)
       {
         ConstraintsNativeMethods.UnsafeNativeMethods.DeleteConstraints(CppPtr);
         CppPtr = IntPtr.Zero;

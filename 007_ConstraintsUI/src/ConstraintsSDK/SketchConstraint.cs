@@ -20,13 +20,13 @@ namespace ConstraintsUI.ConstraintsSDK
     {
       get
       {
-        var sw = new StringWrapper();
+        using var sw = new StringWrapper();
         ConstraintsNativeMethods.UnsafeNativeMethods.SketchConstraintGetCPlaneName(CppPtr, sw.NonConstPointer);
         return sw.ToString();
       }
       set
       {
-        var sw = new StringWrapper(value);
+        using var sw = new StringWrapper(value);
         ConstraintsNativeMethods.UnsafeNativeMethods.SketchConstraintSetCPlaneName(CppPtr, sw.NonConstPointer);
       }
     }

@@ -66,8 +66,11 @@ namespace ConstraintsUI.KangarooWrapper
                 // Solve get one; this relies on particles being added and never removed.
                 for (int i = anchors.Count; i < PhysicalSystem.Particles.Count; i++)
                 {
+                    // The anchor takes particle i itself; a match by position could pick another
+                    // particle at the same place.
                     DecayingAnchor anchor = new DecayingAnchor(PhysicalSystem.Particles[i].Position);
-                    AddGoal(anchor);
+                    anchor.PIndex = new[] { i };
+                    AddGoalNoPIndexAssignment(anchor);
                     anchors.Add(anchor);
                 }
                 try
