@@ -83,8 +83,7 @@ namespace RhinoCodePlugin
 
                 methodResult = method(doc);
                 if (methodResult == Result.Nothing) { continue; }
-                // The command reports Cancel even when the chosen handler succeeded.
-                return Result.Cancel;
+                return methodResult;
             }
             return Result.Cancel;
         }
@@ -151,7 +150,16 @@ namespace RhinoCodePlugin
                 }
             }
 
-            public Encoding OutputEncoding { get; set; } = Encoding.UTF8;
+            Encoding _outputEncoding = Encoding.UTF8;
+            // Kept across writes, so a character whose bytes are split between two writes decodes
+            // whole.
+            Decoder _decoder = Encoding.UTF8.GetDecoder();
+
+            public Encoding OutputEncoding
+            {
+                get { return _outputEncoding; }
+                set { _outputEncoding = value; _decoder = value.GetDecoder(); }
+            }
 
             public override long Seek(long offset, SeekOrigin origin)
             {
@@ -177,9 +185,11 @@ namespace RhinoCodePlugin
                 // The lock keeps concurrent writers from interleaving text inside one chunk.
                 lock (_writeLock)
                 {
-                    // Decodes as UTF-8 regardless of OutputEncoding; a multi-byte character split
-                    // across two writes decodes as replacement characters.
-                    var str = Encoding.UTF8.GetString(buffer, offset, count);
+                    // Decodes with OutputEncoding; the bytes of a character that is not complete yet
+                    // wait in the decoder for the next write.
+                    var chars = new char[_decoder.GetCharCount(buffer, offset, count)];
+                    _decoder.GetChars(buffer, offset, count, chars, 0);
+                    var str = new string(chars);
                     RhinoApp.Write(str);
                 }
             }

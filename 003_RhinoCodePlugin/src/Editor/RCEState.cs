@@ -85,6 +85,8 @@ namespace RhinoCodePlugin.Editor
     public override void Dispose()
     {
       RCE.SharedStateChanged -= OnStateChanged;
+      foreach (var language in RhinoCode.Languages)
+        language.Status.StatusChanged -= OnLanguageStatusChanged;
 
       foreach (var code in Codes)
         RemoveCodeAndUnsubscribe(code);

@@ -852,7 +852,7 @@ namespace RhinoCodePlugin.Editor
             string fileUrl = "\"" + targetPath + "\"";
             if (File.Exists(targetPath))
             {
-                fileUrl = "/select " + fileUrl;
+                fileUrl = "/select," + fileUrl;
             }
             Process.Start(new ProcessStartInfo("explorer.exe", fileUrl) { UseShellExecute = true });
         }

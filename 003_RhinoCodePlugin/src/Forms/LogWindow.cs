@@ -83,7 +83,7 @@ class LogWindow : BaseForm
         {
             _logText.Text += e.FormattedMessage;
             // Moving the caret to the end keeps the newest entry in view.
-            _logText.CaretIndex = _logText.Text.Length - 1;
+            _logText.CaretIndex = _logText.Text.Length;
         });
     }
 }

@@ -18,10 +18,9 @@ namespace RhinoCodePlugin.Editor.Commands
     public override void ExecuteWith(RCE rce)
     {
       var code = rce.ActiveState.ActiveCode;
-      // With no active code there is nothing to format, so the editor is closed instead.
+      // With no active code there is nothing to format.
       if (code is null)
       {
-        rce.Close();
         return;
       }
 

@@ -32,8 +32,10 @@ namespace RhinoCodePlugin.Editor.Commands
 
         if (!restore_ok)
         {
-          // A restore failure is reported, yet the code is still run afterwards.
+          // A restore failure is reported and the code is not run without its packages.
           rce.NotifyError("Error restoring packages");
+          rce.ActiveState.CurrentState = State.EditingCode;
+          return;
         }
         
         var result = RunCode(rce, code);

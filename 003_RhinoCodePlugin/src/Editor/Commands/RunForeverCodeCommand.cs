@@ -2,7 +2,7 @@ using RhinoCodePlugin.Editor.Attributes;
 
 namespace RhinoCodePlugin.Editor.Commands
 {
-  [CommandInfo("rhinocode.editor.runCodeForever", "Run (Interactive)", "Run active code interactively", Eto.Forms.Keys.Shift | Eto.Forms.Keys.R)]
+  [CommandInfo("rhinocode.editor.runCodeForever", "Run (Interactive)", "Run active code interactively", Eto.Forms.Keys.Alt | Eto.Forms.Keys.R)]
   class RunForeverCodeCommand : BaseCommand
   {
     public RunForeverCodeCommand() : base("PlayForeverButton.png") { }

@@ -34,8 +34,10 @@ namespace RhinoCodePlugin.Editor.Controls
       set
       {
         _highlighted = value;
-        // Setting this replaces the shown image even while the pointer is over the control.
-        Image = Highlighted ? IconHighlighted : IconDefault;
+        // Setting this replaces the shown image even while the pointer is over the control; a
+        // disabled control keeps its faded image.
+        if (Enabled)
+          Image = Highlighted ? IconHighlighted : IconDefault;
       }
     }
 
@@ -72,7 +74,7 @@ namespace RhinoCodePlugin.Editor.Controls
       else if (IconDefault is not null)
       {
         var iconSize = IconDefault.Size;
-        var bitmap = new Bitmap(IconDefault);
+        using var bitmap = new Bitmap(IconDefault);
         var grayImage = new Bitmap(iconSize, PixelFormat.Format32bppRgba);
         for (var x = 0; x < iconSize.Width; x++)
         {

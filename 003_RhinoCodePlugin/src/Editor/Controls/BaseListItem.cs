@@ -20,12 +20,12 @@ namespace RhinoCodePlugin.Editor.Controls
 
     public BaseListItem(bool selectable)
     {
-      if (!selectable) return;
-      
       var color = new Color(SystemColors.Highlight);
       // The selected background is the system highlight colour at half its alpha.
       color.A *= 0.5f;
       _selectedBackground = color;
+
+      if (!selectable) return;
       
       MouseDown += OnMouseDown;
       MouseEnter += OnMouseEnter;

@@ -28,8 +28,12 @@ namespace RhinoCodePlugin.Editor.Controls
     void ChangeAnimationFrame(object sender, EventArgs e)
     {
       // This guards against an empty frame list, for example when the style has no sequence for
-      // this icon.
-      if (_frameIndex >= _frames.Count) return;
+      // this icon; a shorter sequence than the last one starts again from its first frame.
+      if (_frameIndex >= _frames.Count)
+      {
+        _frameIndex = 0;
+        return;
+      }
       
       Image = _frames[(int)_frameIndex];
       _frameIndex++;

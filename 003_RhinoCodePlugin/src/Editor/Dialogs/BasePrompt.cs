@@ -111,9 +111,8 @@ namespace RhinoCodePlugin.Editor.Dialogs
       {
         case Keys.Up:
           index--;
-          // Moving up from the first item wraps to the last; from -1 with nothing selected it goes
-          // to -2 and stays out of range.
-          if (index == -1)
+          // Moving up from the first item, or with nothing selected, wraps to the last.
+          if (index < 0)
           {
             index = count - 1;
           }

@@ -506,7 +506,7 @@ class WelcomePanel : BasePanel, IStatedControl
     foreach (var lang in nonReadyLanguages)
     {
       // check the languages current state
-      if (lang.Status.CurrentState is LanguageWaitQuestionState question)
+      if (lang.Status.CurrentState is LanguageWaitQuestionState question && !_queries.Contains(question))
       {
         _queries.Add(question);
       }

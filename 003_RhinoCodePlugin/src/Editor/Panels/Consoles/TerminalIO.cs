@@ -17,8 +17,15 @@ namespace RhinoCodePlugin.Editor.Panels.Consoles
     /// </summary>
     readonly WeakReference<TerminalTray> _tty;
     readonly object _writeLock = new object();
+    Encoding _outputEncoding = Encoding.UTF8;
+    // Kept across writes, so a character whose bytes are split between two writes decodes whole.
+    Decoder _decoder = Encoding.UTF8.GetDecoder();
 
-    public Encoding OutputEncoding { get; set; } = Encoding.UTF8;
+    public Encoding OutputEncoding
+    {
+      get => _outputEncoding;
+      set { _outputEncoding = value; _decoder = value.GetDecoder(); }
+    }
 
     internal TerminalIO(TerminalTray tty)
     {
@@ -66,15 +73,17 @@ namespace RhinoCodePlugin.Editor.Panels.Consoles
         // call order.
         lock (_writeLock)
         {
+          // Bytes are decoded with OutputEncoding; those of a character that is not complete yet
+          // wait in the decoder for the next write.
+          var chars = new char[_decoder.GetCharCount(buffer, offset, count)];
+          _decoder.GetChars(buffer, offset, count, chars, 0);
           if (IsErrorStream)
           {
-            // Bytes are always decoded as UTF-8, whatever OutputEncoding is set to. A multi-byte
-            // character split across two writes decodes as replacement characters.
-            tty.WriteError(Encoding.UTF8.GetString(buffer, offset, count));
+            tty.WriteError(new string(chars));
           }
           else
           {
-            tty.Write(Encoding.UTF8.GetString(buffer, offset, count));
+            tty.Write(new string(chars));
           }
         }
       }

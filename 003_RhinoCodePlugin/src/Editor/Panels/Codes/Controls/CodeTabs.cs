@@ -651,7 +651,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
             }
 
 
-            Pen borderPen = new Pen(BorderColor, _borderThickness);
+            using Pen borderPen = new Pen(BorderColor, _borderThickness);
 
             if (_tabs.Any())
                 g.DrawLine(borderPen, new PointF(0, 0), new PointF(rect.Width, 0));
@@ -897,7 +897,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
                 if (tabUnderMouse != null)
                 {
                     RectangleF hitRect = RectangleF.Inflate(tabUnderMouse.AbsRects.CloseRect, _hitSize);
-                    if (tabUnderMouse.Closable)
+                    if (CanCloseTabs && tabUnderMouse.Closable)
                     {
                         if (buttons.HasFlag(MouseButtons.Middle) || hitRect.Contains(point))
                         {
@@ -911,12 +911,12 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
                     {
                         RectangleF optsHitRect = RectangleF.Inflate(tabUnderMouse.AbsRects.OptsRect, _hitSize);
                         RectangleF ctxHitRect = RectangleF.Inflate(tabUnderMouse.AbsRects.CtxRect, _hitSize);
-                        if (optsHitRect.Contains(point))
+                        if (CanOpenTabOptions && optsHitRect.Contains(point))
                         {
                             TabOptions?.Invoke(this, new Code.CodeIdEventArgs(tabUnderMouse.Id));
                             return;
                         }
-                        else if (ctxHitRect.Contains(point))
+                        else if (CanOpenTabMenu && ctxHitRect.Contains(point))
                         {
                             OnTabContextMenuClick();
                             return;
@@ -925,6 +925,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
 
                     // Only raises TabChange and does not set _selectedIndex. The drag logic
                     // assumes the handler selects or focuses this tab before the mouse moves.
+                    if (!CanSwitchTabs && codeIndex != _selectedIndex) return;
                     TabChange?.Invoke(this, new Code.CodeIdEventArgs(_tabs[codeIndex].Id));
 
 

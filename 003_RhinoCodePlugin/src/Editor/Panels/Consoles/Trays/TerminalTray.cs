@@ -96,12 +96,13 @@ namespace RhinoCodePlugin.Editor.Panels.Consoles.Trays
       var backgroundLineColor = isDark ? Color.FromGrayscale(0.1f) : Color.FromGrayscale(0.92f);
 
       // Paint the panel's background gradient.
-      e.Graphics.FillRectangle(
-        new LinearGradientBrush(
+      using var gradientBrush = new LinearGradientBrush(
           backgroundColor,
           accentColor,
           new PointF(0, e.ClipRectangle.Height - 50),
-          new PointF(0, e.ClipRectangle.Height)),
+          new PointF(0, e.ClipRectangle.Height));
+      e.Graphics.FillRectangle(
+          gradientBrush,
           e.ClipRectangle
       );
 
@@ -114,8 +115,9 @@ namespace RhinoCodePlugin.Editor.Panels.Consoles.Trays
           x + e.ClipRectangle.Height,
           e.ClipRectangle.Height);
 
+        using var linePen = new Pen(backgroundLineColor, 1.0f / screen.RealScale);
         e.Graphics.DrawLine(
-          new Pen(new SolidBrush(backgroundLineColor), 1.0f / screen.RealScale),
+          linePen,
           start,
           end
         );
