@@ -175,6 +175,34 @@ namespace RhinoCodePlugin.Tests
         }
 
         [Fact]
+        public void OptionSets_CombineTheEntriesOfOneCommandOrLanguage()
+        {
+            CommandsOptions Commands(bool enabled)
+            {
+                var commands = new CommandsOptions();
+                commands.Options.Add(new CommandOptions { Id = "a", IsEnabled = enabled });
+                commands.Options.Add(new CommandOptions { Id = "b", IsEnabled = enabled });
+                return commands;
+            }
+            // each command that both sets hold keeps its id and its own entry
+            Assert.Equal(new[] { "a", "b" }, (Commands(false) & Commands(false)).Options.Select(o => o.Id).OrderBy(id => id));
+            Assert.Equal(new[] { "a", "b" }, (Commands(true) | Commands(true)).Options.Select(o => o.Id).OrderBy(id => id));
+
+            Options WithWhiteSpaces(bool whiteSpaces)
+            {
+                var options = new Options();
+                options.LanguageOptions.Add(new LanguageOptions(Language.Id, new EditorOptions { WhiteSpaces = whiteSpaces }));
+                return options;
+            }
+            // a language that both sets hold is one entry of the combined editor options
+            var union = (WithWhiteSpaces(false) | WithWhiteSpaces(true)).LanguageOptions.Single();
+            Assert.Equal(true, union.EditorOptions.WhiteSpaces);
+            var common = (WithWhiteSpaces(false) & WithWhiteSpaces(true)).LanguageOptions.Single();
+            Assert.Equal(Language.Id, common.LanguageId);
+            Assert.Null(common.EditorOptions.WhiteSpaces);
+        }
+
+        [Fact]
         public void Commands_FoundOnceEachWithIdAndShortcut()
         {
             var commands = new RCECommands(new Workspace());

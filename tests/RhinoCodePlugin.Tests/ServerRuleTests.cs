@@ -1,4 +1,5 @@
 using System;
+using System.IO.Pipes;
 using System.Text.Json;
 
 using Rhino;
@@ -46,6 +47,29 @@ namespace RhinoCodePlugin.Tests
 
             RaiseIdle();
             Assert.Contains("RhinoCode server processing request: RhinoCodePlugin.Remote.Api.Requests.CommandExecRequest", RhinoCode.Logger.Read());
+        }
+
+        [Fact]
+        public void Serve_GoesOnAfterAClientLeavesOrNoDocumentIsActive()
+        {
+            // a client that leaves before sending a line
+            using (var pipe = new NamedPipeClientStream(".", s_server.PipeInfo.Name, PipeDirection.InOut))
+                pipe.Connect(5000);
+
+            // a status request while no document is active
+            var activeDoc = typeof(RhinoDoc).GetProperty(nameof(RhinoDoc.ActiveDoc));
+            var doc = activeDoc.GetValue(null);
+            activeDoc.SetValue(null, null);
+            try
+            {
+                var status = JsonDocument.Parse(Send(PipeLine.Status)).RootElement;
+                Assert.False(status.GetProperty("activeDoc").TryGetProperty("title", out _));
+            }
+            finally
+            {
+                activeDoc.SetValue(null, doc);
+            }
+            Assert.Equal("Untitled", JsonDocument.Parse(Send(PipeLine.Status)).RootElement.GetProperty("activeDoc").GetProperty("title").GetString());
         }
 
         [Fact]

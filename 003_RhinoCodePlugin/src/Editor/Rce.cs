@@ -204,14 +204,15 @@ namespace RhinoCodePlugin.Editor
                 _editorSplitter.PositionChanged -= OnEditorSplitterPositionChanged;
                 _editorSplitter.Position = _editorSplitter.Height;
                 _editorSplitter.PositionChanged += OnEditorSplitterPositionChanged;
+                _lastWindowHeight = ((Form)sender).Height;
                 return;
             }
             Form form = (Form)sender;
             int windowHeight = form.Height;
             // Move the splitter by the window's height change so the console keeps its height and
             // the code area takes up the difference. For example, going from 800 to 900 px moves
-            // the splitter down 100 px.
-            int diffHeight = windowHeight - _lastWindowHeight;
+            // the splitter down 100 px. The first resize has no height to compare with.
+            int diffHeight = _lastWindowHeight == 0 ? 0 : windowHeight - _lastWindowHeight;
             _editorSplitter.Position += diffHeight;
             _lastWindowHeight = windowHeight;
         }
@@ -473,6 +474,7 @@ namespace RhinoCodePlugin.Editor
                     // already borrowed throws before any state changes.
                     if (IsBorrowed(existing.Id))
                     {
+                        ResumeSharedEvents();
                         throw new Exception("Workspace is already open");
                     }
                     workspace = existing;

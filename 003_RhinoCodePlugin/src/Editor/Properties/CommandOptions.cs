@@ -18,6 +18,7 @@ public class CommandOptions
   {
     return new CommandOptions()
     {
+      Id = l.Id,
       IsEnabled = r.IsEnabled == l.IsEnabled ? l.IsEnabled : true
     };
   }
@@ -25,6 +26,7 @@ public class CommandOptions
   {
     return new CommandOptions()
     {
+      Id = l.Id,
       IsEnabled = r.IsEnabled || l.IsEnabled,
     };
   }

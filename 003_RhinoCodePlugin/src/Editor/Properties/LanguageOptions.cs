@@ -57,10 +57,10 @@ public sealed class LanguageOptions : IEquatable<LanguageOptions>
 
   #region Overrides
   /// <summary>
-  /// Unlike the other option types, equality checks fields directly, while the hash uses only
-  /// LanguageId; that lets sets find an entry by language whatever its editor options are.
+  /// Unlike the other option types, equality and the hash use only LanguageId; that lets sets
+  /// find an entry by language whatever its editor options are.
   /// </summary>
-  public bool Equals(LanguageOptions other) => LanguageId == other.LanguageId && EditorOptions == other.EditorOptions;
+  public bool Equals(LanguageOptions other) => LanguageId == other.LanguageId;
   public override bool Equals(object obj)
   {
     if (obj is null)

@@ -75,8 +75,8 @@ namespace RhinoCodePlugin.Remote.Server
                 ProcessAge = Convert.ToInt32(DateTime.Now.Subtract(Process.GetCurrentProcess().StartTime).TotalMinutes),
                 ActiveDocument = new RhinoStatusDocument()
                 {
-                    Title = RhinoDoc.ActiveDoc.Name,
-                    Location = RhinoDoc.ActiveDoc.Path
+                    Title = RhinoDoc.ActiveDoc?.Name,
+                    Location = RhinoDoc.ActiveDoc?.Path
                 },
                 ActiveViewport = RhinoDoc.ActiveDoc?.Views.ActiveView?.MainViewport?.Name
             };
@@ -122,34 +122,43 @@ namespace RhinoCodePlugin.Remote.Server
                     server.WaitForConnection();
                     next = NewServer();
 
-                    RhinoCode.Logger.Info("RhinoCode server client connected");
-
-                    var reader = new StreamReader(server);
-                    var writer = new StreamWriter(server);
-
-                    void writeResponse(RemoteResponse response)
+                    // A request that fails, e.g. from a client that leaves before sending a line,
+                    // is logged and the loop moves to the next connection.
+                    try
                     {
-                        var payload = response.Serialize();
-                        writer.WriteLine(payload);
-                        writer.Flush();
+                        RhinoCode.Logger.Info("RhinoCode server client connected");
+
+                        var reader = new StreamReader(server);
+                        var writer = new StreamWriter(server);
+
+                        void writeResponse(RemoteResponse response)
+                        {
+                            var payload = response.Serialize();
+                            writer.WriteLine(payload);
+                            writer.Flush();
+                        }
+
+                        // A request that deserializes to null, or to a type no case handles, gets no
+                        // response line; the loop still moves to the next connection.
+                        var request = RemoteRequest.Deserialize(reader.ReadLine());
+                        switch(request)
+                        {
+                            case ScriptExecRequest script:
+                                writeResponse(PostExecuteScript(script));
+                                break;
+                            case RhinoStatusGetRequest status:
+                                writeResponse(GetStatus(status));
+                                break;
+                            // Must stay after ScriptExecRequest: a script request is also a
+                            // RemoteExecRequest and would be caught here first.
+                            case RemoteExecRequest exec:
+                                writeResponse(PostJob(exec));
+                                break;
+                        }
                     }
-
-                    // A request that deserializes to null, or to a type no case handles, gets no
-                    // response line; the loop still moves to the next connection.
-                    var request = RemoteRequest.Deserialize(reader.ReadLine());
-                    switch(request)
+                    catch (Exception xcp)
                     {
-                        case ScriptExecRequest script:
-                            writeResponse(PostExecuteScript(script));
-                            break;
-                        case RhinoStatusGetRequest status:
-                            writeResponse(GetStatus(status));
-                            break;
-                        // Must stay after ScriptExecRequest: a script request is also a
-                        // RemoteExecRequest and would be caught here first.
-                        case RemoteExecRequest exec:
-                            writeResponse(PostJob(exec));
-                            break;
+                        RhinoCode.Logger.Error($"RhinoCode server request error: {xcp}");
                     }
                 }
             }
