@@ -98,7 +98,7 @@ namespace RhinoCodePlugin.Editor.Dialogs
       var editorOpts = new EditorOptions(_sharedOpts.EditorOptions);
 
       // Choosing the default font stores null, so the saved options keep following the default.
-      if (!_fontPicker.Value.Equals(_defaultFont))
+      if (!Equals(_fontPicker.Value, _defaultFont))
       {
         editorOpts.Font = _fontPicker.Value.ToEditorFont();
       }

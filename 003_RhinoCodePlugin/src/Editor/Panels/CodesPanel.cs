@@ -29,7 +29,7 @@ namespace RhinoCodePlugin.Editor.Panels {
         /// <summary>
         /// Allow update to open editors from shared options
         /// </summary>
-        void IOptionsControl.UpdateOptions(RCE rce) => UpdateOpenEditorOptions(rce);
+        void IOptionsControl.UpdateOptions(RCE rce) => UpdateOpenEditorOptions(rce, _overrideOptions);
 
         /// <summary>
         /// Keeps the open editors in step with the editor state. Idle or unset closes everything,

@@ -62,8 +62,7 @@ namespace RhinoCodePlugin.Editor.Panels
     #region IStatedControl code
 
     /// <summary>
-    /// Only the restoring state marks the dashboard as running; the play states count as not
-    /// running here.
+    /// The restoring and play states mark the dashboard as running.
     /// </summary>
     void IStatedControl.UpdateState(RCE rce)
     {
@@ -95,7 +94,7 @@ namespace RhinoCodePlugin.Editor.Panels
 
         case RCEState.State.PlayingCode:
         case RCEState.State.PlayingForeverCode:
-          _isRunning = false;
+          _isRunning = true;
           break;
 
         case RCEState.State.DebuggingCode:

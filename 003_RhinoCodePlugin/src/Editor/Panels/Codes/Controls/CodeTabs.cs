@@ -601,6 +601,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
             if (hasOverflow) hiddenRight++;
 
 
+            _leftScrollRect = _rightScrollRect = RectangleF.Empty;
             // draw left scroll helper
             if (hasHiddenTabs)
             {
@@ -609,7 +610,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
                 hiddenLeft = hiddenLeft >= 10 ? 10 : hiddenLeft;
 
                 // This rect is also read by OnMouseDown to ignore clicks on the marker. When there
-                // is no left overflow it keeps its last value, so those clicks can stay blocked.
+                // is no left overflow it is empty (set above), so no clicks are blocked.
                 _leftScrollRect = new RectangleF(new PointF(0, 0), new PointF(hiddenLeft * _collapseMarkerSpacing, rect.Height));
                 g.FillRectangle(_collapseBoxBackground, _leftScrollRect);
 

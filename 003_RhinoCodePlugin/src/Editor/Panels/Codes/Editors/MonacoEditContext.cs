@@ -241,10 +241,10 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Editors
     {
       ContextMenu?.Invoke(this, new EditorContextMenuEventArgs(
         new CodeRange(
-          e.StartCharacter,
-          e.StartLine,
-          e.EndCharacter,
-          e.EndLine),
+          e.StartCharacter - 1,
+          e.StartLine - 1,
+          e.EndCharacter - 1,
+          e.EndLine - 1),
         e.X,
         e.Y));
     }
@@ -318,9 +318,9 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Editors
       await Task.Run(() =>
       {
         RhinoCode.Logger.Info($"Wait for monaco init on thread: {Thread.CurrentThread.ManagedThreadId}");
-        // Spins without sleeping until initialization, so a never-ready editor keeps this worker
-        // busy indefinitely.
-        do { } while (!base.Control.EditorIsInitialized);
+        // Blocks without spinning until Proceed() reports initialization; a never-ready editor
+        // keeps this worker waiting.
+        _isInitd.WaitOne();
         Application.Instance.Invoke(() =>
         {
           base.Control.Dispose();
