@@ -126,7 +126,7 @@ namespace RhinoCodePlugin.Editor
       {
         _ = AddCodeAndSubscribe(code);
       }
-      // Runs for duplicates too, so the workspace list can hold the same code more than once.
+      // Runs for duplicates too; the workspace keeps its codes in a set, so it holds each once.
       AddCodeToWorkspace(code);
 
       SetActiveCode(newActiveCode);
