@@ -90,11 +90,10 @@ namespace RhinoCPython
         {
             private bool _result = false;
             /// <summary>
-            /// The event is static and never reset, so after the first answer later Wait calls
-            /// return at once. _result, however, belongs to each instance, so a new prompt that is
-            /// never answered returns false.
+            /// The event belongs to each prompt, like _result, so a new prompt waits for its own
+            /// answer.
             /// </summary>
-            private static readonly ManualResetEvent s_isPassed = new ManualResetEvent(false);
+            private readonly ManualResetEvent _isPassed = new ManualResetEvent(false);
 
             public UserAcceptCPythonInit()
               : base(0F, "Initialize Python Runtime?\n(Uses internet if available)")
@@ -108,12 +107,12 @@ namespace RhinoCPython
             public override void Clear(bool result)
             {
                 _result = result;
-                s_isPassed.Set();
+                _isPassed.Set();
             }
 
             public override bool Wait()
             {
-                s_isPassed.WaitOne();
+                _isPassed.WaitOne();
                 return _result;
             }
         }

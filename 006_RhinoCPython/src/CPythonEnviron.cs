@@ -109,7 +109,9 @@ internal class CPythonEnviron : Environ<CPythonCode>
 
   public override bool Contains(PackageSpec pkgSpec)
   {
-    // Throws if this runs before the asynchronous cache fill has set _packages.
+    // Lists the packages now if the asynchronous cache fill has not yet set _packages.
+    if (_packages == null)
+      UpdatePackageCache();
     return _packages.Any(p => pkgSpec.Matches(p));
   }
 

@@ -388,17 +388,17 @@ namespace RhinoCPython
 
             public Task<string> RequestAsync(string verb, string requestUri, string payload)
             {
-                // A new connection is opened per request and never disposed. Connect with no
-                // timeout blocks until the server's pipe exists.
-                var clientStream = new NamedPipeClientStream(
+                // A new connection is opened and disposed per request. Connect gives up when the
+                // server's pipe does not exist within ten seconds.
+                using var clientStream = new NamedPipeClientStream(
                     ".", 
                     this.PipeName, 
                     PipeDirection.InOut
                 );
 
-                clientStream.Connect();
+                clientStream.Connect(10000);
                 
-                StreamWriter writer = new StreamWriter(clientStream) 
+                using StreamWriter writer = new StreamWriter(clientStream) 
                 { 
                     AutoFlush = true 
                 };

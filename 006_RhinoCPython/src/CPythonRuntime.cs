@@ -351,7 +351,7 @@ namespace RhinoCPython
       Action<ProcessStartInfo> configCallback = null
     )
     {
-      var process = this.PrepareProcess(filename, args, configCallback);
+      using var process = this.PrepareProcess(filename, args, configCallback);
 
       var stderr = string.Empty;
       var stdout = string.Empty;
@@ -377,7 +377,7 @@ namespace RhinoCPython
       process.BeginErrorReadLine();
       // Cancellation kills the child; Kill can throw if the process exits at that moment, so
       // errors are ignored.
-      token.Register(() =>
+      using var cancelKill = token.Register(() =>
       {
         try
         {
@@ -401,12 +401,12 @@ namespace RhinoCPython
       Action<ProcessStartInfo> configCallback = null
     )
     {
-      var process = this.PrepareProcess(filename, args, configCallback);
+      using var process = this.PrepareProcess(filename, args, configCallback);
 
       RhinoCode.Logger.Info("Running process: " + filename + " " + args);
       process.Start();
 
-      token.Register(() =>
+      using var cancelKill = token.Register(() =>
       {
         try
         {
@@ -418,10 +418,11 @@ namespace RhinoCPython
           /**/
         }
       });
-      // Reads stdout to the end before stderr, so a child that fills the stderr pipe first can
-      // stall until stdout closes.
+      // stderr is read alongside stdout, so a child that fills the stderr pipe first does not
+      // stall before stdout closes.
+      var stderrRead = process.StandardError.ReadToEndAsync();
       var stdout = process.StandardOutput.ReadToEnd();
-      var stderr = process.StandardError.ReadToEnd();
+      var stderr = stderrRead.GetAwaiter().GetResult();
       process.WaitForExit();
       RhinoCode.Logger.Info($"Proceess exited with code {process.ExitCode}");
       return new ProcessResult(process.ExitCode, stdout, stderr);

@@ -136,6 +136,10 @@ namespace RhinoCPython
         readonly CPythonConfigs _configs;
         readonly ILogger _logger;
         readonly StubTarget _stubTarget;
+        /// <summary>
+        /// Guards the stub records and their store, which concurrent builds share.
+        /// </summary>
+        readonly object _stubsLock = new object();
 
         public Stubbler(
             string rootPath, 
@@ -193,19 +197,30 @@ namespace RhinoCPython
                 return;
             }
 
-            // check if we've already stubbed out this target / version
-            var stub = _stubTarget.Stubs.Find(s => s.Name.Equals(assmName, StringComparison.OrdinalIgnoreCase)); 
-            if(stub != null)
+            lock(_stubsLock)
             {
-                if(stub.Version == assmVer.ToString())
+                // check if we've already stubbed out this target / version
+                var stub = _stubTarget.Stubs.Find(s => s.Name.Equals(assmName, StringComparison.OrdinalIgnoreCase)); 
+                if(stub != null)
                 {
-                    _logger.Info($"Stubs already exist for {assmName}, Version={assmVer}");
-                    return;
+                    if(stub.Version == assmVer.ToString())
+                    {
+                        _logger.Info($"Stubs already exist for {assmName}, Version={assmVer}");
+                        return;
+                    }
+                    else
+                    {
+                        _stubTarget.Stubs.Remove(stub);
+                    }
                 }
-                else
-                {
-                    _stubTarget.Stubs.Remove(stub);
-                }
+
+                // The assembly is recorded before its build, so a second request for it (the core
+                // library is queued twice) finds the record, and it stays recorded even when the
+                // build throws, so a failed build is not retried for the same version.
+                _stubTarget.Stubs.Add(new StubInfo(){
+                    Name = assmName,
+                    Version = assmVer.ToString()
+                });
             }
 
             await Task.Run(() =>
@@ -222,14 +237,8 @@ namespace RhinoCPython
                 }
             });
             
-            // The assembly is recorded even when the build threw, so a failed build is not retried
-            // for the same version. Stubs lists are mutated from concurrent continuations without
-            // a lock.
-            _stubTarget.Stubs.Add(new StubInfo(){
-                Name = assmName,
-                Version = assmVer.ToString()
-            });
-            CPythonConfigs.StoreConfigs(_configs);
+            lock(_stubsLock)
+                CPythonConfigs.StoreConfigs(_configs);
         }
     }
 }

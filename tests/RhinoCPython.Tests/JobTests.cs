@@ -1,11 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 
 using Rhino.Runtime.Code;
 using Rhino.Runtime.Code.Editing;
 using Rhino.Runtime.Code.Environments;
 using Rhino.Runtime.Code.Execution;
+
+using RhinoCPython.Packages;
 
 using Xunit;
 
@@ -54,7 +57,7 @@ namespace RhinoCPython.Tests
         }
 
         [Fact]
-        public void Environments_CreatedListedAndDeletedUnderSiteEnvs()
+        public async Task Environments_CreatedListedAndDeletedUnderSiteEnvs()
         {
             var environs = (IVirtualEnvirons)Python.Language.Environs;
             var created = environs.CreateEnviron("tests");
@@ -62,6 +65,17 @@ namespace RhinoCPython.Tests
             Assert.True(Directory.Exists(created.Location));
             Assert.Contains(created, environs.QueryEnvirons());
             Assert.Throws<Exception>(() => environs.CreateEnviron("Tests"));
+
+            // a requirement restored at once, before the environment has listed its packages
+            Python.MakeWheel("rcpy_tests_env", "1.0.0");
+            var code = (CPythonCode)Python.CreateCode("# r: rcpy_tests_env==1.0.0\n");
+            var fresh = (CPythonEnviron)environs.CreateEnviron("fresh");
+            Assert.True(fresh.RestorePackages(code, fresh.QueryPackageSpecs(code)));
+            Assert.True(File.Exists(Path.Combine(fresh.Location, "rcpy_tests_env.py")));
+            // a shipped package named by its bare id is installed from its wheel
+            Assert.IsType<Success>(await new ModulePyPI("pyflakes", new PackageVersion("2.4.0"), false).InstallAsync(fresh));
+            Assert.True(Directory.Exists(Path.Combine(fresh.Location, "pyflakes")));
+            Assert.True(environs.DeleteEnviron(fresh));
 
             Assert.True(environs.DeleteEnviron(created));
             Assert.False(Directory.Exists(created.Location));
@@ -90,6 +104,8 @@ namespace RhinoCPython.Tests
             var stubs = Directory.GetFiles(Path.Combine(Python.RuntimeDirectory, "site-stubs"), "__init__.pyi", SearchOption.AllDirectories);
             var rhino = Assert.Single(stubs, s => Path.GetFileName(Path.GetDirectoryName(s)) == "Rhino" && File.ReadAllText(s).Contains("class RhinoDoc:"));
             Assert.Contains("    ActiveDoc: \"Rhino.RhinoDoc\"", File.ReadAllText(rhino));
+            var stubbed = ((CPython39)Python.Language).Runtime.Configs.StubTargets.Single().Stubs.Select(s => s.Name).ToList();
+            Assert.Equal(stubbed.Distinct(), stubbed);
 
             var code = Python.CreateCode("import Rhino\nRhino.RhinoDoc.Active");
             Assert.Contains("ActiveDoc", Python.Language.EditorSupport.Complete(code, code.Text.ToString().Length));

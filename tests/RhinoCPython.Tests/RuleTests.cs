@@ -3,6 +3,8 @@ using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 
 using Rhino.Runtime.Code.Environments;
 
@@ -64,6 +66,33 @@ namespace RhinoCPython.Tests
             Assert.Equal("class Kind:\n    None_: Kind\n    Some: Kind\n\n" +
                 "class Sample:\n    Count: int\n    @staticmethod\n    def Make(from_: str, values: int) -> \"RhinoCPython.Tests.StubSample.Sample\": ...\n    def Clear(self) -> None: ...\n\n",
                 File.ReadAllText(Path.Combine(root, "RhinoCPython", "Tests", "StubSample", "__init__.pyi")));
+        }
+
+        [Fact]
+        public async Task Process_FillingItsErrorPipeBeforeItsOutputEnds_StillReturns()
+        {
+            var run = Task.Run(() => ((CPython39)Python.Language).Runtime.RunPython("-c \"import sys; sys.stderr.write('e' * 300000); print('done')\"", CancellationToken.None));
+            Assert.Same(run, await Task.WhenAny(run, Task.Delay(60000)));
+            Assert.Equal(("done", 300000), (run.Result.StandardOutput.Trim(), run.Result.StandardError.Length));
+        }
+
+        [Fact]
+        public async Task LanguageServer_RequestsReleaseTheirPipe_StoppedServerAnswersNothing()
+        {
+            var support = (CPythonPipeServer<CPythonCode>)Python.Language.EditorSupport;
+            var code = (CPythonCode)Python.CreateCode("import os\nos.pa");
+            int OpenFiles() => Directory.GetFiles("/proc/self/fd").Length;
+            var before = OpenFiles();
+            for (int i = 0; i < 20; i++)
+                Assert.Contains("path", support.Complete(code, code.Text.ToString().Length));
+            Assert.InRange(OpenFiles(), 0, before + 5);
+
+            Assert.True(await support.EndServerAsync());
+            var stopped = Task.Run(() => support.Complete(code, code.Text.ToString().Length));
+            Assert.Same(stopped, await Task.WhenAny(stopped, Task.Delay(30000)));
+            Assert.Empty(stopped.Result);
+            await support.BeginServerAsync();
+            Python.WaitFor(() => support.Complete(code, code.Text.ToString().Length).FirstOrDefault());
         }
 
         [Fact]

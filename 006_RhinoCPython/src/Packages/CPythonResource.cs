@@ -92,9 +92,9 @@ namespace RhinoCPython.Packages
           Directory.CreateDirectory(targetPath);
 
         var x = FindEmbeddedResource(resourceKey);
-        // The file is named after the key, not the manifest name, so it carries no extension
-        // unless the key has one.
-        var tmpFile = Path.Combine(targetPath, resourceKey);
+        // The file is named after the matching manifest name, so a key that is part of a wheel's
+        // name still gives the wheel's file name and extension.
+        var tmpFile = Path.Combine(targetPath, x);
         // FileMode.Create truncates any existing file with this name.
         using (var stream = asm.GetManifestResourceStream(x))
         using (var outstream = new FileStream(tmpFile, FileMode.Create))
