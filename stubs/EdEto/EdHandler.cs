@@ -1,5 +1,5 @@
 // Stand-in for the WPF handler of the code editor control (Ed.Eto.Wpf), which the Windows UI layer
-// (005) registers with Eto's WPF platform. A compile stand-in: no WPF platform runs here.
+// (RhinoWindows) registers with Eto's WPF platform. A compile stand-in: no WPF platform runs here.
 namespace Ed.Eto.Wpf
 {
   public class EdHandler : Ed.IHandler

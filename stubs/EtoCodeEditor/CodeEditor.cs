@@ -1,5 +1,5 @@
 // Stand-in for the third-party Eto code editor control and its WPF handler, which the Windows UI
-// layer (005) registers with Eto's WPF platform. A compile stand-in: no Eto platform runs here, and
+// layer (RhinoWindows) registers with Eto's WPF platform. A compile stand-in: no Eto platform runs here, and
 // nothing calls a member of the handler.
 namespace Eto.CodeEditor
 {

@@ -1,7 +1,7 @@
-// Stand-in for Eto's WPF platform and the handlers of it that the Windows UI layer (005) styles,
+// Stand-in for Eto's WPF platform and the handlers of it that the Windows UI layer (RhinoWindows) styles,
 // registers or reads. No WPF platform runs here (Eto serves no platform package, and WPF does not
 // run on Mono): each handler is a widget handler over its WPF element with only the members that
-// 005 calls, and nothing here is created unless a WPF application runs.
+// RhinoWindows calls, and nothing here is created unless a WPF application runs.
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
@@ -71,7 +71,7 @@ namespace Eto.Wpf.Forms
 namespace Eto.Wpf.Forms.Menu
 {
   /// <summary>
-  /// The menu handlers' namespace, which 005 imports but uses nothing from.
+  /// The menu handlers' namespace, which RhinoWindows imports but uses nothing from.
   /// </summary>
   public static class WpfMenu
   {
@@ -81,7 +81,7 @@ namespace Eto.Wpf.Forms.Menu
 namespace Eto.Wpf.CustomControls
 {
   /// <summary>
-  /// The custom WPF controls' namespace, which 005 imports but uses nothing from.
+  /// The custom WPF controls' namespace, which RhinoWindows imports but uses nothing from.
   /// </summary>
   public static class WpfCustomControls
   {

@@ -1,4 +1,4 @@
-// Stand-in for the rich text area handler of Eto's WPF platform, which the Windows UI layer (005)
+// Stand-in for the rich text area handler of Eto's WPF platform, which the Windows UI layer (RhinoWindows)
 // styles and derives its own rich text handler from. No WPF platform runs here, so every member of
 // the Eto interface throws NotSupportedException; only Control, the WPF box, is a real member.
 using System;

@@ -1,6 +1,6 @@
-// Stand-in for the host's WPF handlers of its Eto controls, which the Windows UI layer (005)
+// Stand-in for the host's WPF handlers of its Eto controls, which the Windows UI layer (RhinoWindows)
 // registers with Eto's WPF platform and styles. The colour picker and the expander are Eto's own
-// themed handlers; the others hold only what 005 sets. A compile stand-in: no WPF platform runs here.
+// themed handlers; the others hold only what RhinoWindows sets. A compile stand-in: no WPF platform runs here.
 // Each is in the namespace where its callers find it.
 using Eto.Drawing;
 using Eto.Forms;

@@ -1,4 +1,4 @@
-// Stand-in for python.exe of the Windows runtime archive that the Python language (006) deploys:
+// Stand-in for python.exe of the Windows runtime archive that the Python language (RhinoCPython) deploys:
 // a launcher that runs Debian's python3 with the same arguments, in the same folder, and exits
 // with its exit code. It stands for the Windows platform that the archive was built for, so a pip
 // install of wheel files names that platform to pip.

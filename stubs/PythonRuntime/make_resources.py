@@ -1,4 +1,4 @@
-# Builds the stand-in resources that the Python language (006) ships: the runtime archive (the
+# Builds the stand-in resources that the Python language (RhinoCPython) ships: the runtime archive (the
 # launcher python.exe, a blank python39.dll, an empty python39.zip, get_pip.py), the wheels that its
 # ModulePyPI attributes name (metadata and the package folder only: Debian's packages do the work),
 # and the script zips. Usage: make_resources.py OUT_DIR LANGUAGE_SOURCE PYTHON_EXE SCRIPTS_DIR

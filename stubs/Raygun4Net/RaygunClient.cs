@@ -1,4 +1,4 @@
-// Stand-in for the crash-reporting service's client library, which the Windows UI layer (005)
+// Stand-in for the crash-reporting service's client library, which the Windows UI layer (RhinoWindows)
 // reports errors and log messages to. The service is not rebuilt: the builder assembles a message
 // from what it is given, and Send hands nothing on (no reporting service is reached from here).
 using System;

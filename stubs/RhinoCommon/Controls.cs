@@ -1,7 +1,7 @@
 // Stand-in for the host application's SDK: its Eto controls, section interfaces, the string and
-// colour dialogs and the Eto conversions, as 007 uses them and as 005 styles, hosts or registers
+// colour dialogs and the Eto conversions, as ConstraintsUI uses them and as RhinoWindows styles, hosts or registers
 // platform handlers for them. These compile; no Eto platform is served here, so none of them can
-// be created. Their platform handlers' interfaces hold no member, since 005 calls none.
+// be created. Their platform handlers' interfaces hold no member, since RhinoWindows calls none.
 using System;
 using System.ComponentModel;
 

@@ -1,5 +1,5 @@
 // Stand-in for the host application's SDK: document objects, references to them, layers, named
-// construction planes and the object filters that a drop target (005) hands to native code.
+// construction planes and the object filters that a drop target (RhinoWindows) hands to native code.
 using System;
 using System.Collections.Generic;
 

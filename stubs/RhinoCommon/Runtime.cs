@@ -1,4 +1,4 @@
-// Stand-in for the host application's SDK: what the Windows UI layer (005) calls at start and when
+// Stand-in for the host application's SDK: what the Windows UI layer (RhinoWindows) calls at start and when
 // it reports errors: error and debug reports (written to
 // standard error and the debug listeners), the analytics settings, the data folder, the document
 // lookups by runtime serial number.

@@ -1,7 +1,7 @@
 // Stand-in for the host application's SDK: the user-interface services and controls that the
-// Windows UI layer (005) implements, styles or registers handlers for: the appearance colours (a
+// Windows UI layer (RhinoWindows) implements, styles or registers handlers for: the appearance colours (a
 // light theme), the application fonts, the dialog page classes and services, the platform service
-// slots, and the host's Eto controls with only the members that 005 sets or reads.
+// slots, and the host's Eto controls with only the members that RhinoWindows sets or reads.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

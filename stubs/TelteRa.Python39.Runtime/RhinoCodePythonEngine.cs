@@ -1,6 +1,6 @@
-// Stand-in for the Python engine assembly that the Python language (006) deploys into its runtime
+// Stand-in for the Python engine assembly that the Python language (RhinoCPython) deploys into its runtime
 // folder and loads: it hands on to pythonnet with Debian's libpython3.11 in place of the embedded
-// Windows CPython. Only the members that 006 calls are here.
+// Windows CPython. Only the members that RhinoCPython calls are here.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -16,7 +16,7 @@ namespace RhinoCodePluginCLI.Tests
         {
             // the exe where it was built, beside its config with the binding redirects
             string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-                "../../../../../002_RhinoCodePlugin/bin/Debug/net48/rhinocode.exe"));
+                "../../../../../RhinoCodePluginCLI/bin/Debug/net48/rhinocode.exe"));
             bool windows = Environment.OSVersion.Platform == PlatformID.Win32NT;
             var info = new ProcessStartInfo(windows ? exe : "mono", (windows ? "" : "\"" + exe + "\" ") + string.Join(" ", args))
             {

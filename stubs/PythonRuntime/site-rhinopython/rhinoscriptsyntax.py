@@ -1,6 +1,6 @@
 """
 Stand-in for the host application's script library rhinoscriptsyntax, shipped to the Python
-language (006) in site-rhinopython.zip. It has only the functions that the language's templates
+language (RhinoCPython) in site-rhinopython.zip. It has only the functions that the language's templates
 and starter text call. Messages and prompts go through the host SDK (RhinoCommon): its message box
 and its command line. The geometry is computed here, and the objects added are kept by id in this
 module: the SDK stand-in adds only line and arc objects.

@@ -6,7 +6,7 @@ using RhinoWindows.Forms;
 namespace RhinoWindows.Interop
 {
   /// <summary>
-  /// Advanced settings that the host keeps natively and 005 reads by id.
+  /// Advanced settings that the host keeps natively and RhinoWindows reads by id.
   /// </summary>
   internal enum AdvancedSetting : int
   {
