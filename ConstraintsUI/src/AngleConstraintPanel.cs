@@ -63,11 +63,11 @@ namespace ConstraintsUI
     /// </summary>
     private void TargetAngleInput_ValueChanged(object sender, System.EventArgs e)
     {
-      var targetLength = RhinoMath.ToRadians(targetAngleInput.Value);
+      var targetAngle = RhinoMath.ToRadians(targetAngleInput.Value);
 
       UpdateConstraint<AngleConstraint>((angle) =>
       {
-        angle.TargetAngle = targetLength;
+        angle.TargetAngle = targetAngle;
       });
     }
 
