@@ -237,7 +237,7 @@ namespace ConstraintsUI
 		}
 
 		private bool eventWatchersEnabled;
-		private bool eventWatchersAttached;
+		private bool uiEventsAttached;
 
 		/// <summary>
 		/// Both event groups are guarded by their own flag, so repeated Enable calls with the same
@@ -334,7 +334,7 @@ namespace ConstraintsUI
 
 		public void EnableUiEvents(bool enable)
 		{
-			if (enable && !eventWatchersAttached)
+			if (enable && !uiEventsAttached)
 			{
 				constraintsView.SelectedItemChanged += ConstraintsView_SelectedItemChanged;
 				constraintsView.KeyDown += ConstraintsView_KeyDown;
@@ -344,9 +344,9 @@ namespace ConstraintsUI
 				downButton.Click += DownButton_Click;
 				deleteButton.Click += DeleteButton_Click;
 				showWidgetButton.Click += ShowWidgetButton_Click;
-				eventWatchersAttached = true;
+				uiEventsAttached = true;
 			}
-			else if (!enable && eventWatchersAttached)
+			else if (!enable && uiEventsAttached)
 			{
 				constraintsView.SelectedItemChanged -= ConstraintsView_SelectedItemChanged;
 				constraintsView.KeyDown -= ConstraintsView_KeyDown;
@@ -356,7 +356,7 @@ namespace ConstraintsUI
 				downButton.Click -= DownButton_Click;
 				deleteButton.Click -= DeleteButton_Click;
 				showWidgetButton.Click -= ShowWidgetButton_Click;
-				eventWatchersAttached = false;
+				uiEventsAttached = false;
 			}
 		}
 
