@@ -848,10 +848,10 @@ namespace ConstraintsUI
 						return success;
 					}
 				}
-				else if (item is ConstraintsManagerObjectItem item1)
+				else if (item is ConstraintsManagerObjectItem objectItem)
 				{
 					// Constraints may have been deleted elsewhere
-					var origin = docCon.ConstraintsFromId(item1.ConstraintsId);
+					var origin = docCon.ConstraintsFromId(objectItem.ConstraintsId);
 
 					if (origin != null)
 					{
@@ -859,7 +859,7 @@ namespace ConstraintsUI
 
 						docCon.AddUndo();
 
-						var success = origin.RemoveAdditionalObject(item1.Id);
+						var success = origin.RemoveAdditionalObject(objectItem.Id);
 
 						doc.EndUndoRecord(record);
 
