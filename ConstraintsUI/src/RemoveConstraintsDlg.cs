@@ -110,7 +110,7 @@ namespace ConstraintsUI
             {
                 // Only rows still checked are removed. The pattern match also skips rows whose
                 // values are not of the expected types.
-                if (item.Values[0] is bool don && don &&
+                if (item.Values[0] is bool delete && delete &&
                     item.Values[2] is System.Guid id)
                 {
                     var constraint = docConstraints.ConstraintFromId(id);
