@@ -81,8 +81,8 @@ namespace ConstraintsUI.Commands
       GetOption go = new GetOption();
       go.SetCommandPrompt("Select sketch for constraint");
       go.AcceptNothing(true);
-      int cpOptionIndex = 0;
-      go.AddOptionList("Sketch", names, cpOptionIndex);
+      int sketchOptionIndex = 0;
+      go.AddOptionList("Sketch", names, sketchOptionIndex);
       while (true)
       {
         var gr = go.Get();
@@ -94,13 +94,13 @@ namespace ConstraintsUI.Commands
           return false;
         if (gr == GetResult.Option)
         {
-          var cplaneOption = go.Option();
-          if (cplaneOption != null)
-            cpOptionIndex = cplaneOption.CurrentListOptionIndex;
+          var sketchOption = go.Option();
+          if (sketchOption != null)
+            sketchOptionIndex = sketchOption.CurrentListOptionIndex;
         }
       }
 
-      var matchedSet = constraints.AtIndex(cpOptionIndex);
+      var matchedSet = constraints.AtIndex(sketchOptionIndex);
       if (matchedSet!=null)
       {
         setId = matchedSet.Id;
