@@ -44,8 +44,8 @@ namespace ConstraintsUI.Commands
             
             // The current length is the default, so pressing Enter keeps the line's length as the
             // target.
-            double TargetLength = line.Length;
-            if (RhinoGet.GetNumber("Enter desired length", false, ref TargetLength) != Result.Success)
+            double targetLength = line.Length;
+            if (RhinoGet.GetNumber("Enter desired length", false, ref targetLength) != Result.Success)
                 return Result.Failure;
             
             string namedConstructionPlane;
@@ -62,7 +62,7 @@ namespace ConstraintsUI.Commands
             LengthConstraint constraint = new LengthConstraint();
             constraint.NamedConstructionPlane = namedConstructionPlane;
             constraint.Identifier        = Utils.ConstraintIdentifierFromObjRef(refLine);
-            constraint.TargetLength      = TargetLength;
+            constraint.TargetLength      = targetLength;
             AddConstraint(constraint);
 
             return Result.Success;
