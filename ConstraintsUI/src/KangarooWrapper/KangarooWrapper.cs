@@ -625,8 +625,8 @@ namespace ConstraintsUI.KangarooWrapper
                 && args.TryGetInt("p2", out int pIndex2)
                 && args.TryGetInt("p3", out int pIndex3))
             {
-                var pIndeces = new List<int>() { pIndex0, pIndex1, pIndex2, pIndex3 };
-                var collinear = new CoLinear(pIndeces, 1.0);
+                var pIndices = new List<int>() { pIndex0, pIndex1, pIndex2, pIndex3 };
+                var collinear = new CoLinear(pIndices, 1.0);
                 var goalId = Guid.NewGuid();
                 goalObjects.Add(goalId, collinear);
                 args.Set("goalId", goalId);
