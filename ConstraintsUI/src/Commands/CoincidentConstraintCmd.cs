@@ -10,8 +10,7 @@ using ConstraintsUI.ConstraintsSDK;
 namespace ConstraintsUI.Commands
 {
   /// <summary>
-  /// Base for commands that attach a constraint to a chosen sketch; the sketch is picked before Run
-  /// is called.
+  /// Makes two picked curve points coincident; each point is one of its curve's particle points.
   /// </summary>
   public class CoincidentConstraintCmd : ConstraintsCreationCmd
   {
