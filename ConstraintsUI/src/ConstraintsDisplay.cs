@@ -12,18 +12,17 @@ namespace ConstraintsUI
     public const int DrawSize = 6;
 
     /// <summary>
-    /// Colors are given as 32-bit ARGB values; the round trip through bytes reinterprets each
-    /// unsigned literal as the signed int that FromArgb expects.
+    /// Colors are given as 32-bit ARGB values.
     /// </summary>
     public static readonly Color[] ContrastColors = new Color[]
     {
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(4294947584), 0)),
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(4286594677), 0)),
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(4294928384), 0)),
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(4289117655), 0)),
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(4290838560), 0)),
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(4291732066), 0)),
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(4286672998), 0))
+      Color.FromArgb(unchecked((int)0xFFFFB300)),
+      Color.FromArgb(unchecked((int)0xFF803E75)),
+      Color.FromArgb(unchecked((int)0xFFFF6800)),
+      Color.FromArgb(unchecked((int)0xFFA6BDD7)),
+      Color.FromArgb(unchecked((int)0xFFC10020)),
+      Color.FromArgb(unchecked((int)0xFFCEA262)),
+      Color.FromArgb(unchecked((int)0xFF817066))
     };
   }
 
