@@ -70,10 +70,10 @@ namespace RhinoCodePluginCLI
 
             var timeStampInUtc = DateTime.UtcNow;
             // The time is printed in local format but is UTC.
-            var formatedMessage = $"{level} {timeStampInUtc} [rhinocode] {message}";
+            var formattedMessage = $"{level} {timeStampInUtc} [rhinocode] {message}";
 
-            Console.WriteLine(formatedMessage);
-            MessageLogged?.Invoke(this, new LoggerWriteEventArgs(timeStampInUtc, level, message, formatedMessage));
+            Console.WriteLine(formattedMessage);
+            MessageLogged?.Invoke(this, new LoggerWriteEventArgs(timeStampInUtc, level, message, formattedMessage));
         }
     }
 }
