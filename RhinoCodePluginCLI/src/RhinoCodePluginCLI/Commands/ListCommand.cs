@@ -40,7 +40,6 @@ List all running instances of Rhino3D
 
                 Console.WriteLine(String.Format("{0,10} {1,-30} {2,-20} {3}", "PID", "ID", "DOC", "PATH"));
 
-                // Calls GetInstances a second time, so each pipe is queried again.
                 foreach (RhinoStatusResponse resp in await RCRPipeClient.GetInstances())
                 {
                     Console.WriteLine(
