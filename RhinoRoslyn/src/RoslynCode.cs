@@ -10,7 +10,7 @@ namespace RhinoRoslyn
     abstract class RoslynCode<TLangVersion> : Code
     {
         // Holds compilation details
-        public RoslyCompileCache CompileCache { get; internal set; } = new();
+        public RoslynCompileCache CompileCache { get; internal set; } = new();
         // Holds reference details
         public PackageSpecSet ReferenceCache { get; internal set; } = new();
 
@@ -23,7 +23,7 @@ namespace RhinoRoslyn
     /// Pairs a text signature with the assembly compiled from it; a signature mismatch means the
     /// assembly is stale.
     /// </summary>
-    class RoslyCompileCache
+    class RoslynCompileCache
     {
         public string Signature { get; set; }
 

@@ -22,7 +22,7 @@ namespace RhinoRoslyn
         /// can bind to them at run time; the build resolves them again and reports those it cannot
         /// resolve. On a failed build the diagnostics go onto the code and the cache is left null.
         /// </summary>
-        bool CreateCache(ExecConfigs configs, TCode code, out RoslyCompileCache cache)
+        bool CreateCache(ExecConfigs configs, TCode code, out RoslynCompileCache cache)
         {
             var debug = configs.Get("DEBUG", "FALSE") == "TRUE";
             var diagnostics = new List<Diagnostic>();
@@ -45,7 +45,7 @@ namespace RhinoRoslyn
 
             if (assembly != null)
             {
-                cache = new RoslyCompileCache
+                cache = new RoslynCompileCache
                 {
                     Signature = code.Text.Signature,
                     CompiledAssembly = assembly
@@ -64,7 +64,7 @@ namespace RhinoRoslyn
         /// </summary>
         public override bool Execute(ExecConfigs configs, TCode code)
         {
-            RoslyCompileCache cache;
+            RoslynCompileCache cache;
 
             // Get the cached program or update cache
             if (configs.AllowCaching && code.CompileCache != null && code.CompileCache.Signature == code.Text.Signature)
