@@ -69,8 +69,8 @@ namespace RhinoRoslyn
           loader: TextLoader.From(TextAndVersion.Create(source, VersionStamp.Create()))
         ));
 
-      var completeProvider = Microsoft.CodeAnalysis.Completion.CompletionService.GetService(document);
-      var resultAsync = completeProvider.GetCompletionsAsync(document, position);
+      var completionService = Microsoft.CodeAnalysis.Completion.CompletionService.GetService(document);
+      var resultAsync = completionService.GetCompletionsAsync(document, position);
       // Blocks the calling thread until completions are ready.
       resultAsync.Wait();
       // A null result yields an empty list; only display texts are returned.

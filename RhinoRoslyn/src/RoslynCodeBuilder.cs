@@ -155,15 +155,15 @@ namespace RhinoRoslyn
         diags.Add(new MissingAssemblyError(assem.Id, uri, assem.LineNumber));
       }
 
-      var rce = code.Environ as RoslynEnviron<TCode, TLangVersion>;
-      if (rce != null)
+      var roslynEnviron = code.Environ as RoslynEnviron<TCode, TLangVersion>;
+      if (roslynEnviron != null)
         foreach (var nuget in code.QueryPackageSpecs().OfType<NuGetReference>())
         {
           // A package that cannot be found or has another type is reported as not installed.
-          var package = rce.QueryPackage(nuget) as NugetPackage<TCode, TLangVersion>;
+          var package = roslynEnviron.QueryPackage(nuget) as NugetPackage<TCode, TLangVersion>;
           if (package != null)
           {
-            foreach (var library in package.GetLibraries(rce))
+            foreach (var library in package.GetLibraries(roslynEnviron))
               references.Add(library);
           }
           else
@@ -195,8 +195,8 @@ namespace RhinoRoslyn
           if (!match.Success)
             continue;
 
-          var code2 = match.Groups["code"].Value;
-          if (s_skippedMessages.Any(s => code2.Contains(s)))
+          var diagCode = match.Groups["code"].Value;
+          if (s_skippedMessages.Any(s => diagCode.Contains(s)))
             continue;
 
           diags.Add(new CompileError(match, uri));

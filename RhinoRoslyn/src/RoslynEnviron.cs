@@ -90,7 +90,7 @@ namespace RhinoRoslyn
         /// </summary>
         public override bool RestorePackages(TCode code, PackageSpecSet pkgSpecSet)
         {
-            var success = false;
+            var failed = false;
 
             foreach (var nugetRef in pkgSpecSet.OfType<NuGetReference>())
             {
@@ -101,11 +101,11 @@ namespace RhinoRoslyn
                 }
                 catch (Exception exception)
                 {
-                    success = true;
+                    failed = true;
                     code.Diagnostics.Add(new NuGetPackageInstallError(nugetRef, exception, code.Storage?.Uri, nugetRef.LineNumber));
                 }
             }
-            return !success;
+            return !failed;
         }
 
         internal RoslynEnviron(string nugetPath, string id, string name)
