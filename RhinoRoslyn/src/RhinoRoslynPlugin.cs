@@ -25,8 +25,7 @@ namespace RhinoRoslyn
         {
             get
             {
-                var assemblyDirectoryPath = Path.GetDirectoryName(typeof(RhinoRoslynPlugin).Assembly.Location);
-                return assemblyDirectoryPath;
+                return Path.GetDirectoryName(typeof(RhinoRoslynPlugin).Assembly.Location);
             }
         }
     }

@@ -77,8 +77,7 @@ namespace RhinoRoslyn
         if (!assemName.Equals(name, StringComparison.OrdinalIgnoreCase))
           continue;
 
-        var result = PathUtils.NormalizePath(assembly.Location);
-        return result;
+        return PathUtils.NormalizePath(assembly.Location);
       }
 
       return null;
@@ -95,8 +94,7 @@ namespace RhinoRoslyn
       {
         return null;
       }
-      var result = PathUtils.NormalizePath(path);
-      return result;
+      return PathUtils.NormalizePath(path);
     }
 
     internal static string GetRoslynPluginAssemblyPath(string name)
@@ -105,8 +103,7 @@ namespace RhinoRoslyn
       if (!File.Exists(path))
         return null;
 
-      var result = PathUtils.NormalizePath(path);
-      return result;
+      return PathUtils.NormalizePath(path);
     }
 
     /// <summary>

@@ -197,7 +197,6 @@ namespace RhinoRoslyn
     internal static string[] RuntimeAssemblies { get; }
     static RoslynCodeCompiler()
     {
-      var systemPath = Path.GetDirectoryName(typeof(object).Assembly.Location);
       RuntimeAssemblies = new string[]
       {
         typeof(object).Assembly.Location,

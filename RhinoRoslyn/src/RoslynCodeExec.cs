@@ -69,9 +69,8 @@ namespace RhinoRoslyn
             // Get the cached program or update cache
             if (configs.AllowCaching && code.CompileCache != null && code.CompileCache.Signature == code.Text.Signature)
                 cache = code.CompileCache;
-            else if (CreateCache(configs, code, out var nCache))
+            else if (CreateCache(configs, code, out cache))
             {
-                cache = nCache;
                 code.CompileCache = cache;
             }
             else
