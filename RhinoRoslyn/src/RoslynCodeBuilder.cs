@@ -77,8 +77,7 @@ namespace RhinoRoslyn
         if (!assemName.Equals(name, StringComparison.OrdinalIgnoreCase))
           continue;
 
-        var result = PathUtils.NormalizePath(assembly.Location);
-        return result;
+        return PathUtils.NormalizePath(assembly.Location);
       }
 
       return null;
@@ -95,8 +94,7 @@ namespace RhinoRoslyn
       {
         return null;
       }
-      var result = PathUtils.NormalizePath(path);
-      return result;
+      return PathUtils.NormalizePath(path);
     }
 
     internal static string GetRoslynPluginAssemblyPath(string name)
@@ -105,8 +103,7 @@ namespace RhinoRoslyn
       if (!File.Exists(path))
         return null;
 
-      var result = PathUtils.NormalizePath(path);
-      return result;
+      return PathUtils.NormalizePath(path);
     }
 
     /// <summary>
@@ -155,15 +152,15 @@ namespace RhinoRoslyn
         diags.Add(new MissingAssemblyError(assem.Id, uri, assem.LineNumber));
       }
 
-      var rce = code.Environ as RoslynEnviron<TCode, TLangVersion>;
-      if (rce != null)
+      var roslynEnviron = code.Environ as RoslynEnviron<TCode, TLangVersion>;
+      if (roslynEnviron != null)
         foreach (var nuget in code.QueryPackageSpecs().OfType<NuGetReference>())
         {
           // A package that cannot be found or has another type is reported as not installed.
-          var package = rce.QueryPackage(nuget) as NugetPackage<TCode, TLangVersion>;
+          var package = roslynEnviron.QueryPackage(nuget) as NugetPackage<TCode, TLangVersion>;
           if (package != null)
           {
-            foreach (var library in package.GetLibraries(rce))
+            foreach (var library in package.GetLibraries(roslynEnviron))
               references.Add(library);
           }
           else
@@ -195,8 +192,8 @@ namespace RhinoRoslyn
           if (!match.Success)
             continue;
 
-          var code2 = match.Groups["code"].Value;
-          if (s_skippedMessages.Any(s => code2.Contains(s)))
+          var diagCode = match.Groups["code"].Value;
+          if (s_skippedMessages.Any(s => diagCode.Contains(s)))
             continue;
 
           diags.Add(new CompileError(match, uri));
