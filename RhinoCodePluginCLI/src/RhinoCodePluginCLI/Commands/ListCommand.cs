@@ -32,9 +32,8 @@ List all running instances of Rhino3D
             {
                 // The widths match the header row: PID right-aligned in 10 columns, ID in 30, DOC
                 // in 20, and PATH left unpadded.
-                var padding = "{0,-30}";
                 var spanPid = "{0,10} ";
-                var spanId = padding + " ";
+                var spanId = "{0,-30} ";
                 var spanDoc = "{0,-20} ";
                 var spanPath = "{0}";
 
