@@ -245,7 +245,7 @@ internal static class EtoStyles
     var nativeWindow = widget.NativeHandle;
     // HwndSource.FromHwnd requires the handle to already belong to a WPF window. The hook stays
     // attached for the life of that source.
-    HwndSource.FromHwnd(nativeWindow).AddHook(bg);
+    HwndSource.FromHwnd(nativeWindow).AddHook(FloatingFormHook);
     // Index -16 is the window style. The whole style is read, changed and written back, so bits
     // the code does not touch are kept.
     var currentStyle = GetWindowLong(nativeWindow, -16);
@@ -325,7 +325,7 @@ internal static class EtoStyles
   /// marks the message handled and returns 1, so the default window procedure never sees it. Every
   /// other message returns zero and stays unhandled.
   /// </summary>
-  internal static IntPtr bg(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+  internal static IntPtr FloatingFormHook(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
   {
     if (msg == 0x0375 &&  (wParam.ToInt32() & 0x40) != 0)
     {
