@@ -542,7 +542,7 @@ namespace RhinoWindows.Forms
       // also sent as 0.
       var docSerialNumber = null == rhObj || null == rhObj.Document ? 0 : rhObj.Document.RuntimeSerialNumber;
       var objId = objRef.ObjectId;
-      return UnsafeNativeMethods.CRhCmnDropTarget_OnDropOnObject(Id, (uint)docSerialNumber, objId,
+      return UnsafeNativeMethods.CRhCmnDropTarget_OnDropOnObject(Id, docSerialNumber, objId,
         rhinoView != null ? rhinoView.RuntimeSerialNumber : 0u, g_ole_data_object_pointer,
         (int)dropEffect, point.X, point.Y) > 0;
     }
@@ -897,8 +897,7 @@ namespace RhinoWindows.Forms
       else
       {
         // Passes the image list's native handle. The ImageList stays owned by the caller.
-        IntPtr m_hView = imageList.Handle;
-        UnsafeNativeMethods.CRhCmnDropTarget_SetImageList(Id, m_hView);
+        UnsafeNativeMethods.CRhCmnDropTarget_SetImageList(Id, imageList.Handle);
       }
     }
 

@@ -174,8 +174,7 @@ internal static class EtoStyles
 
   private static void SetNoAutoScroll(Grid grid)
   {
-    var obj = grid.ControlObject;
-    if (obj is System.Windows.Controls.DataGrid dataGrid)
+    if (grid.ControlObject is System.Windows.Controls.DataGrid dataGrid)
     {
       dataGrid.Loaded += (_, _) =>
       {

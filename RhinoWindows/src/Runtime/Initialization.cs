@@ -130,10 +130,9 @@ namespace RhinoWindows.Runtime
 
     static void CWinAppOnActivateApp(object sender, NamedParametersEventArgs args)
     {
-      NamedParametersEventArgs _args = (NamedParametersEventArgs)args;
       bool active;
 
-      if (_args.TryGetBool("active", out active))
+      if (args.TryGetBool("active", out active))
         ApplicationHandler.Instance.IsActive = active;
     }
 
@@ -210,7 +209,7 @@ namespace RhinoWindows.Runtime
         List<string> tags = new List<string>();
         tags.Add(s_class);
         tags.Add(desc);
-        m.Details.Tags = (IList<string>)tags;
+        m.Details.Tags = tags;
 
         Dictionary<string, string> userCustomData = new Dictionary<string, string>();
         try
