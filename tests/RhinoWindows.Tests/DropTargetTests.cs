@@ -36,9 +36,9 @@ namespace RhinoWindows.Tests
         return Effect;
       }
 
-      protected override DragDropEffects OnDropEx(IWin32Window window, DataObject dataObject, DragDropEffects dropDefalt, DragDropEffects dropList, Point point)
+      protected override DragDropEffects OnDropEx(IWin32Window window, DataObject dataObject, DragDropEffects dropDefault, DragDropEffects dropList, Point point)
       {
-        Calls.Add($"dropex {dropDefalt} {dropList}");
+        Calls.Add($"dropex {dropDefault} {dropList}");
         return Effect;
       }
     }

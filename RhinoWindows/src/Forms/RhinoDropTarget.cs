@@ -88,13 +88,13 @@ namespace RhinoWindows.Forms
     /// </summary>
     static private Dictionary<uint, RhinoDropTarget> g_drop_targets = new Dictionary<uint, RhinoDropTarget>();
 
-    internal delegate int SupportDataObjecHandler(uint id, IntPtr oleDataObjectPointer);
+    internal delegate int SupportDataObjectHandler(uint id, IntPtr oleDataObjectPointer);
     /// <summary>
     /// The delegates passed to native code are kept in static fields so they stay alive for the
     /// whole process. If a delegate were collected while native code still held its pointer, the
     /// next callback would land in freed memory.
     /// </summary>
-    private static readonly SupportDataObjecHandler g_support_data = SupportDataHook;
+    private static readonly SupportDataObjectHandler g_support_data = SupportDataHook;
 
     internal delegate bool CustomGeometryFilterHandler(uint id, IntPtr rhObject, IntPtr geometry, ComponentIndex componentIndex);
     static private CustomGeometryFilterHandler g_custom_geometry_filter = CustomGeometryFilterHook;
@@ -580,10 +580,10 @@ namespace RhinoWindows.Forms
         g_ole_data_object_pointer, (int)dropEffect, point.X, point.Y) > 0;
     }
 
-    protected virtual DragDropEffects OnDropEx(IWin32Window window, DataObject dataObject, DragDropEffects dropDefalt, DragDropEffects dropList, Point point)
+    protected virtual DragDropEffects OnDropEx(IWin32Window window, DataObject dataObject, DragDropEffects dropDefault, DragDropEffects dropList, Point point)
     {
       return ToDragDropEffects(UnsafeNativeMethods.CRhCmnDropTarget_OnDropEx(Id, 
-        g_on_data_pointer, g_ole_data_object_pointer, (int)dropDefalt, (int)dropList, point.X, point.Y));
+        g_on_data_pointer, g_ole_data_object_pointer, (int)dropDefault, (int)dropList, point.X, point.Y));
     }
 
     protected virtual void OnDropDone(IWin32Window window, DataObject dataObject, DragDropEffects dropEffect, Point point)

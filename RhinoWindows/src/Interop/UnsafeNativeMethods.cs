@@ -40,7 +40,7 @@ namespace RhinoWindows.Interop
 
     [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
     internal static extern void CRhCmnDropTarget_SetCallbacks(
-      RhinoDropTarget.SupportDataObjecHandler supportData,
+      RhinoDropTarget.SupportDataObjectHandler supportData,
       RhinoDropTarget.OnDropOnObjectHandler onDropOnObject,
       RhinoDropTarget.OnDropOnLayerHandler onDropOnLayer,
       RhinoDropTarget.OnDropOnViewHandler onDropOnView,
