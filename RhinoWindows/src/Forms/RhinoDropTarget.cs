@@ -234,10 +234,10 @@ namespace RhinoWindows.Forms
       if (null == target)
         return 0;
       // The data object may be null here, so SupportDataObject overrides must handle null.
-      var o = WrapDataObject(oleDataObjectPointer);
+      var dataObject = WrapDataObject(oleDataObjectPointer);
       try
       {
-        if (!target.SupportDataObject(o))
+        if (!target.SupportDataObject(dataObject))
           return 0;
       }
       catch (Exception exception)
@@ -772,12 +772,12 @@ namespace RhinoWindows.Forms
     {
       get
       {
-        uint id = 0;
+        uint docSerialNumber = 0;
         Guid rhinoObjectId = Guid.Empty;
         // Native code fills in the document serial number and object id. If the document does not
         // resolve, the result is null.
-        UnsafeNativeMethods.CRhCmnDropTarget_RhinoObject(Id, ref id, ref rhinoObjectId);
-        var doc = RhinoDoc.FromRuntimeSerialNumber(id);
+        UnsafeNativeMethods.CRhCmnDropTarget_RhinoObject(Id, ref docSerialNumber, ref rhinoObjectId);
+        var doc = RhinoDoc.FromRuntimeSerialNumber(docSerialNumber);
         return null == doc ? null : doc.Objects.Find(rhinoObjectId);
       }
     }
@@ -949,12 +949,12 @@ namespace RhinoWindows.Forms
       IntPtr hwndHandle = (window != null) ? window.Handle : IntPtr.Zero;
       int viewX = 0;
       int viewY = 0;
-      var id = UnsafeNativeMethods.CRhCmnDropTarget_RhinoLayerListCtrlFromDragPoint(Id, hwndHandle, point.X, point.Y, ref viewX, ref viewY);
+      var layerListHandle = UnsafeNativeMethods.CRhCmnDropTarget_RhinoLayerListCtrlFromDragPoint(Id, hwndHandle, point.X, point.Y, ref viewX, ref viewY);
 
       // A zero handle means no layer list control is under the point. viewPoint is then
       // Point.Empty and the result is null.
-      viewPoint = (IntPtr.Zero == id) ? Point.Empty : new Point(viewX, viewY);
-      return (id == IntPtr.Zero) ? null : new RhinoDropTarget.ProxyWindow(id);
+      viewPoint = (IntPtr.Zero == layerListHandle) ? Point.Empty : new Point(viewX, viewY);
+      return (layerListHandle == IntPtr.Zero) ? null : new RhinoDropTarget.ProxyWindow(layerListHandle);
     }
 
     #endregion
