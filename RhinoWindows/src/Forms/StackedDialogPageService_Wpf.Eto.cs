@@ -33,11 +33,11 @@ namespace RhinoWindows.Forms
         {
             // GetHicon creates a new native icon handle on each call; the caller receives that
             // handle.
-            IntPtr hBitmap = (image as Bitmap)?.GetHicon() ?? IntPtr.Zero;
+            IntPtr hIcon = (image as Bitmap)?.GetHicon() ?? IntPtr.Zero;
             // With canBeNull the result may be zero; otherwise a zero handle falls through to the
             // embedded plug-in image.
-            if (canBeNull || hBitmap != IntPtr.Zero)
-                return hBitmap;
+            if (canBeNull || hIcon != IntPtr.Zero)
+                return hIcon;
 
             Bitmap defaultImage = DrawingUtilities.ImageFromResource("RhinoWindows.Resources.plug-in@3x.png") as Bitmap;
             // If the resource cannot be loaded as a Bitmap, zero is returned even though canBeNull
@@ -66,7 +66,7 @@ namespace RhinoWindows.Forms
         static SolidColorBrush _textEnabledBrush;
         static SolidColorBrush _textDisabledBrush;
         static SolidColorBrush _editBoxBackgroundBrush;
-        static SolidColorBrush _gridLineThinColor;
+        static SolidColorBrush _gridLinesBrush;
         static SolidColorBrush _panelBackgroundBrush;
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace RhinoWindows.Forms
         static SolidColorBrush TextEnabledBrush => ToMediaSolidBrush(PaintColor.TextEnabled, ref _textEnabledBrush);
         static SolidColorBrush TextDisabledBrush => ToMediaSolidBrush(PaintColor.TextDisabled, ref _textDisabledBrush);
         static SolidColorBrush EditBoxBackgroundBrush => ToMediaSolidBrush(PaintColor.EditBoxBackground, ref _editBoxBackgroundBrush);
-        static SolidColorBrush GridLinesBrush => ToMediaSolidBrush(PaintColor.GridLinesVertical, ref _gridLineThinColor);
+        static SolidColorBrush GridLinesBrush => ToMediaSolidBrush(PaintColor.GridLinesVertical, ref _gridLinesBrush);
         static SolidColorBrush PanelBackgroundBrush => ToMediaSolidBrush(PaintColor.PanelBackground, ref _panelBackgroundBrush);
 
         internal static void StyleDropDown(DropDown handler)
@@ -468,9 +468,9 @@ namespace RhinoWindows.Forms
             // Without a setting, both flags come back false and the method returns false, meaning
             // nothing is overridden.
             RhinoLayout.DisablePanelColorStylingProperty setting = 0;
-            var value = RhinoLayout.TryGetDisablePanelColorStyling(control, out setting);
-            (foreground, background) = value ? ((setting & RhinoLayout.DisablePanelColorStylingProperty.ForeColor) != 0, (setting & RhinoLayout.DisablePanelColorStylingProperty.BackColor) != 0) : (false, false);
-            return value;
+            var hasSetting = RhinoLayout.TryGetDisablePanelColorStyling(control, out setting);
+            (foreground, background) = hasSetting ? ((setting & RhinoLayout.DisablePanelColorStylingProperty.ForeColor) != 0, (setting & RhinoLayout.DisablePanelColorStylingProperty.BackColor) != 0) : (false, false);
+            return hasSetting;
         }
 
         static void ApplyStyleToControl(HostPanel host, Control control, PaintColor backgroundColor = PaintColor.PanelBackground)

@@ -634,8 +634,8 @@ namespace RhinoWindows.Controls.Render
     {
       get
       {
-        bool? val = (bool?)GetValue(IsCheckedProperty);
-        bool? newValue = val;
+        bool? oldValue = (bool?)GetValue(IsCheckedProperty);
+        bool? newValue = oldValue;
         if (PointerInitialized)
         {
           // Any negative result is read as indeterminate (null), and any positive result as
@@ -647,7 +647,7 @@ namespace RhinoWindows.Controls.Render
             newValue = check > 0;
         }
         
-        if (val != newValue)
+        if (oldValue != newValue)
         {
           // Storing a value read from the native control goes through OnIsCheckedChanged, so the
           // same state is written back to the native side and IsCheckedChanged is raised from
