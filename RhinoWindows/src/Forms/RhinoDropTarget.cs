@@ -88,13 +88,13 @@ namespace RhinoWindows.Forms
     /// </summary>
     static private Dictionary<uint, RhinoDropTarget> g_drop_targets = new Dictionary<uint, RhinoDropTarget>();
 
-    internal delegate int SupportDataObjecHandler(uint id, IntPtr oleDataObjectPointer);
+    internal delegate int SupportDataObjectHandler(uint id, IntPtr oleDataObjectPointer);
     /// <summary>
     /// The delegates passed to native code are kept in static fields so they stay alive for the
     /// whole process. If a delegate were collected while native code still held its pointer, the
     /// next callback would land in freed memory.
     /// </summary>
-    private static readonly SupportDataObjecHandler g_support_data = SupportDataHook;
+    private static readonly SupportDataObjectHandler g_support_data = SupportDataHook;
 
     internal delegate bool CustomGeometryFilterHandler(uint id, IntPtr rhObject, IntPtr geometry, ComponentIndex componentIndex);
     static private CustomGeometryFilterHandler g_custom_geometry_filter = CustomGeometryFilterHook;
@@ -234,10 +234,10 @@ namespace RhinoWindows.Forms
       if (null == target)
         return 0;
       // The data object may be null here, so SupportDataObject overrides must handle null.
-      var o = WrapDataObject(oleDataObjectPointer);
+      var dataObject = WrapDataObject(oleDataObjectPointer);
       try
       {
-        if (!target.SupportDataObject(o))
+        if (!target.SupportDataObject(dataObject))
           return 0;
       }
       catch (Exception exception)
@@ -542,7 +542,7 @@ namespace RhinoWindows.Forms
       // also sent as 0.
       var docSerialNumber = null == rhObj || null == rhObj.Document ? 0 : rhObj.Document.RuntimeSerialNumber;
       var objId = objRef.ObjectId;
-      return UnsafeNativeMethods.CRhCmnDropTarget_OnDropOnObject(Id, (uint)docSerialNumber, objId,
+      return UnsafeNativeMethods.CRhCmnDropTarget_OnDropOnObject(Id, docSerialNumber, objId,
         rhinoView != null ? rhinoView.RuntimeSerialNumber : 0u, g_ole_data_object_pointer,
         (int)dropEffect, point.X, point.Y) > 0;
     }
@@ -580,10 +580,10 @@ namespace RhinoWindows.Forms
         g_ole_data_object_pointer, (int)dropEffect, point.X, point.Y) > 0;
     }
 
-    protected virtual DragDropEffects OnDropEx(IWin32Window window, DataObject dataObject, DragDropEffects dropDefalt, DragDropEffects dropList, Point point)
+    protected virtual DragDropEffects OnDropEx(IWin32Window window, DataObject dataObject, DragDropEffects dropDefault, DragDropEffects dropList, Point point)
     {
       return ToDragDropEffects(UnsafeNativeMethods.CRhCmnDropTarget_OnDropEx(Id, 
-        g_on_data_pointer, g_ole_data_object_pointer, (int)dropDefalt, (int)dropList, point.X, point.Y));
+        g_on_data_pointer, g_ole_data_object_pointer, (int)dropDefault, (int)dropList, point.X, point.Y));
     }
 
     protected virtual void OnDropDone(IWin32Window window, DataObject dataObject, DragDropEffects dropEffect, Point point)
@@ -772,12 +772,12 @@ namespace RhinoWindows.Forms
     {
       get
       {
-        uint id = 0;
+        uint docSerialNumber = 0;
         Guid rhinoObjectId = Guid.Empty;
         // Native code fills in the document serial number and object id. If the document does not
         // resolve, the result is null.
-        UnsafeNativeMethods.CRhCmnDropTarget_RhinoObject(Id, ref id, ref rhinoObjectId);
-        var doc = RhinoDoc.FromRuntimeSerialNumber(id);
+        UnsafeNativeMethods.CRhCmnDropTarget_RhinoObject(Id, ref docSerialNumber, ref rhinoObjectId);
+        var doc = RhinoDoc.FromRuntimeSerialNumber(docSerialNumber);
         return null == doc ? null : doc.Objects.Find(rhinoObjectId);
       }
     }
@@ -897,8 +897,7 @@ namespace RhinoWindows.Forms
       else
       {
         // Passes the image list's native handle. The ImageList stays owned by the caller.
-        IntPtr m_hView = imageList.Handle;
-        UnsafeNativeMethods.CRhCmnDropTarget_SetImageList(Id, m_hView);
+        UnsafeNativeMethods.CRhCmnDropTarget_SetImageList(Id, imageList.Handle);
       }
     }
 
@@ -950,12 +949,12 @@ namespace RhinoWindows.Forms
       IntPtr hwndHandle = (window != null) ? window.Handle : IntPtr.Zero;
       int viewX = 0;
       int viewY = 0;
-      var id = UnsafeNativeMethods.CRhCmnDropTarget_RhinoLayerListCtrlFromDragPoint(Id, hwndHandle, point.X, point.Y, ref viewX, ref viewY);
+      var layerListHandle = UnsafeNativeMethods.CRhCmnDropTarget_RhinoLayerListCtrlFromDragPoint(Id, hwndHandle, point.X, point.Y, ref viewX, ref viewY);
 
       // A zero handle means no layer list control is under the point. viewPoint is then
       // Point.Empty and the result is null.
-      viewPoint = (IntPtr.Zero == id) ? Point.Empty : new Point(viewX, viewY);
-      return (id == IntPtr.Zero) ? null : new RhinoDropTarget.ProxyWindow(id);
+      viewPoint = (IntPtr.Zero == layerListHandle) ? Point.Empty : new Point(viewX, viewY);
+      return (layerListHandle == IntPtr.Zero) ? null : new RhinoDropTarget.ProxyWindow(layerListHandle);
     }
 
     #endregion
