@@ -10,7 +10,6 @@ using Rhino;
 using Rhino.Runtime.Code;
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Languages;
-using Rhino.Runtime.Code.Storage;
 
 namespace RhinoCPython
 {
@@ -44,7 +43,7 @@ namespace RhinoCPython
       RhinoCode.Logger.Info($"Setting up cpy runtime: {_runtime.Engine}");
 
       bool deleteWhenDone = false;
-      string path = ((IStorageTemplate)code.Storage)?.Uri;
+      string path = code.Storage?.Uri;
 
       // Code with no backing file is staged to a file first, so the engine always gets a file
       // path, and that staged file is passed as a temp file.
