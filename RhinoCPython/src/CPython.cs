@@ -30,7 +30,7 @@ namespace RhinoCPython
         }
     }
 
-    [ShippedRuntimeVersion(1, 13)]
+    [ShippedRuntimeVersion(CPythonVersions.RuntimeMajorVersion, CPythonVersions.RuntimeMinorVersion)]
     [ShippedRuntime("python-3.9.10-embed-amd64.zip")]
     [ShippedEngineAssembly("TelteRa.Python39.Runtime")]
     [ShippedScripts("site-rhinopython", "site-rhinopython.zip", addToSysPath:true)]
@@ -77,7 +77,7 @@ namespace RhinoCPython
         private static IExecutor<CPythonCode> s_pythonnetCPyExec;
         private static IEditorSupport<CPythonCode> s_pythonnetCPyServer;
 
-        public override Version CPythonVersion => new Version(3, 9, 10);
+        public override Version CPythonVersion => new Version(CPythonVersions.PythonMajorVersion, CPythonVersions.PythonMinorVersion, CPythonVersions.PythonPatchVersion);
         public override IEnvirons Environs => s_pythonnetCPyEnvirons;
         public override IExecutor<CPythonCode> Executor => s_pythonnetCPyExec;
         public override IEditorSupport<CPythonCode> EditorSupport => s_pythonnetCPyServer;
