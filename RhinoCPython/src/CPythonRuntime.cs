@@ -94,7 +94,7 @@ namespace RhinoCPython
       var runtimeVersion = _runtimeVersion.Version;
       // For example, Python 3.9 with runtime 0.12 stages into "python3.9-0.12", so a new runtime
       // version gets its own folder rather than overwriting the old one.
-      this.RuntimeDirectory = Path.Combine(RhinoCode.StagingDirectory, string.Format($"python{cpyVersion.Major}.{cpyVersion.Minor}-{runtimeVersion.Major}.{runtimeVersion.Minor}"));
+      this.RuntimeDirectory = Path.Combine(RhinoCode.StagingDirectory, $"python{cpyVersion.Major}.{cpyVersion.Minor}-{runtimeVersion.Major}.{runtimeVersion.Minor}");
       this.CachesDirectory = Path.Combine(this.RuntimeDirectory, "cache");
       this.PythonLibDirectory = Path.Combine(this.RuntimeDirectory, "lib");
       this.PythonExecutable = Path.Combine(this.RuntimeDirectory, "python.exe");
