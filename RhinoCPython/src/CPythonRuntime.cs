@@ -472,8 +472,8 @@ namespace RhinoCPython
         // A one-second timeout keeps startup short when offline; any error or non-OK status counts
         // as no connection.
         googleReq.Timeout = 1000;
-        var responce = (HttpWebResponse)await googleReq.GetResponseAsync();
-        if (responce.StatusCode == HttpStatusCode.OK)
+        var response = (HttpWebResponse)await googleReq.GetResponseAsync();
+        if (response.StatusCode == HttpStatusCode.OK)
           return true;
       }
       catch
