@@ -91,12 +91,12 @@ namespace RhinoCPython.Packages
         if (!Directory.Exists(targetPath))
           Directory.CreateDirectory(targetPath);
 
-        var x = FindEmbeddedResource(resourceKey);
+        var manifestName = FindEmbeddedResource(resourceKey);
         // The file is named after the matching manifest name, so a key that is part of a wheel's
         // name still gives the wheel's file name and extension.
-        var tmpFile = Path.Combine(targetPath, x);
+        var tmpFile = Path.Combine(targetPath, manifestName);
         // FileMode.Create truncates any existing file with this name.
-        using (var stream = asm.GetManifestResourceStream(x))
+        using (var stream = asm.GetManifestResourceStream(manifestName))
         using (var outstream = new FileStream(tmpFile, FileMode.Create))
           stream.CopyTo(outstream);
 
