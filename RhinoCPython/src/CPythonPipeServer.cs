@@ -217,9 +217,9 @@ namespace RhinoCPython
                 
                 // A null or empty reply makes Deserialize throw. The error is logged and an empty
                 // list is returned.
-                foreach (PyDiag dict in JsonSerializer.Deserialize<List<PyDiag>>(result.GetAwaiter().GetResult()))
+                foreach (PyDiag diag in JsonSerializer.Deserialize<List<PyDiag>>(result.GetAwaiter().GetResult()))
                 {
-                    diagnostics.Add(new LintDiagnostic(dict.FileName, dict.Line, dict.Column, dict.Code, dict.Message));
+                    diagnostics.Add(new LintDiagnostic(diag.FileName, diag.Line, diag.Column, diag.Code, diag.Message));
                 }
             }
             catch (Exception ex)
