@@ -51,8 +51,8 @@ internal class CPythonConfigs
       {
         if (File.Exists(cfgFile))
         {
-          var stringText = File.ReadAllText(cfgFile);
-          var configs = (CPythonConfigs?)JsonSerializer.Deserialize(stringText, typeof(CPythonConfigs));
+          var json = File.ReadAllText(cfgFile);
+          var configs = (CPythonConfigs?)JsonSerializer.Deserialize(json, typeof(CPythonConfigs));
           // ConfigFile is marked JsonIgnore, so it has to be set again after deserializing or
           // StoreConfigs would have no path to write to.
           if (configs != null)
@@ -81,10 +81,10 @@ internal class CPythonConfigs
 
       try
       {
-        var stringText = JsonSerializer.Serialize(configs, typeof(CPythonConfigs), jsonOptions);
+        var json = JsonSerializer.Serialize(configs, typeof(CPythonConfigs), jsonOptions);
         // When ConfigFile is null, an empty path is passed, the write throws, and the error is
         // logged rather than raised.
-        File.WriteAllText(configs.ConfigFile ?? string.Empty, stringText);
+        File.WriteAllText(configs.ConfigFile ?? string.Empty, json);
       }
       catch (Exception e)
       {
