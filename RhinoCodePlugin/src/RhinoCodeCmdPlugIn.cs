@@ -15,7 +15,7 @@ namespace RhinoCodePlugin
         /// One server per process, shared by every plugin instance; it starts when the plugin loads
         /// and stops at shutdown.
         /// </summary>
-        private static readonly RCRPipeServer s_pipeServe = new RCRPipeServer();
+        private static readonly RCRPipeServer s_pipeServer = new RCRPipeServer();
 
         public static RhinoCodeCmdPlugIn Instance { get; private set; }
 
@@ -35,14 +35,14 @@ namespace RhinoCodePlugin
         {
             // The logger is set before Start so the startup message is logged.
             RCRPipeServer.Logger = RhinoCode.Logger;
-            s_pipeServe.Start();
+            s_pipeServer.Start();
 
             return LoadReturnCode.Success;
         }
 
         protected override void OnShutdown()
         {
-            s_pipeServe.Stop();
+            s_pipeServer.Stop();
         }
 
         public static string PluginLocation

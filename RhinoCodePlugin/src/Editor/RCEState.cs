@@ -53,13 +53,13 @@ namespace RhinoCodePlugin.Editor
       _activeCodeIndex = _wsState.ActiveCodeIndex ?? _wsState.Codes.Count - 1;
 
       // if languages are not registered
-      var notRegistedLanguages = RhinoCode.Languages.Where(l => l.Status.CurrentState.Progress != 1f);
+      var notRegisteredLanguages = RhinoCode.Languages.Where(l => l.Status.CurrentState.Progress != 1f);
       // Languages still loading are watched; the state stays NotSet until OnLanguageStatusChanged
       // sees all at progress 1.
-      if (notRegistedLanguages is object && notRegistedLanguages.Any())
+      if (notRegisteredLanguages is object && notRegisteredLanguages.Any())
       {
         // wait for registering
-        foreach (var language in notRegistedLanguages)
+        foreach (var language in notRegisteredLanguages)
           language.Status.StatusChanged += OnLanguageStatusChanged;
 
         CurrentState = State.NotSet;

@@ -173,7 +173,7 @@ namespace RhinoCodePlugin.Editor.Panels
       var state = rce.ActiveState;
       ClearTitleBarMessage();
 
-      var rceInst = RCE.GetWorkspace(rce.Id);
+      var workspace = RCE.GetWorkspace(rce.Id);
       switch (state.CurrentState)
       {
         case RCEState.State.NotSet:
@@ -186,8 +186,8 @@ namespace RhinoCodePlugin.Editor.Panels
           TraysEnabled = false;
           // The workspace title is shown in brackets only when a workspace exists and has a title,
           // e.g. "[Main]"; otherwise the label is emptied.
-          if (rceInst is { Title: not null })
-            _titleBarLanguageId.Text = "[" + rceInst.Title + "]";
+          if (workspace is { Title: not null })
+            _titleBarLanguageId.Text = "[" + workspace.Title + "]";
           else
             _titleBarLanguageId.Text = string.Empty;
           break;
@@ -200,8 +200,8 @@ namespace RhinoCodePlugin.Editor.Panels
           {
             // With a title this reads "[Main] Python 3"-style text; the pretty name alone is used
             // when there is no titled workspace.
-            if (rceInst is { Title: not null })
-              _titleBarLanguageId.Text = "[" + rceInst.Title + "] " + code.Language.Id.PrettyName;
+            if (workspace is { Title: not null })
+              _titleBarLanguageId.Text = "[" + workspace.Title + "] " + code.Language.Id.PrettyName;
             else
               _titleBarLanguageId.Text = code.Language.Id.PrettyName;
 
@@ -220,8 +220,8 @@ namespace RhinoCodePlugin.Editor.Panels
           }
           else
           {
-            if (rceInst is { Title: not null })
-              _titleBarLanguageId.Text = "[" + rceInst.Title + "]";
+            if (workspace is { Title: not null })
+              _titleBarLanguageId.Text = "[" + workspace.Title + "]";
             else
               _titleBarLanguageId.Text = string.Empty;
           }

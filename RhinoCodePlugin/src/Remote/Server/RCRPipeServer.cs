@@ -235,14 +235,14 @@ namespace RhinoCodePlugin.Remote.Server
             var thisProcess = Process.GetCurrentProcess();
             // Match by process name prefix, so pipes owned by any process whose name starts with
             // this one's are kept.
-            var runningProcesseIds = Process.GetProcesses()
+            var runningProcessIds = Process.GetProcesses()
                 .Where(p => p.ProcessName.StartsWith(thisProcess.ProcessName))
                 .Select(p => p.Id)
                 .ToHashSet();
 
             foreach (var pipeInfo in RCPPipeInfo.GetPipes())
             {
-                if (!runningProcesseIds.Contains(pipeInfo.ProcessId))
+                if (!runningProcessIds.Contains(pipeInfo.ProcessId))
                 {
                     Logger?.Info($"Purged pipe at {pipeInfo.Location}");
                     PurgePipe(pipeInfo);

@@ -99,7 +99,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
 
         private readonly Size _hitSize = new Size(3, 3);
         private readonly int _dragStickiness = 20;
-        private readonly float _separatorThinkness = 1;
+        private readonly float _separatorThickness = 1;
 
         private readonly Padding _separatorPadding = new Padding(0, 6, 0, 6);
 
@@ -231,7 +231,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
 
                 // One separator is added between each pair of preceding tabs. This uses the
                 // unpadded widths, so it does not match the padded layout in DrawTabBar exactly.
-                xOffset += (_separatorThinkness * (tabIndex - 1));
+                xOffset += (_separatorThickness * (tabIndex - 1));
 
                 int barWidth = _tabBar.Width;
 
@@ -395,7 +395,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
             float totW = _tabs.Sum(t => t.RelRects.TabRect.Width);
             // The total width counts one separator between each pair of adjacent tabs. With no
             // tabs this comes out as -1, and the guards below then skip the padding.
-            totW += _separatorThinkness * (_tabs.Count - 1);
+            totW += _separatorThickness * (_tabs.Count - 1);
 
             float pad = 0f;
             // When the tabs do not fill the bar, the spare width is shared out as equal padding on
@@ -549,7 +549,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
                     {
                         // Separators next to the selected tab are drawn full height. All others
                         // are inset by _separatorPadding.
-                        DrawTabSeparator(g, tab.AbsRects.TabRect.TopLeft.X - _separatorThinkness, idx == _selectedIndex + 1);
+                        DrawTabSeparator(g, tab.AbsRects.TabRect.TopLeft.X - _separatorThickness, idx == _selectedIndex + 1);
                         DrawTabSeparator(g, tab.AbsRects.TabRect.TopRight.X, idx == _selectedIndex - 1);
                     }
                 }
@@ -561,7 +561,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
 
                 // The next tab's x is this tab's padded width plus one separator. A detached
                 // dragged tab takes up no space, so the tabs after it close up behind it.
-                float withSpacing = tab.RelRects.TabRect.Width + pad * 2 + _separatorThinkness;
+                float withSpacing = tab.RelRects.TabRect.Width + pad * 2 + _separatorThickness;
                 if (idx == _selectedIndex && isDragged && !float.IsNaN(_detachTabWidth))
                     withSpacing = 0;
 
