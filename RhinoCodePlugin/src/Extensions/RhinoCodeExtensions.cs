@@ -13,13 +13,7 @@ static class RhinoCodeExtensions
     /// </summary>
     public static ILanguage ToLanguage(this LanguageIdentity langId)
     {
-        var ret = RhinoCode.Languages.OfIdentity(langId);
-        if (ret is not null)
-        {
-            return ret;
-        }
-
-        return null;
+        return RhinoCode.Languages.OfIdentity(langId);
     }
 
     public static Font ToEtoFont(this EditorFont font)

@@ -47,7 +47,7 @@ namespace RhinoCodePlugin.Editor.Controls
         {
           var item = (TListItem)_itemsContainer.Items[i].Control;
           // Disabled items keep their selection state untouched.
-          if (((Control)item).Enabled)
+          if (item.Enabled)
             item.IsSelected = i == _index;
         }
 

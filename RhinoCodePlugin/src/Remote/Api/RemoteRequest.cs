@@ -29,7 +29,7 @@ namespace RhinoCodePlugin.Remote.Api
         {
             // Serializes by runtime type so subclass fields are included; options are null, so
             // null fields are written too.
-            return JsonSerializer.Serialize((object)this, this.GetType(), (JsonSerializerOptions)null);
+            return JsonSerializer.Serialize(this, this.GetType(), (JsonSerializerOptions)null);
         }
 
         public static RemoteRequest Deserialize(string payload)

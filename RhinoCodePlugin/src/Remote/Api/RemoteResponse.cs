@@ -19,7 +19,7 @@ namespace RhinoCodePlugin.Remote.Api
         public virtual string Serialize()
         {
             // Null fields are left out of responses, e.g. an absent active viewport.
-            return JsonSerializer.Serialize((object)this, this.GetType(), new JsonSerializerOptions()
+            return JsonSerializer.Serialize(this, this.GetType(), new JsonSerializerOptions()
             {
                 DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull
             });
