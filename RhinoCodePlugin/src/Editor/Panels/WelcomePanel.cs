@@ -29,7 +29,7 @@ class WelcomePanel : BasePanel, IStatedControl
   /// <summary>
   /// Discourse post info type.
   /// </summary>
-  struct DisourcePostInfo
+  struct DiscoursePostInfo
   {
     static readonly Regex s_versionFinder = new Regex(@"Release Notes \((?<version>\d+\.\d+\.\d+(\.\d+)?)\)");
 
@@ -122,7 +122,7 @@ class WelcomePanel : BasePanel, IStatedControl
     /// Gets or sets a list of posts.
     /// </summary>
     [JsonPropertyName("posts")]
-    public List<DisourcePostInfo> Posts { get; set; }
+    public List<DiscoursePostInfo> Posts { get; set; }
   }
 
   #endregion

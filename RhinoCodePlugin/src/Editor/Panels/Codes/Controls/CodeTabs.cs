@@ -469,7 +469,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
                     float dragPoint = offsetX;
                     if (isDragged)
                     {
-                        tab.State = CodeTab.TabState.Draggeed;
+                        tab.State = CodeTab.TabState.Dragged;
 
                         // The dragged tab follows the mouse, keeping the grab point (_dragAnchor)
                         // under the cursor.
@@ -574,14 +574,14 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
             {
                 // Only a selected tab with AbsRects can be drawn. A selected tab that is scrolled
                 // out of view is instead shown through the highlighted overflow marker.
-                if (tabToPaint.State == CodeTab.TabState.Visible || tabToPaint.State == CodeTab.TabState.Draggeed)
+                if (tabToPaint.State == CodeTab.TabState.Visible || tabToPaint.State == CodeTab.TabState.Dragged)
                 {
-                    bool isDragged = tabToPaint.State == CodeTab.TabState.Draggeed;
+                    bool isDragged = tabToPaint.State == CodeTab.TabState.Dragged;
                     bool hasControls = _mousePos.HasValue && tabToPaint.AbsRects.TabRect.Contains(_mousePos.Value);
                     bool drawControls = !_captureScroll && hasControls;
                     drawControls = !isDragged && drawControls;
                     // draws the active tab last
-                    DrawTab(g, tabToPaint, true, tabToPaint.State == CodeTab.TabState.Draggeed, drawControls);
+                    DrawTab(g, tabToPaint, true, tabToPaint.State == CodeTab.TabState.Dragged, drawControls);
                     if (drawControls)
                     {
                         ToolTip = tabToPaint.ToolTip;
@@ -1065,7 +1065,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
             {
                 Unset,
                 Visible,
-                Draggeed,
+                Dragged,
                 HiddenLeft,
                 HiddenRight
             }
