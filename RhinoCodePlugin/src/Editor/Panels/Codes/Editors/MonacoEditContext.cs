@@ -200,11 +200,11 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Editors
 
     public override Task<string> FormatAsync(EditorFormatOptions options)
     {
-      EditorFormatOptions ident_tabs = new EditorFormatOptions { IndentWithSpaces = true };
-      EditorFormatOptions ident_spaces = new EditorFormatOptions { IndentWithSpaces = false };
+      EditorFormatOptions indent_spaces = new EditorFormatOptions { IndentWithSpaces = true };
+      EditorFormatOptions indent_tabs = new EditorFormatOptions { IndentWithSpaces = false };
       // Either bitwise test matches whenever IndentWithSpaces carries a value, so only
       // indentation-only requests are handled here and the rest go to the base formatter.
-      if ((options & ident_tabs) == ident_tabs || (options & ident_spaces) == ident_spaces)
+      if ((options & indent_spaces) == indent_spaces || (options & indent_tabs) == indent_tabs)
       {
         Application.Instance.Invoke(() =>
         {
