@@ -15,7 +15,7 @@ namespace RhinoCodePlugin.Editor.Commands
       var activeCode = rce.ActiveState.ActiveCode;
       // Code that was never stored has no path, so the clipboard is left unchanged.
       if (activeCode is not null && activeCode.StoredStatus != Code.StorageStatus.None)
-        Clipboard.Instance.Text = ((IStorageTemplate)activeCode.Storage).Uri;
+        Clipboard.Instance.Text = activeCode.Storage.Uri;
     }
   }
 }

@@ -34,12 +34,7 @@ namespace RhinoCodePlugin.Editor.Panels.Codes.Controls
 
     public IEditContext<Control> FindEditor(Guid id)
     {
-      var ctx = _editContexts.FirstOrDefault(c => c.Code.Id == id);
-      if (ctx is not null)
-      {
-        return ctx;
-      }
-      return null;
+      return _editContexts.FirstOrDefault(c => c.Code.Id == id);
     }
     public IEditContext<Control> RemoveEditor(Guid id)
     {
