@@ -64,7 +64,6 @@ namespace RhinoCodePlugin
                 getOpt.AddOption(option.Key);
             }
 
-            Result methodResult;
             // Keeps prompting only while the chosen handler returns Result.Nothing, which only
             // Languages does; any other result, or no option chosen, ends the command.
             while (true)
@@ -81,7 +80,7 @@ namespace RhinoCodePlugin
                     break;
                 }
 
-                methodResult = method(doc);
+                var methodResult = method(doc);
                 if (methodResult == Result.Nothing) { continue; }
                 return methodResult;
             }
@@ -189,8 +188,7 @@ namespace RhinoCodePlugin
                     // wait in the decoder for the next write.
                     var chars = new char[_decoder.GetCharCount(buffer, offset, count)];
                     _decoder.GetChars(buffer, offset, count, chars, 0);
-                    var str = new string(chars);
-                    RhinoApp.Write(str);
+                    RhinoApp.Write(new string(chars));
                 }
             }
         }
