@@ -1,5 +1,4 @@
 using Rhino.Display;
-using System;
 using System.Drawing;
 
 namespace ConstraintsUI
