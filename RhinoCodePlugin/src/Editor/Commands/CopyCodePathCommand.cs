@@ -1,6 +1,5 @@
 using Eto.Forms;
 using Rhino.Runtime.Code;
-using Rhino.Runtime.Code.Storage;
 using RhinoCodePlugin.Editor.Attributes;
 
 namespace RhinoCodePlugin.Editor.Commands
