@@ -47,7 +47,7 @@ namespace ConstraintsUI
       // Any other constraint type clears the label, so stale text from a previous constraint is
       // not shown.
       if (constraint is OnLineConstraint onLine)
-        objectNameLabel.Text = Utils.GetObjectName(onLine.Id, onLine.DocSerialNumber);
+        objectNameLabel.Text = Utils.GetObjectName(onLine.Identifier.ObjectId, onLine.DocSerialNumber);
       else
         objectNameLabel.Text = "";
     }

@@ -83,12 +83,15 @@ namespace RhinoCodePluginCLI.Tests
             }
         }
 
-        [Fact]
-        public void Script_WithRhinoIdSkipsTheStatusRequest()
+        [Theory]
+        [InlineData("--rhino")]
+        [InlineData("-r")]
+        public void Script_WithRhinoIdSkipsTheStatusRequest(string option)
         {
-            using (var server = new TestPipeServer(TestPipeServer.StatusOrScript, 1))
+            // a status request gets no reply, so only the named instance can take the script
+            using (var server = new TestPipeServer(line => line.Contains("\"script\"") ? TestPipeServer.StatusOrScript(line) : null, 1))
             {
-                Assert.Contains("job-from-server", Run("-v", "script", "/tmp/hello.cs", "--rhino", TestPipeServer.Name));
+                Assert.Contains("job-from-server", Run("-v", "script", "/tmp/hello.cs", option, TestPipeServer.Name));
                 server.Dispose();
                 Assert.Single(server.Requests);
             }

@@ -25,11 +25,11 @@ Options:
         { }
 
         /// <summary>
-        /// With no --rhino, uses the first instance that answered a status request.
+        /// With no --rhino (or -r), uses the first instance that answered a status request.
         /// </summary>
         public override async Task ExecuteAsync(RCRPipeCLI.Args args)
         {
-            string rhinoId = args.GetArgValue("--rhino");
+            string rhinoId = args.GetArgValue("--rhino") ?? args.GetArgValue("-r");
             string scriptFile = args.GetArgValue("script");
             RCRPipeClient.Logger = ConsoleLogger;
 
